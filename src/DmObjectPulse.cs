@@ -1,0 +1,85 @@
+using UnityEngine;
+
+public class DmObjectPulse
+{	// could be attached to a script component, but better to apply the pulse manually to objects in a list (from the star manager)
+	private GameObject objectToPulse;
+	
+	private MeshRenderer thisRenderer;
+	private SkinnedMeshRenderer thisSkinnedRenderer;
+	
+	private Material thisMat;
+	private float minFadeAmount;
+	private float maxFadeAmount;
+	private float timeOffset;
+	
+	private float deltaTime;
+	private float targetAlpha;
+	private float thisAlpha;
+	private float fadeTime;
+	private Color thisColor;
+	
+	public DmObjectPulse(GameObject objToPulse, float minFade, float maxFade, float offset, float pulseTime)
+	{	// constuctor
+		objectToPulse = objToPulse;
+		
+		minFadeAmount = minFade;
+		maxFadeAmount = maxFade;
+		timeOffset = offset;
+		
+		// Prefers a MeshRenderer and falls back to a SkinnedMeshRenderer; with neither, thisMat
+		// cannot be set and the GetColor call below throws after the error is logged.
+		if (objectToPulse.GetComponent<MeshRenderer>() != null)
+		{
+			thisRenderer = (MeshRenderer)objectToPulse.GetComponent<MeshRenderer>();
+			thisMat = thisRenderer.material;
+
+		}
+		else
+		{
+			thisSkinnedRenderer = (SkinnedMeshRenderer)objectToPulse.GetComponent<SkinnedMeshRenderer>();
+			thisMat = thisSkinnedRenderer.material;
+		}
+		
+		if (thisRenderer == null && thisSkinnedRenderer == null)
+		{
+			Debug.LogError("No renderer found on object : " + objectToPulse.name + " - Make sure it has a renderer.");
+		}
+		
+		fadeTime = pulseTime;
+		
+		thisColor = thisMat.GetColor("_Color");
+		// Start alpha sits just under minFadeAmount; only rgb are kept once Update runs.
+		thisColor = new Color(thisMat.GetColor("_Color").r, thisMat.GetColor("_Color").g, thisMat.GetColor("_Color").b, minFadeAmount-.001f);
+	}
+	
+	public void Update()
+	{	// easy placement update function instead of adding to the local Update block - could also inline inside function
+		
+		float range = (minFadeAmount-maxFadeAmount); 
+		
+		deltaTime = deltaTime + Time.deltaTime;	
+
+		// t is seconds divided by fadeTime, but below it is compared to fadeTime itself.
+		float t = ( (deltaTime ) / fadeTime );
+
+		// get the range of fade as a percentage......
+		if (t >= fadeTime) {
+			// Mirrors t downward. With fadeTime 2, t rises to 2 after 4 s, then falls and reaches
+			// 0 after 8 s, where the cycle restarts.
+			t = fadeTime*2f - t;
+		} 
+		
+		if (t <= 0) {
+			t = 0;
+			deltaTime = 0;
+		}
+		
+		// The result is scaled as if maxFadeAmount were on a 0-255 scale; for example t 2 with max
+		// 255 gives alpha 2.
+		t = (t * maxFadeAmount) / 255f;
+		
+     	thisColor = new Color(thisColor.r, thisColor.g, thisColor.b,  t ); 
+
+		thisMat.SetColor("_Color", thisColor );
+	}
+}

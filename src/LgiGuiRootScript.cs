@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members; being attached to a GameObject is all it contributes.
+/// </summary>
+public class LgiGuiRootScript : MonoBehaviour
+{
+
+
+}
