@@ -2,7 +2,6 @@ using UnityEngine;
 using iGUI;
 using EvbeNia;
 using EvbeNia.FsmManagement;
-using EvbeNia.GUI.MainGui;
 using EvbeNia.UI;
 
 /// <summary>

@@ -89,7 +89,7 @@ namespace EvbeNia.Parse
 		
 			json = JSON.JsonDecode(jsonString);				
 		
-			ResultsHash resultsHash = SimpleNode.Create<ResultsHash>(json);
+			ResultsHash resultsHash = SimpleNode.Create<ResultsHash>(json, null, "root");
 						
 			this.paramsArray = resultsHash.Results;
 			DebugAssert(this.paramsArray.Count() > 0, "no data for "+ this.classname);		

@@ -185,7 +185,7 @@ namespace EvbeNia.UI
             // Squared distance in pixels: a 0.2 tolerance at 320 dpi gives (64)^2 = 4096. Needs
             // Init to have set rootElement first.
             float fTolerance = Screen.dpi * tolerance * Screen.dpi * tolerance;
-            LgCore.DebugLog("iGUITolerance : " + fTolerance);
+            DebugLog("iGUITolerance : " + fTolerance);
             onlyInstance.rootElement._buttonClickableAreaTolerance = fTolerance;
             iGUIButton.maxPositionDiffSqr = tolerance;
             
@@ -313,7 +313,7 @@ namespace EvbeNia.UI
                     {
                         if (((UserData)elt.userData).bTriggerClick == false)
                         {
-                            LgCore.DebugLogWarning("LgiGUIManager is ignoring click for element : " + elt.name + " because of UserData toggle.");
+                            DebugLogWarning("LgiGUIManager is ignoring click for element : " + elt.name + " because of UserData toggle.");
                             bIgnore = true;
                         }
                     }
@@ -324,7 +324,7 @@ namespace EvbeNia.UI
                 {
                     if (debug)
                     {
-                        LgCore.DebugLog("click intercepted by iGUI: " + elt.name, "LgInputManager");
+                        DebugLog("click intercepted by iGUI: " + elt.name, "LgInputManager");
                     }
                     hitElement = elt;
                 }
@@ -365,10 +365,10 @@ namespace EvbeNia.UI
 
         public static void SetButtonClickSound(string soundGameObjectName)
         {
-            LgCore.DebugLog("Setting ButtonClickSound to : " + soundGameObjectName);
+            DebugLog("Setting ButtonClickSound to : " + soundGameObjectName);
             if (GameObject.Find(soundGameObjectName) != null)
             {
-                buttonClickSound = LgCore.FindGameObject(soundGameObjectName).GetComponent<AudioSource>();
+                buttonClickSound = FindGameObject(soundGameObjectName).GetComponent<AudioSource>();
                 // Keeps the sound object across scene loads, since the static reference would
                 // otherwise end up pointing at a destroyed object.
                 UnityEngine.Object.DontDestroyOnLoad(buttonClickSound.gameObject);
@@ -719,7 +719,7 @@ namespace EvbeNia.UI
         {
             if (bDebugOutput)
             {
-                LgCore.DebugLog("Got custom click event: " + caller.name);
+                DebugLog("Got custom click event: " + caller.name);
             }
             onlyInstance.DispatchEvent_Click(caller);
         }
@@ -744,7 +744,7 @@ namespace EvbeNia.UI
             }
             if (!bHandled && bDebugOutput)
             {
-                LgCore.DebugLog("Input event (DispatchEvent_MouseOut) not handled by any listener");
+                DebugLog("Input event (DispatchEvent_MouseOut) not handled by any listener");
             }
         }
 
@@ -767,7 +767,7 @@ namespace EvbeNia.UI
             }
             if (!bHandled && bDebugOutput)
             {
-                LgCore.DebugLog("Input event (DispatchEvent_MouseOver) not handled by any listener");
+                DebugLog("Input event (DispatchEvent_MouseOver) not handled by any listener");
             }
         }
 
@@ -843,7 +843,7 @@ namespace EvbeNia.UI
                         {
                             if (bDebugOutput)
                             {
-                                LgCore.DebugLog("Click Handled By:" + caller.name);
+                                DebugLog("Click Handled By:" + caller.name);
                             }
                             break;
                         }
@@ -858,7 +858,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_Click) not handled by any listener for element:" + caller.name);
+                    DebugLog("Input event (DispatchEvent_Click) not handled by any listener for element:" + caller.name);
                 }
 			}
 			catch (Exception e)
@@ -886,7 +886,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_DoubleClick) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_DoubleClick) not handled by any listener");
                 }
 			}
 			catch (Exception e)
@@ -916,7 +916,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_ClickUp) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_ClickUp) not handled by any listener");
                 }
             }
 			catch (Exception e)
@@ -946,7 +946,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_ClickDown) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_ClickDown) not handled by any listener");
                 }
 			}
 			catch (Exception e)
@@ -980,7 +980,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_ValueChange) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_ValueChange) not handled by any listener");
                 }
 			}
 			catch (Exception e)
@@ -1010,7 +1010,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_Focus) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_Focus) not handled by any listener");
                 }
 			}
 			catch (Exception e)
@@ -1040,7 +1040,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_Blur) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_Blur) not handled by any listener");
                 }
 			}
 			catch (Exception e)
@@ -1070,7 +1070,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_EnterKey) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_EnterKey) not handled by any listener");
                 }
 			}
 			catch (Exception e)
@@ -1104,7 +1104,7 @@ namespace EvbeNia.UI
                 }
                 if (!bHandled && bDebugOutput)
                 {
-                    LgCore.DebugLog("Input event (DispatchEvent_TabChange) not handled by any listener");
+                    DebugLog("Input event (DispatchEvent_TabChange) not handled by any listener");
                 }
 			}
 			catch (Exception e)
