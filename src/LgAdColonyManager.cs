@@ -31,36 +31,36 @@ public abstract class LgAdColonyApiHandlerState : LgFsmState, ILgAdColonyApi {
 	}
 	
 	public virtual bool IsBusy(){
-		LgBaseClass.DebugLogWarning("IsBusy : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsBusy : Subclass must implement this in state: "+al.GetCurrentStateName());
 		return false;
 	}
 
 	public virtual bool IsAvailable(){
-		LgBaseClass.DebugLogWarning("IsAvailable : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsAvailable : Subclass must implement this in state: "+al.GetCurrentStateName());
 		return false;
 	}
 	
 	public virtual bool IsAdAvailable(string zoneId){
-		LgBaseClass.DebugLogWarning("IsAdAvailable : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsAdAvailable : Subclass must implement this in state: "+al.GetCurrentStateName());
 		return false;
 	}
 
 	public virtual bool IsV4VCAvailable(string zoneId) {
-		LgBaseClass.DebugLogWarning("IsV4VCAvailable : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsV4VCAvailable : Subclass must implement this in state: "+al.GetCurrentStateName());
 		return false;
 	}
 	public virtual void OfferV4VC(string zoneId){
-		LgBaseClass.DebugLogWarning("OfferV4VC : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("OfferV4VC : Subclass must implement this in state: "+al.GetCurrentStateName());
 	}
 	public virtual void PlayAd(string zoneId) {
-		LgBaseClass.DebugLogWarning("PlayAd : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("PlayAd : Subclass must implement this in state: "+al.GetCurrentStateName());
 	}
 	public virtual void PlayV4VC(string zoneId) {
-		LgBaseClass.DebugLogWarning("PlayV4VC : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("PlayV4VC : Subclass must implement this in state: "+al.GetCurrentStateName());
 	}
 	
 	public virtual string GetV4VCAmount(string zoneId){
-		LgBaseClass.DebugLogWarning("GetV4VCAmount : Subclass must implement this in state: "+m_parentFsm.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("GetV4VCAmount : Subclass must implement this in state: "+al.GetCurrentStateName());
 		return string.Empty;
 	}
 

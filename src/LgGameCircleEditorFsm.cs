@@ -160,7 +160,7 @@ public class LgGameCircleEditorFsm : LgGameCircleApiHandlerFsm
     public override ILgGameCircleApi GetApi()
     {
         LgBaseClass.DebugAssert(CurrentState != null, "Requested state should never be null.");
-        return CurrentState;
+        return (ILgGameCircleApi)CurrentState;
     }
 
     //================================= delegate methods ======================

@@ -43,12 +43,13 @@ public class LgGameCircleManager : LgManager
     }
 
     /// <summary>
-    /// Writes every still-queued score and achievement into save data and saves it; entries already
-    /// sent are no longer in the queues, so they are not kept.
+    /// Replaces the save data with every still-queued score and achievement and saves it; entries
+    /// already sent are no longer in the queues, so they are not kept.
     /// </summary>
     public override void DoOnApplicationPause()
     {
         LgBaseClass.DebugLogWarning("Saving data");
+        LgGameCircleSaveData.data.hash.Clear();
         for (int index = 0; index < apiHandlerFsm.leaderboardsToUpdate.Count; index++)
         {
             LgGameCircleSaveData.data.LeaderboardScoresHash.Add(apiHandlerFsm.leaderboardsToUpdate[index]);

@@ -101,11 +101,10 @@ public class LgGameCircleNativeFsm : LgGameCircleApiHandlerFsm
             if (!initCalled)
             {
                 retryDelay += GetDeltaTime();
-                // Automatic retry after 25 seconds of game time; initCalled then stops the timer
-                // until a new not-ready report resets it.
+                // Automatic retry after 25 seconds of game time; Init sets initCalled, which then
+                // stops the timer until a new not-ready report resets it.
                 if (retryDelay >= 25f)
                 {
-                    initCalled = true;
                     retryDelay = 0;
                     Init(mainFsm.gcParams);
                 }
@@ -333,7 +332,7 @@ public class LgGameCircleNativeFsm : LgGameCircleApiHandlerFsm
     public override ILgGameCircleApi GetApi()
     {
         LgBaseClass.DebugAssert(CurrentState != null, "Requested state should never be null.");
-        return CurrentState;
+        return (ILgGameCircleApi)CurrentState;
     }
 
     //================================= delegate methods ======================

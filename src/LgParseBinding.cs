@@ -53,8 +53,7 @@ public class LgParseBinding
 		bool bResult = false;
 
 		Debug.Log("isFacebookLinkedWithParse called in LgParseBinding");
-		// The native return value is discarded, so this method always returns false.
-		_lgNativePlugin.CallStatic("isFacebookLinkedWithParse");
+		bResult = _lgNativePlugin.CallStatic<bool>("isFacebookLinkedWithParse");
 
 		Debug.Log("isFacebookLinkeWithParse in LgParseBinding returning : " + bResult);
 		return bResult;

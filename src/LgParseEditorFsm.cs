@@ -6,7 +6,6 @@ using System.Text;
 using iGUI;
 using HTTP;
 
-using LgJson;
 using EvbeNia;
 using UnityEngine;
 using EvbeNia.LGJSONNODES;
@@ -174,7 +173,7 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
     {
       base.EnterState();
 
-      AuthData authData = SimpleNode.Create<AuthData>();
+      AuthData authData = SimpleNode.Create<AuthData>(null, null, "root");
 
       LgBaseClass.DebugLogWarning("this UUID is probably not unique, and has support issues on iOS and Android");
       string str = SystemInfo.deviceUniqueIdentifier.ToLower();
@@ -199,7 +198,7 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
         // unavailable state, and this state does not retry.
         LgParseManager.onlyInstance.FireInitResult(true);
 
-        var result = SimpleNode.Create<ParseLoginResult>(jsonResult);
+        var result = SimpleNode.Create<ParseLoginResult>(jsonResult, null, "root");
         mainFsm.parseSessionToken = result.sessionToken;
         mainFsm.parseUserId = result.objectId;
         mainFsm.isAvailable = true;
@@ -398,7 +397,7 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
         // ISO 8601 text with milliseconds and a literal Z. The Z is correct only because the value
         // was converted to UTC first.
         string format = mainFsm.fbExpirationUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
-        AuthData authData = SimpleNode.Create<AuthData>();
+        AuthData authData = SimpleNode.Create<AuthData>(null, null, "root");
         authData.fbAuthData.facebook.id = mainFsm.fbId;
         authData.fbAuthData.facebook.access_token = mainFsm.fbToken;
         authData.fbAuthData.facebook.expiration_date = format;
@@ -421,7 +420,7 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
         mainFsm.isParseLoggedIn = true;
         LgBaseClass.DebugLog("Correctly logged into parse with facebook auth");
 
-        var result = SimpleNode.Create<ParseLoginResult>(jsonResult);
+        var result = SimpleNode.Create<ParseLoginResult>(jsonResult, null, "root");
         mainFsm.parseSessionToken = result.sessionToken;
         mainFsm.parseUserId = result.objectId;
 

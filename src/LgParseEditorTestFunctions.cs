@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using iGUI;
 using HTTP;
 using EvbeNia;
-using LgJson;
 using EvbeNia.FsmManagement;
 using EvbeNia.LGJSONNODES;
 

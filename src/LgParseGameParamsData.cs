@@ -33,7 +33,7 @@ public class LgParseGameParamsData :  LgParseData
 			}			
 		}
 		
-		GameParamHash = SimpleNode.Create<HashNode>(tmpHash);
+		GameParamHash = SimpleNode.Create<HashNode>(tmpHash, null, "root");
 	}
 	
 	public static int GetIndexedIntValue(string key, int index)

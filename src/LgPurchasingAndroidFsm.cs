@@ -263,6 +263,8 @@ public partial class LgPurchasingAndroidFsm : LgPurchasingApiHandlerFsm
     {
         LgBaseClass.DebugLog("purchaseSucceededEvent: " + productId);
 
+        LgPurchaseManager.onlyInstance.FirePurchaseSuccess(productId);
+
         SwapState(readyState);
     }
 
@@ -270,6 +272,8 @@ public partial class LgPurchasingAndroidFsm : LgPurchasingApiHandlerFsm
     {
         LgBaseClass.DebugLog("purchaseCancelledEvent: " + productId);
         
+        LgPurchaseManager.onlyInstance.FirePurchaseFailed(productId);
+
         SwapState(readyState);
     }
 
@@ -282,6 +286,8 @@ public partial class LgPurchasingAndroidFsm : LgPurchasingApiHandlerFsm
     void purchaseFailedEventFortumo(string productId)
     {
         LgBaseClass.DebugLog("purchaseFailedEvent: " + productId);
+
+        LgPurchaseManager.onlyInstance.FirePurchaseFailed(productId);
 
         SwapState(readyState);
     }

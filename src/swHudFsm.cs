@@ -9,7 +9,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using SwGlobals;
+using static SwGlobals;
 
 	public class SwHudFsm : LgFsm
 	{

@@ -110,9 +110,7 @@ namespace EvbeNia.Parse
 		{
 			DebugAssert(json != null, "invalid json provided");
 			string jsonStr64 =  SimpleNode.EncodeTo64(JSON.JsonEncode(json));
-			// InitFromString64 already calls OnPostInit, so this path runs it twice.
 			InitFromString64(jsonStr64, false, bSavePref);
-			OnPostInit();
 		}
 
 		protected virtual void OnPostInit()
@@ -162,12 +160,12 @@ namespace EvbeNia.Parse
 		
 		public override void DoUpdate()
 		{
-			// An unavailable API fails the request at once; the state is dropped but execution
-			// still continues to the next check.
+			// An unavailable API fails the request at once and the state is dropped.
 			if(!LgParseManager.GetApi().IsAvailable())
 			{
 				ResultCallback(false, "LgParseManager.GetApi().IsAvailable() is false.", null);
 				SwapState(null);
+				return;
 			}
 			
 			// wait till it is done 

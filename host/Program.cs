@@ -1,0 +1,28 @@
+// The example that plays Unity's part: it puts the start object into the first scene and runs frames
+// until the program quits or the frame count given on the command line is reached.
+// Usage: dotnet run --project host [-- FRAMES]
+using System;
+using UnityEngine;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		int frames = 600;
+		foreach (string arg in args)
+		{
+			int n;
+			if (int.TryParse(arg, out n)) frames = n;
+		}
+
+		// Scenes are not written: the first scene holds the start object; the persistent music scene holds
+		// the object the persistent FSM keeps, blank.
+		PlayerLoop.SceneContents["PreTitleAnimationScene"] = () => new GameObject("Init").AddComponent<Init>();
+		PlayerLoop.SceneContents["PersistentMusicScene"] = () => new GameObject("PersistentMusicGameObject");
+
+		PlayerLoop.LoadFirstScene("PreTitleAnimationScene");
+		int ran = PlayerLoop.Run(frames);
+		if (!PlayerLoop.HasQuit) Application.Quit();
+		Console.WriteLine("Ran " + ran + " frames; scene " + Application.loadedLevelName);
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections;
+using EvbeNia;
+using EvbeNia.FsmManagement;
+
+/// <summary>
+/// Base of every Parse FSM state: the current state is the API. Each state overrides only the
+/// calls it handles; a call the state does not handle reports failure through that call's own
+/// result (its callback, or the listener result for login, post, push and account), so no caller
+/// waits for an answer that never comes.
+/// </summary>
+public abstract class LgParseApiHandlerState : LgFsmState, ILgParseApi
+{
+    /// <summary>
+    /// Typed reference to the parent, so states reach the shared data without casting.
+    /// </summary>
+    protected LgParseApiHandlerFsm at;
+
+    public LgParseApiHandlerState(LgParseApiHandlerFsm parent) : base(parent)
+    { at = parent; }
+
+    private string NotHandled(string call)
+    {
+        string error = call + " is not available in state: " + at.GetCurrentStateName();
+        LgBaseClass.DebugLogWarning(error);
+        return error;
+    }
+
+    //   *******************************************************  ILgParseApi
+
+    /// <summary>
+    /// Not busy unless a state waiting for an answer says so.
+    /// </summary>
+    public virtual bool IsBusy()
+    {
+        return false;
+    }
+
+    public bool IsAvailable()
+    {
+        return at.isAvailable;
+    }
+
+    public bool IsFacebookLoggedIn()
+    {
+        return at.isFacebookLoggedIn;
+    }
+
+    public bool IsParseLoggedIn()
+    {
+        return at.isParseLoggedIn;
+    }
+
+    public string GetUserId()
+    {
+        return at.parseUserId;
+    }
+
+    public string GetUserFacebookId()
+    {
+        return at.fbId;
+    }
+
+    public string GetFacebookUsername()
+    {
+        return at.Username;
+    }
+
+    /// <summary>
+    /// Users sign in anonymously or through Facebook, so no password is kept.
+    /// </summary>
+    public string GetPassword()
+    {
+        return string.Empty;
+    }
+
+    /// <summary>
+    /// The server sets createdAt and updatedAt itself, and LgParseEditorFsm.LGJSONINFO is the
+    /// client's own bookkeeping; every other field, objectId included, may be sent.
+    /// </summary>
+    public bool IsEditableField(string key)
+    {
+        return key != "createdAt" && key != "updatedAt" && key != LgParseEditorFsm.LGJSONINFO;
+    }
+
+    /// <summary>
+    /// Removes the fields that may not be sent from an object (a Hashtable) before it is saved.
+    /// objectId stays, since it names the object to save.
+    /// </summary>
+    public void CleanObject(object json)
+    {
+        Hashtable hash = json as Hashtable;
+        if (hash != null)
+        {
+            ArrayList keys = new ArrayList(hash.Keys);
+            foreach (object key in keys)
+            {
+                if (!IsEditableField(key.ToString()))
+                {
+                    hash.Remove(key);
+                }
+            }
+        }
+    }
+
+    public virtual void Init(LgParseManagerParams initParams)
+    {
+        NotHandled("Init");
+    }
+
+    public virtual void LoginFacebookUser()
+    {
+        LgParseManager.onlyInstance.FireLoginResult(false, NotHandled("LoginFacebookUser"));
+    }
+
+    public void CreateAccount(string name, string pass)
+    {
+        LgParseManager.onlyInstance.FireCreateAccountResult(false, NotHandled("CreateAccount"));
+    }
+
+    public virtual void RegisterForPushNotifications()
+    {
+        NotHandled("RegisterForPushNotifications");
+        LgParseManager.onlyInstance.FirePushRegisterResult(false);
+    }
+
+    public void FinalizePushRegistration(string channels)
+    {
+        NotHandled("FinalizePushRegistration");
+    }
+
+    public virtual void Query(string classname, string @where, int limit, Action<bool, string, object> callback)
+    {
+        string error = NotHandled("Query");
+        if (callback != null)
+        {
+            callback(false, error, null);
+        }
+    }
+
+    public virtual void GetUser(string objectId, Action<bool, string, object> callback)
+    {
+        string error = NotHandled("GetUser");
+        if (callback != null)
+        {
+            callback(false, error, null);
+        }
+    }
+
+    public void GetClassInstance(string classname, string objectId, Action<bool, string, object> callback)
+    {
+        string error = NotHandled("GetClassInstance");
+        if (callback != null)
+        {
+            callback(false, error, null);
+        }
+    }
+
+    public virtual void SaveUser(object thisJson, Action<bool, string, object> callback)
+    {
+        string error = NotHandled("SaveUser");
+        if (callback != null)
+        {
+            callback(false, error, null);
+        }
+    }
+
+    public virtual void SaveObject(string classname, object thisJson, Action<bool, string, object> callback)
+    {
+        string error = NotHandled("SaveObject");
+        if (callback != null)
+        {
+            callback(false, error, null);
+        }
+    }
+
+    public virtual void PostFacebookMessage(string message, string link, string linkName, string linkToImage, string caption)
+    {
+        NotHandled("PostFacebookMessage");
+        LgParseManager.onlyInstance.FirePostMessageResult(false);
+    }
+}
