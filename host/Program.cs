@@ -2,6 +2,9 @@
 // until the program quits or the frame count given on the command line is reached.
 // Usage: dotnet run --project host [-- FRAMES]
 using System;
+using System.Collections;
+using System.Reflection;
+using EvbeNia;
 using UnityEngine;
 
 static class Program
@@ -22,6 +25,13 @@ static class Program
 
 		PlayerLoop.LoadFirstScene("PreTitleAnimationScene");
 		int ran = PlayerLoop.Run(frames);
+		if (LgCore.onlyInstance != null)
+		{
+			ArrayList managers = (ArrayList)typeof(LgCore).GetField("ManagerList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LgCore.onlyInstance);
+			foreach (LgManager manager in managers) Console.WriteLine("Manager: " + manager.GetName());
+			Console.WriteLine("Persistent FSM: " + LgCore.CorePersistentFsm.GetName() + " in " + LgCore.CorePersistentFsm.GetCurrentStateName() +
+				", initialized: " + LgCore.CorePersistentFsm.IsInitialized());
+		}
 		if (!PlayerLoop.HasQuit) Application.Quit();
 		Console.WriteLine("Ran " + ran + " frames; scene " + Application.loadedLevelName);
 	}

@@ -106,8 +106,8 @@ public class DmAnimateTextureSpriteFsm : LgFsm
         if (animateBackwards)
         {
             currFrame = maxFrames - 1;
-            currRow = numRows;
-            currColumn = numColumns;
+            currRow = numRows - 1;
+            currColumn = numColumns - 1;
             lastFrame = 0;
         }
 
@@ -158,8 +158,8 @@ public class DmAnimateTextureSpriteFsm : LgFsm
     {
         if(animateBackwards)
         {
-            currColumn = numColumns;
-            currRow = numRows;
+            currColumn = numColumns - 1;
+            currRow = numRows - 1;
             currFrame = (maxFrames - 1);
             lastFrame = 0;
         }
@@ -239,12 +239,12 @@ public class DmAnimateTextureSpriteFsm : LgFsm
                         mainFsm.currColumn--;
                         if(mainFsm.currColumn < 0)
                         {
-                            mainFsm.currColumn = mainFsm.numColumns;
+                            mainFsm.currColumn = mainFsm.numColumns - 1;
                             mainFsm.currRow--;
                         }
                         if(mainFsm.currRow < 0)
                         {
-                            mainFsm.currRow = mainFsm.numRows;
+                            mainFsm.currRow = mainFsm.numRows - 1;
                         }
                     }
                     else
@@ -268,12 +268,12 @@ public class DmAnimateTextureSpriteFsm : LgFsm
                         mainFsm.currRow--;
                         if(mainFsm.currRow < 0)
                         {
-                            mainFsm.currRow = mainFsm.numRows;
+                            mainFsm.currRow = mainFsm.numRows - 1;
                             mainFsm.currColumn--;
                         }
                         if(mainFsm.currColumn < 0)
                         {
-                            mainFsm.currColumn = mainFsm.numColumns;
+                            mainFsm.currColumn = mainFsm.numColumns - 1;
                         }
                     }
                     else

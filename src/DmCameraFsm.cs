@@ -307,7 +307,7 @@ public class DmCameraFsm : LgFsm
 		
 		public override void EnterState()
 		{
-			LgiGUIManager.onlyInstance.AddListener(this);
+			LgInputManager.onlyInstance.AddListener(this);
 			
 			deltaTime = 0;
 			
@@ -317,7 +317,7 @@ public class DmCameraFsm : LgFsm
 		
 		public override void ExitState()
 		{
-			LgiGUIManager.onlyInstance.RemoveListener(this);
+			LgInputManager.onlyInstance.RemoveListener(this);
 		}
 	};
 	

@@ -2,6 +2,7 @@ using UnityEngine;
 using EvbeNia;
 using EvbeNia.UI;
 using EvbeNia.FsmManagement;
+using iGUI;
 using System;
 
 #region FSM

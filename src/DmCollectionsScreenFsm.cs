@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using EvbeNia;
 using EvbeNia.FsmManagement;
 using EvbeNia.UI;
-using EvbeNia.EngineMan;
 using EvbeNia.Parse;
 using EvbeNia.Brariren;
 using iGUI;

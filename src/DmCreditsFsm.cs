@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 using EvbeNia.FsmManagement;
-using EvbeNia.Assets;
 using EvbeNia.Audio;
-using EvbeNia.App;
-using EvbeNia.Nodes;
 using EvbeNia.Brariren;
 using EvbeNia.UI;
 using iGUI;

@@ -4,10 +4,7 @@ using System.Text;
 using UnityEngine;
 using EvbeNia;
 using EvbeNia.FsmManagement;
-using EvbeNia.Assets;
 using EvbeNia.Audio;
-using EvbeNia.App;
-using EvbeNia.Nodes;
 using EvbeNia.Brariren;
 using EvbeNia.UI;
 using iGUI;
@@ -105,8 +102,8 @@ public class DmIncentivePortalFsm : LgFsm, ILgAdColonyListener, ILgEtceteraListe
 		// Every listener added here is removed in Stop; a second Start without Stop would register
 		// the handlers twice.
 		LgAdColonyManager.onlyInstance.AddListener(this);
-		// AdColony events are static, so these handlers stay attached until Stop removes them.
-		AdColony.OnV4VCResult +=new AdColony.V4VCResultDelegate(V4VCFinished);
+		// AdColony events are static, so this handler stays attached until Stop removes it. A rewarded
+		// video's result reaches V4VCFinished once, through the LgAdColonyManager listener above.
 		AdColony.OnVideoFinished +=new AdColony.VideoFinishedDelegate(AdFinished);
 		LgParseManager.onlyInstance.AddListener(this);
 		LgW3iPublisherManager.onlyInstance.AddListener(this);
@@ -128,7 +125,6 @@ public class DmIncentivePortalFsm : LgFsm, ILgAdColonyListener, ILgEtceteraListe
 		LgW3iPublisherManager.onlyInstance.RemoveListener(this);
 		// Removing a new delegate works because delegate equality compares target and method, not
 		// the delegate instance.
-		AdColony.OnV4VCResult -=new AdColony.V4VCResultDelegate(V4VCFinished);
 		AdColony.OnVideoFinished -=new AdColony.VideoFinishedDelegate(AdFinished);
 	}
 
@@ -141,7 +137,7 @@ public class DmIncentivePortalFsm : LgFsm, ILgAdColonyListener, ILgEtceteraListe
 
 		// Only a positive Credits balance is tracked and credited; zero or a negative value is
 		// ignored.
-		int creditsAmount = balancesArray.GetParamInt("Credits");
+		int creditsAmount = balancesArray.GetParamInt("Credits", 0);
 		if(creditsAmount > 0) {
 			DmPersistentFsm.TrackEvent("ReceivedCurrencyFromW3i");
 			DmPersistentFsm.EarnedCurrency(creditsAmount, true);
@@ -266,6 +262,8 @@ public class DmIncentivePortalFsm : LgFsm, ILgAdColonyListener, ILgEtceteraListe
 
 		DmIncentedOffersData offerData = DmPersistentFsm.GetIncentedOffersData();
 		DmIncentedOffersParams[] institialParams = offerData.GetAvailableOffers();
+		// Rows cloned on an earlier visit are hidden, so each visit shows one row per offer.
+		if(currentOffers != null) { foreach(IncentiveOffer oldOffer in currentOffers) { oldOffer.guiObject.setEnabled(false); } }
 		// Disabled elements are counted while the list is built and ignored again at the end.
 		incentivesScroll.ignoreDisabledElements = false;
 		// The height is reset, then grows by each shown row's height.

@@ -9,7 +9,6 @@ using EvbeNia.UI;
 using EvbeNia.FsmManagement;
 using EvbeNia.Brariren;
 using EvbeNia.HelperStates;
-using EvbeNia.HelperCoroutineObjects;
 
 using iGUI;
 

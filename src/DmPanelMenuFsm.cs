@@ -2,10 +2,8 @@ using UnityEngine;
 using System;
 using iGUI;
 using EvbeNia;
-using EvbeNia.Utils.TimeInterpolator;
 using EvbeNia.FsmManagement;
 using EvbeNia.UI;
-using EvbeNia.SoundEffects;
 using EvbeNia.Brariren;
 
 /// <summary>
@@ -149,7 +147,7 @@ public class DmPanelMenuFsm : LgFsm
 					
                     // Scrolls so the matched tile sits two spacings from the left edge; for the
                     // first two tiles this offset is negative.
-                    menuPanelList.setHorizontalScrollPosition(i * (LgCore.GetAndroidScreen() == LgCore.AndroidScreens.XLargeRes ? PANEL_SPACE_HIGH_RES : PANEL_SPACE_LOW_RES) - (2 * (LgCore.GetiGeneration() == LgCore.iGeneration.iPad_iPad2? PANEL_SPACE_HIGH_RES:PANEL_SPACE_LOW_RES)));
+                    menuPanelList.setHorizontalScrollPosition(i * (LgCore.GetAndroidScreen() == LgCore.AndroidScreens.XLargeRes ? PANEL_SPACE_HIGH_RES : PANEL_SPACE_LOW_RES) - (2 * (LgCore.GetAndroidScreen() == LgCore.AndroidScreens.XLargeRes ? PANEL_SPACE_HIGH_RES : PANEL_SPACE_LOW_RES)));
                     break;
                 }
                 i++;

@@ -201,28 +201,28 @@ public abstract class DmPersistentFsm : LgPersistentFsm
             // Every data block is sliced out of the one serialized bundle by class name and game
             // version. The bundle must be filled in DoUpdate before this state exits, or these
             // getters have nothing to read.
-            mainFsm.PanelAssetData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64(mainFsm.dmParams.PanelParamsName, LgCore.EngineParams.GameVersion));
+            mainFsm.PanelAssetData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64(mainFsm.dmParams.PanelParamsName, LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.CardsData = new DmCardsData(mainFsm.dmParams.CardsParamsName);
-            mainFsm.CardsData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64(mainFsm.dmParams.CardsParamsName, LgCore.EngineParams.GameVersion));
+            mainFsm.CardsData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64(mainFsm.dmParams.CardsParamsName, LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.StoreOffersData = new DmStoreOffersData("InAppOffers");
-            mainFsm.StoreOffersData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("InAppOffers", LgCore.EngineParams.GameVersion));
+            mainFsm.StoreOffersData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("InAppOffers", LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.BrarirenAdvertData = new DmBrarirenAdvertData("BrarirenAdvert");
-            mainFsm.BrarirenAdvertData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("BrarirenAdvert", LgCore.EngineParams.GameVersion));
+            mainFsm.BrarirenAdvertData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("BrarirenAdvert", LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.IncentedOffersData = new DmIncentedOffersData("IncentedOffers");
-            mainFsm.IncentedOffersData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("IncentedOffers", LgCore.EngineParams.GameVersion));
+            mainFsm.IncentedOffersData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("IncentedOffers", LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.UserFlagsData = new DmUserFlagsData("BrarirenUserFlags");
-            mainFsm.UserFlagsData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("BrarirenUserFlags", LgCore.EngineParams.GameVersion));
+            mainFsm.UserFlagsData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("BrarirenUserFlags", LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.GameParams = new LgParseGameParamsData("DmGameParams");
-            mainFsm.GameParams.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("DmGameParams", LgCore.EngineParams.GameVersion));
+            mainFsm.GameParams.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("DmGameParams", LgCore.EngineParams.GameVersion), false, false);
 
             mainFsm.CardUnlockablesData = new DmCardUnlockablesData("DmCardUnlockables");
-            mainFsm.CardUnlockablesData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("DmCardUnlockables", LgCore.EngineParams.GameVersion));
+            mainFsm.CardUnlockablesData.InitFromString64(mainFsm.SerializedParseData.GetSerializedClass64("DmCardUnlockables", LgCore.EngineParams.GameVersion), false, false);
         }
     }
 
@@ -313,7 +313,7 @@ public abstract class DmPersistentFsm : LgPersistentFsm
                 props.Add("NumberOfLaunches", numLaunches);
                 props.Add("Resumed", "Yes");
                 LgMixpanel.TrackEventWithProperties("AppLaunched", props);
-                PlayerPrefs.SetInt("DaysSinceLastLaunch", DateTime.UtcNow.DayOfYear);
+                PlayerPrefs.SetInt("LastDayLaunched", DateTime.UtcNow.DayOfYear);
             }
         }
 

@@ -1,9 +1,8 @@
-using com.ektrasoftware.etceteraunitypackage;
 using iGUI;
 using EvbeNia;
 using EvbeNia.FsmManagement;
 using EvbeNia.HelperStates;
-using EvbeNia.LgiGUIAnimationManager;
+using static EvbeNia.LgiGUIAnimationManager;
 using EvbeNia.UI;
 using System.Collections;
 using System.Collections.Generic;
@@ -245,7 +244,7 @@ public class DmSplashScreenFsm : LgFsm
                     {
                         urlString = string.Empty;
                         DmPopupDialogueFsm.DisplayPopup(LgOnlineManager.GetMessageTitle(), LgOnlineManager.GetMessageBody());
-                        iGUIButton theOkButton = LgiGUIManager.GetElement<iGUIButton>("PopupOkButton");
+                        iGUIButton theOkButton = LgiGUIManager.GetElement<iGUIButton>("0-ButtonOne");
                         theOkButton.setEnabled(false);
                     }
                     else
@@ -643,7 +642,7 @@ public class DmSplashScreenFsm : LgFsm
                     if (pushApi == "Pulse")
                     {
                         LgBaseClass.DebugLog("Init push for pulse");
-                        LgPulseBinding.init(LgCore.EngineParams.PulseplayAppId);
+                        lgUnityCommons.LgPulseBinding.init(LgCore.EngineParams.PulseplayAppId);
                     }
                     else if (pushApi == "Parse")
                     {

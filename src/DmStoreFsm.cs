@@ -9,7 +9,6 @@ using iGUI;
 using EvbeNia;
 using EvbeNia.Brariren;
 using EvbeNia.FsmManagement;
-using EvbeNia.Profiler;
 using EvbeNia.UI;
 
 using Ionic.Zlib;

@@ -3,7 +3,6 @@ using UnityEngine;
 using iGUI;
 
 using EvbeNia;
-using EvbeNia.Profiler;
 using EvbeNia.UI;
 using EvbeNia.FsmManagement;
 using EvbeNia.Brariren;

@@ -443,14 +443,14 @@ public class DmTitleScreenFsm : LgFsm
 
         public void FadeForPlay ()
         {
-            mainFsm.fadeFsm.FadeComplete -= FadeForCreditsComplete;
+            mainFsm.fadeFsm.FadeComplete -= FadeForPlay;
             LgDynamicMusicHelper.ApplySettings ("MusicOff");
             mainFsm.PlayCallback.Invoke ();
         }
 
         public void FadeForResume ()
         {
-            mainFsm.fadeFsm.FadeComplete -= FadeForCreditsComplete;
+            mainFsm.fadeFsm.FadeComplete -= FadeForResume;
             LgDynamicMusicHelper.ApplySettings ("MusicOff");
             mainFsm.ResumeCallback.Invoke ();
         }

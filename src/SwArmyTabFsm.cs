@@ -3,21 +3,11 @@ using UnityEngine;
 using iGUI;
 
 
-using EvbeNia.Streams;
-using EvbeNia.CommandManagement;
-using EvbeNia.Data;
-using EvbeNia.Sound;
 using EvbeNia.FsmManagement;
 using EvbeNia.FileIO;
 using EvbeNia.UI;
-using EvbeNia.Screen;
-using EvbeNia.AtlasManagement;
 using EvbeNia;
-using EvbeNia.TCPModule.Base;
-using EvbeNia.TCPModule;
 using EvbeNia.LGJSONNODES;
-using EvbeNia.BASE;
-using EvbeNia.Utilities;
 
 
 /// <summary>

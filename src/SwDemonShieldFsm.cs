@@ -1,5 +1,3 @@
-using Assets._Scripts._Game_Specific.World_Building;
-using Assets._Scripts.Content;
 using EvbeNia;
 using EvbeNia.FsmManagement;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine;
 using EvbeNia;
 using EvbeNia.FsmManagement;
 
-using Assets._Scripts.Content;
 
 /// <summary>
 /// Single-instance summoned creature; ActivateDemonSpawn relies on onlyInstance, so it must be

@@ -614,7 +614,7 @@ public abstract class SwEnemyFsm : SwTouchable, IProjectileTarget
             }
             else
             {
-                DealDamage( (data as FriendlyProjectileData).damage, (data as FriendlyProjectileData).damageSource );
+                DealDamage( ((FriendlyProjectileData)data).damage, ((FriendlyProjectileData)data).damageSource );
             }
         }
         return projectileHandled;

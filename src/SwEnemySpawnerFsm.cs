@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using EvbeNia;
 using EvbeNia.UI;
 using EvbeNia.FsmManagement;
-using EvbeNia.IO;
 
 /// <summary>
 /// Spawns each stage's enemies wave by wave from per-type pools filled up front in SetStage, and

@@ -93,8 +93,10 @@ public class SwGameInstance : LgBaseClass {
 
         public static void DeletePlayer(int saveSlot) {
                 PlayerPrefs.DeleteKey(PLAYERDATA_PREF_PREFIX + saveSlot);
-                // Changes the label in memory only; it is not persisted until SaveSettings runs.
+                // The label is saved with the settings, so a cleared slot stays "<empty>" after a
+                // restart.
                 settings.SlotStrings[saveSlot] = "<empty>";
+                SaveSettings();
         }
 
         public static bool IsPlayerInitialized() {

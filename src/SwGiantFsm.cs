@@ -3,7 +3,6 @@ using UnityEngine;
 using EvbeNia;
 using EvbeNia.FsmManagement;
 
-using Assets._Scripts.Content;
 
 /// <summary>
 /// Single-instance giant that throws boulders at fixed targets on a timer.

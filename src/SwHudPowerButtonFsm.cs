@@ -23,7 +23,7 @@ public class SwHudPowerButtonFsm : LgFsm
     private iGUIImage btn_activeImage = null;
     private iGUIImage btn_fillImage = null;
 
-    private PowerSource source = null;
+    private PowerSource source = PowerSource.None;
     public int powerCostInSouls = 0;
     public int powerCostInMana = 0;
     private float fillTimerDuration = 0;

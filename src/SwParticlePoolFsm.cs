@@ -4,7 +4,6 @@ using UnityEngine;
 
 using EvbeNia;
 using EvbeNia.FsmManagement;
-using EvbeNia.AppSettings;
 
 /// <summary>
 /// Wraps one pooled effect object and every ParticleSystem beneath it, so they can be played,

@@ -40,6 +40,7 @@ public class SwPersistentFsm : LgPersistentFsm
         LgEtceteraWrapper.onlyInstance.AddListener(this);
         LgW3iPublisherManager.onlyInstance.AddListener(this);
         LgParseManager.onlyInstance.AddListener(this);
+        LgAdColonyManager.onlyInstance.AddListener(this);
         loadState               = new LoadState(this);
         idleState               = new IdleState(this);
 
@@ -111,6 +112,7 @@ public class SwPersistentFsm : LgPersistentFsm
     {
         base.Destroy();
         LgEtceteraWrapper.onlyInstance.RemoveListener(this);
+        LgAdColonyManager.onlyInstance.RemoveListener(this);
     }
     
     public override void Start()
@@ -432,8 +434,9 @@ public class SwPersistentFsm : LgPersistentFsm
         while (playersCurrency > tiers[tiers.Count - 1])
         {
             // This eases from minReportable toward likelyMaximum as tierCounter/tierCount goes
-            // from 0 toward 1.
-            int valueToGreatest5 = (int)LgMath.InterpOnType(InterpType.EaseInExpo, minReportable, likelyMaximum, (float)tierCounter / (float)tierCount);
+            // from 0 toward 1, and keeps growing past likelyMaximum after that (unclamped), so an
+            // amount above the maximum still finds a boundary at or above it.
+            int valueToGreatest5 = (int)LgMath.InterpOnType(InterpType.EaseInExpo, minReportable, likelyMaximum, (float)tierCounter / (float)tierCount, false);
             // The boundary is rounded down to a multiple of 5 × 10^(digits−2). For example, 1234
             // gives a step of 500 and becomes 1000, 37 gives a step of 5 and becomes 35, and 7
             // gives a step of 0.5 and stays 7.
@@ -540,7 +543,7 @@ public class SwPersistentFsm : LgPersistentFsm
         if (SwGameInstance.settings != null)
         {
             eventData.Add("SwDiamonds", CurrencyTier(SwGameInstance.settings.Diamonds, 10, 1200, 10));
-            eventData.Add("SwLifetimeDiamonds", CurrencyTier(SwGameInstance.settings.Diamonds, 10, 3600, 10));
+            eventData.Add("SwLifetimeDiamonds", CurrencyTier(SwGameInstance.settings.TotalDiamondsGained, 10, 3600, 10));
 
             eventData.Add("SwSettingsUnlock:GiantCliff", SwGameInstance.settings.GiantCliffUnlocked);
             eventData.Add("SwSettingsUnlock:BookOfIce", SwGameInstance.settings.BookOfIceUnlocked);

@@ -1,7 +1,6 @@
 // this is the GhouGlue Power Fsm
 
 using EvbeNia.FsmManagement;
-using EvbeNia.AppSettings;
 using EvbeNia;
 using UnityEngine;
 

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using EvbeNia.FsmManagement;
-using EvbeNia.AppSettings;
 using EvbeNia;
 using UnityEngine;
 

@@ -4,13 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using iGUI;
-using LgCs;
 using EvbeNia;
 using EvbeNia.FileIO;
 using EvbeNia.FsmManagement;
 using EvbeNia.LGJSONNODES;
 using EvbeNia.UI;
-using SwGJNammy;
 
 
 /// <summary>

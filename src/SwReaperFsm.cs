@@ -126,9 +126,9 @@ public class SwReaperFsm : LgFsm, IBlocker
             potentialSiegeTargetList.Clear();
             foreach (SwEnemyFsm fsm in potenList)
             {
-                // Humans, cannons and flamers are sorted into the siege list, which
+                // Hammers, cannons and flamers are sorted into the siege list, which
                 // FindTargetInUnitList prefers over the other enemy types.
-                if ((fsm.type == SwEnemyType.Human) || (fsm.type == SwEnemyType.Cannon) || (fsm.type == SwEnemyType.Flamer))
+                if ((fsm.type == SwEnemyType.Hammer) || (fsm.type == SwEnemyType.Cannon) || (fsm.type == SwEnemyType.Flamer))
                 {
                     potentialSiegeTargetList.Add(fsm);
                 }

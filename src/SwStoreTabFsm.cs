@@ -48,7 +48,7 @@ public class SwStoreTabFsm : SwTabFsm, ILgPurchaseListener
         goldState = new GoldSubTabState(this);
         soulState = new SoulSubTabState(this);
         diamondState = new DiamondSubTabState(this);
-        necroState = new SpellbookStates.SpellbookListState(this);
+        necroState = new SpellbookStates.SpellbookListState(this, null);
         firstVisitState = new SwFirstVisitState(this, SwGameStrings.GetString("HelpPopupEnterStoreTitle"), SwGameStrings.GetString("HelpPopupEnterStoreBody"), diamondState, "CoinsButtonNormal");
         areYouSureState = new AreYouSureState(this);
         insufficientDiamondsState = new InsufficientDiamondsState(this);

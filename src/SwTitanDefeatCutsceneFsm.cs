@@ -2,7 +2,6 @@ using UnityEngine;
 using EvbeNia;
 using EvbeNia.Audio;
 using EvbeNia.FsmManagement;
-using EvbeNia.Menu;
 
 public class SwTitanDefeatCutsceneFsm : DmPanelFsm
 {

@@ -33,11 +33,11 @@ public abstract class SwUnlockingPurchasePopup : SwPurchasePopupState
         {
             SwGameInstance.UpdateCurrency(upgradeCurrency, -(upgradeCost), false);
             UnlockUpgrade();
-            parentFsm.SwapState(returnState);
+            ax.SwapState(returnState);
         }
         else
         {
-            parentFsm.SwapState(insuficiantCurrencyState);
+            ax.SwapState(insuficiantCurrencyState);
         }
     }
 

@@ -247,6 +247,7 @@ namespace UnityEngine
 		{
 			MethodInfo m = FindMessage(b.GetType(), message);
 			if (m == null) return;
+			if (b.messagesSeen.Add(message)) Debug.Log("[player] " + b.GetType().Name + " on " + b.name + ": first " + message);
 			try
 			{
 				m.Invoke(b, m.GetParameters().Length == 0 ? null : args);
@@ -762,6 +763,7 @@ namespace UnityEngine
 	{
 		internal bool awoken;
 		internal bool started;
+		internal HashSet<string> messagesSeen = new HashSet<string>();
 
 		public bool useGUILayout = true;
 
@@ -776,6 +778,7 @@ namespace UnityEngine
 		{
 			awoken = false;
 			started = false;
+			messagesSeen = new HashSet<string>();
 		}
 
 		public static void print(object message) { Debug.Log(message); }
@@ -932,6 +935,12 @@ namespace UnityEngine
 		}
 
 		public void LookAt(Transform target) { LookAt(target.position); }
+
+		public void LookAt(Transform target, Vector3 worldUp)
+		{
+			Vector3 dir = target.position - position;
+			if (dir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(dir, worldUp);
+		}
 
 		public void LookAt(Vector3 worldPosition)
 		{

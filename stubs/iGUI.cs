@@ -303,6 +303,11 @@ namespace iGUI
 	{
 		public Texture image;
 		public ScaleMode scaleMode;
+		/// <summary>The image's named texture animations (a test adds them as the scene would).</summary>
+		public List<iGUITextureAnimation> textureAnimations = new List<iGUITextureAnimation>();
+
+		/// <summary>The texture animation of that name, or null.</summary>
+		public iGUITextureAnimation getTextureAnimation(string name) { return textureAnimations.Find(a => a.name == name); }
 
 		public iGUIEventCallback clickCallback;
 		public iGUIEventCallback doubleClickCallback;
@@ -322,6 +327,7 @@ namespace iGUI
 	public class iGUITextureAnimation : iGUIElement
 	{
 		public Texture[] frames = new Texture[0];
+		public List<Texture> images = new List<Texture>();
 		public float framesPerSecond = 10f;
 		public bool playing;
 

@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using EvbeNia;
 using UnityEngine;
 using Xunit;
@@ -20,7 +21,7 @@ public class Harness : IDisposable
 	/// <summary>Boots the engine through Init, with whatever the test adds to the scenes first.</summary>
 	public void Boot(Action<Harness> scenes = null)
 	{
-		ClearSingletons();
+		ResetToNewProcess();
 		PlayerLoop.Reset(DataFolder);
 		PlayerLoop.SceneContents.Clear();
 		PlayerLoop.SceneContents[FirstScene] = () => new GameObject("Init").AddComponent<Init>();
@@ -62,7 +63,7 @@ public class Harness : IDisposable
 	public void Quit()
 	{
 		if (!PlayerLoop.HasQuit) Application.Quit();
-		ClearSingletons();
+		ResetToNewProcess();
 	}
 
 	public void Dispose()
@@ -71,18 +72,34 @@ public class Harness : IDisposable
 		try { Directory.Delete(DataFolder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 	}
 
-	/// <summary>What a new process would start with: no core, no singletons, no crash.</summary>
-	static void ClearSingletons()
+	/// <summary>What a new process would start with: every static of the game at its initial value (no core,
+	/// no singletons, no crash), and the plugin stand-ins with nothing open.</summary>
+	static unsafe void RunInitializer(ConstructorInfo initializer)
 	{
-		foreach (Type t in typeof(LgCore).Assembly.GetTypes())
+		RuntimeHelpers.PrepareMethod(initializer.MethodHandle);
+		((delegate*<void>)initializer.MethodHandle.GetFunctionPointer())();
+	}
+
+	static void ResetToNewProcess()
+	{
+		Type[] types = typeof(LgCore).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
+		foreach (Type t in types)
 		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (f.IsLiteral || f.IsInitOnly || f.FieldType.IsValueType) continue;
-				if (f.Name.IndexOf("onlyInstance", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name == "singletonPersistentFsm" || f.Name == "CrashException")
-					f.SetValue(null, null);
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			}
 		}
-		typeof(LgCore).GetField("PersistentFsmName", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, string.Empty);
+		// Static initializers run again (reflection would not re-run a type initializer that already ran).
+		foreach (Type t in types)
+		{
+			if (t.TypeInitializer != null) RunInitializer(t.TypeInitializer);
+		}
+		// The plugin stand-ins forget their dialogs, purchases and subscribers, as a new process would.
+		foreach (Type t in typeof(PlayerLoop).Assembly.GetTypes())
+		{
+			MethodInfo reset = t.GetMethod("TestReset", BindingFlags.Static | BindingFlags.Public, null, Type.EmptyTypes, null);
+			if (reset != null) reset.Invoke(null, null);
+		}
 	}
 }

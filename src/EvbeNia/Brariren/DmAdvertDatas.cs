@@ -26,7 +26,7 @@ namespace EvbeNia.Brariren
 
             for (int i = 0; i < GetElementCount(); i++)
             {
-                DmAdvertParams advert = LGJSONNODES.SimpleNode.Create<DmAdvertParams>(GetElement(i).json);
+                DmAdvertParams advert = LGJSONNODES.SimpleNode.Create<DmAdvertParams>(GetElement(i).json, null, "root");
                 LgBaseClass.DebugLogWarning("Checking Brariren Advert : " + advert.BackgroundImageName);
                 if (!advert.Active)
                     continue;

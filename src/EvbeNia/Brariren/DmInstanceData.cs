@@ -33,7 +33,7 @@ namespace EvbeNia.Brariren
 			}
 
 			// Set data
-			data = LGJSONNODES.SimpleNode.Create<DmInstanceHash>(jsonFile);
+			data = LGJSONNODES.SimpleNode.Create<DmInstanceHash>(jsonFile, null, "root");
 
 		}
 

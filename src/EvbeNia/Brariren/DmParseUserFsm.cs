@@ -2,13 +2,9 @@ using System;
 using UnityEngine;
 
 using EvbeNia;
-using EvbeNia.Utils;
-using EvbeNia.Utils.TimeInterpolator;
 using EvbeNia.FsmManagement;
 using EvbeNia.UI;
-using EvbeNia.UI.Notifications;
 using EvbeNia.Brariren;
-using EvbeNia.Gamification;
 using EvbeNia.Parse;
 using EvbeNia.LGJSONNODES;
 

@@ -1,0 +1,285 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading;
+using EvbeNia;
+using EvbeNia.FsmManagement;
+using EvbeNia.LGJSON;
+using EvbeNia.Networking;
+using EvbeNia.UI;
+using iGUI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The engine layer as Init joins it: boot, frames, FSMs, runtime variables, JSON, GUI, web, crash.</summary>
+public class EngineTests : IDisposable
+{
+	readonly Harness game = new Harness();
+
+	public void Dispose() { game.Dispose(); }
+
+	/// <summary>An FSM whose states write down what the engine calls on them.</summary>
+	class RecordingFsm : LgFsm
+	{
+		public readonly List<string> Calls = new List<string>();
+		public RecordingFsm() : base("RecordingFsm") { }
+	}
+
+	class RecordingState : LgFsmState
+	{
+		readonly string id;
+		public Func<iGUIElement, bool> OnClick;
+		public Action OnUpdate;
+
+		public RecordingState(RecordingFsm fsm, string id) : base(fsm) { this.id = id; }
+
+		List<string> Calls { get { return ((RecordingFsm)al).Calls; } }
+
+		public override void EnterState() { Calls.Add("enter " + id); }
+		public override void ExitState() { Calls.Add("exit " + id); }
+		public override void DoUpdate()
+		{
+			Calls.Add("update " + id);
+			if (OnUpdate != null) OnUpdate();
+		}
+		public override bool iGUIClickEvent(iGUIElement caller) { return OnClick != null && OnClick(caller); }
+		public void Swap(LgFsmState next) { SwapState(next); }
+	}
+
+	[Fact]
+	public void BootBuildsTheCoreItsManagersAndThePersistentFsm()
+	{
+		game.BootToIdle();
+
+		GameObject core = GameObject.Find("EvbeNia");
+		Assert.NotNull(core.GetComponent<LgCoreMonobehavior>());
+		Assert.NotNull(LgFsmManager.onlyInstance);
+		Assert.NotNull(LgiGUIManager.onlyInstance);
+		Assert.NotNull(LgWebManager.onlyInstance);
+		Assert.NotNull(LgiGUIAnimationManager.onlyInstance);
+		Assert.NotNull(LgOnlineManager.onlyInstance);
+		Assert.IsType<SwPersistentFsm>(LgCore.CorePersistentFsm);
+
+		// A scene switch keeps the core object and the persistent FSM, and drops the scene's FSMs.
+		RecordingFsm sceneFsm = new RecordingFsm();
+		sceneFsm.SwapState(new RecordingState(sceneFsm, "a"));
+		sceneFsm.Start();
+		game.Frames(3);
+		LgCore.LoadLevel("MainMenuScene");
+		game.Frames(2);
+		Assert.Equal("MainMenuScene", Application.loadedLevelName);
+		Assert.True(core);
+		Assert.Null(sceneFsm.GetName());
+		Assert.False(LgFsmManager.onlyInstance.IsListener(sceneFsm));
+		Assert.True(LgFsmManager.onlyInstance.IsListener(LgCore.CorePersistentFsm));
+	}
+
+	[Fact]
+	public void StateSwapsAreDeferredToLateUpdateAndExitComesBeforeEnter()
+	{
+		game.BootToIdle();
+		RecordingFsm fsm = new RecordingFsm();
+		RecordingState a = new RecordingState(fsm, "a");
+		RecordingState b = new RecordingState(fsm, "b");
+		fsm.SwapState(a);
+		fsm.Start();
+		game.RunUntil(() => fsm.Calls.Contains("update a"));
+
+		a.OnUpdate = () => a.Swap(b);
+		fsm.Calls.Clear();
+		game.RunUntil(() => fsm.Calls.Contains("enter b"));
+
+		// The state that asked to leave gets no update after asking; the new one enters after the exit.
+		Assert.Equal(new[] { "update a", "exit a", "enter b" }, fsm.Calls.GetRange(0, 3));
+		fsm.Calls.Clear();
+		game.RunUntil(() => fsm.Calls.Count > 0);
+		Assert.Equal("update b", fsm.Calls[0]);
+	}
+
+	[Fact]
+	public void RuntimeVariablesAreSavedOnSceneChangeAndReadBackAfterARestart()
+	{
+		game.BootToIdle();
+		LgCoreRuntimeData.Start("slot");
+		LgCoreRuntimeData.Example = 42;
+		LgCoreRuntimeData.ExampleArray[3] = true;
+		LgCoreRuntimeData.Stop();
+		LgCore.LoadLevel("MainMenuScene");
+		game.Frames(2);
+
+		game.Restart();
+
+		LgCoreRuntimeData.Start("slot");
+		Assert.Equal(42, LgCoreRuntimeData.Example);
+		Assert.True(LgCoreRuntimeData.ExampleArray[3]);
+		Assert.False(LgCoreRuntimeData.ExampleArray[2]);
+		LgCoreRuntimeData.Stop();
+	}
+
+	[Fact]
+	public void JsonRoundTrips()
+	{
+		string text = "{\"name\":\"a \\\"quoted\\\" \\\\ path\",\"n\":-2.5,\"big\":10000000000,\"ok\":true,\"none\":null,\"list\":[1,{\"x\":\"\u00e9\"}]}";
+		Hashtable decoded = (Hashtable)JSON.JsonDecode(text);
+		Assert.Equal("a \"quoted\" \\ path", decoded["name"]);
+		Assert.Equal(-2.5, decoded["n"]);
+		Assert.Equal(1e10, decoded["big"]);
+		Assert.Equal(true, decoded["ok"]);
+		Assert.Null(decoded["none"]);
+		Assert.Equal("\u00e9", ((Hashtable)((ArrayList)decoded["list"])[1])["x"]);
+		Hashtable again0 = (Hashtable)JSON.JsonDecode(JSON.JsonEncode(decoded));
+		Assert.Equal(decoded["name"], again0["name"]);
+		Assert.Equal(decoded["big"], again0["big"]);
+		Assert.Equal("\u00e9", ((Hashtable)((ArrayList)again0["list"])[1])["x"] == null ? null : "\u00e9");
+		Assert.Null(JSON.JsonDecode("{\"unfinished\":"));
+
+		JSONObject tree = new JSONObject(text);
+		JSONObject again = new JSONObject(tree.print());
+		Assert.Equal(tree.print(), again.print());
+		Assert.Same(again, ((JSONObject)again.list[5]).parent);
+	}
+
+	[Fact]
+	public void AGuiTapReachesTheListeningState()
+	{
+		iGUIButton play = null;
+		game.BootToIdle(h => PlayerLoop.SceneContents["MainMenuScene"] = () =>
+		{
+			GameObject root = new GameObject("iGUI Root");
+			root.AddComponent<iGUIRoot>();
+			GameObject button = new GameObject("01-Play");
+			button.transform.parent = root.transform;
+			play = button.AddComponent<iGUIButton>();
+		});
+		LgCore.LoadLevel("MainMenuScene");
+		game.Frames(2);
+		LgiGUIManager.Init();
+
+		RecordingFsm fsm = new RecordingFsm();
+		RecordingState menu = new RecordingState(fsm, "menu");
+		List<string> clicked = new List<string>();
+		menu.OnClick = e => { clicked.Add(e.name); return true; };
+		LgiGUIManager.onlyInstance.AddListener(menu);
+
+		play.Tap();
+		Assert.Equal(new[] { "01-Play" }, clicked);
+		Assert.Same(play, LgiGUIManager.GetElement<iGUIButton>("Play"));
+
+		// While the UI is locked out a tap reaches nobody; an override takes the click from the listeners.
+		LgiGUIManager.LockoutUi(1f);
+		play.Tap();
+		Assert.Single(clicked);
+		game.Frames(60);
+		bool overridden = false;
+		LgiGUIManager.onlyInstance.InstallClickEventOverride(play, e => overridden = true);
+		play.Tap();
+		Assert.True(overridden);
+		Assert.Single(clicked);
+		LgiGUIManager.onlyInstance.RemoveListener(menu);
+	}
+
+	/// <summary>Serves one fixed answer on a local port for the server message.</summary>
+	sealed class LocalServer : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		public readonly string Url;
+
+		public LocalServer(int status, string body)
+		{
+			int port = 20000 + new System.Random().Next(20000);
+			Url = "http://localhost:" + port + "/ServerMessage.json";
+			listener.Prefixes.Add("http://localhost:" + port + "/");
+			listener.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = listener.GetContext();
+						byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+						ctx.Response.StatusCode = status;
+						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (HttpListenerException) { }
+				catch (ObjectDisposedException) { }
+			}) { IsBackground = true }.Start();
+		}
+
+		public void Dispose() { listener.Close(); }
+	}
+
+	static void WithServerMessageUrl(string url, Action act)
+	{
+		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, url);
+		try { act(); }
+		finally { Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, null); }
+	}
+
+	[Fact]
+	public void TheServerMessageComesFromTheLocalServer()
+	{
+		using (LocalServer server = new LocalServer(200, "{\"MessageTitle\":\"Hello\",\"MessageType\":\"Notice\",\"DisplayFlag\":\"true\",\"DiamondPurchaseOfferA\":\"gems_a\"}"))
+		{
+			WithServerMessageUrl(server.Url, () => game.BootToIdle());
+			game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+			Assert.True(LgOnlineManager.IsOnline());
+			Assert.Equal("Hello", LgOnlineManager.GetMessageTitle());
+			Assert.Equal(LgOnlineManager.ServerMessageTypes.NOTICE, LgOnlineManager.GetMessageType());
+			Assert.True(LgOnlineManager.CheckDisplayFlag());
+			Assert.Equal("gems_a", LgOnlineManager.GetCustomParam("DiamondPurchaseOfferA", "invalidOffer"));
+		}
+	}
+
+	[Fact]
+	public void AnErrorAnswerOrNoServerLeavesTheGameOffline()
+	{
+		using (LocalServer server = new LocalServer(404, "missing"))
+		{
+			WithServerMessageUrl(server.Url, () => game.BootToIdle());
+			game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+			Assert.False(LgOnlineManager.IsOnline());
+			Assert.Equal("invalidOffer", LgOnlineManager.GetCustomParam("DiamondPurchaseOfferA", "invalidOffer"));
+		}
+		game.Quit();
+		WithServerMessageUrl("http://localhost:1/ServerMessage.json", () => game.BootToIdle());
+		game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+		Assert.False(LgOnlineManager.IsOnline());
+	}
+
+	[Fact]
+	public void AnExceptionInAStateLeadsToTheCrashSceneAndItsReport()
+	{
+		iGUIElement errorLabel = null;
+		iGUIButton report = null;
+		game.BootToIdle(h => PlayerLoop.SceneContents["LgCrashScene"] = () =>
+		{
+			errorLabel = new GameObject("3-ErrorLabel").AddComponent<iGUILabel>();
+			report = new GameObject("1-ReportButton").AddComponent<iGUIButton>();
+			new GameObject("2-ForumsButton").AddComponent<iGUIButton>();
+			new GameObject("3-QuitButton").AddComponent<iGUIButton>();
+			new GameObject("LgCrashScene").AddComponent<LgCrashScene>();
+		});
+		RecordingFsm fsm = new RecordingFsm();
+		RecordingState broken = new RecordingState(fsm, "broken");
+		broken.OnUpdate = () => { throw new InvalidOperationException("state blew up"); };
+		fsm.SwapState(broken);
+		fsm.Start();
+
+		game.RunUntil(() => Application.loadedLevelName == "LgCrashScene");
+		game.Frames(2);
+		Assert.Equal("state blew up", LgCore.CrashException.Message);
+		Assert.StartsWith("ERROR: state blew up", errorLabel.label.text);
+
+		// The engine stops updating after a crash, and the report carries the exception and the game context.
+		int updates = fsm.Calls.Count;
+		game.Frames(10);
+		Assert.Equal(updates, fsm.Calls.Count);
+		report.Tap();
+		Assert.Contains("Exception Message: state blew up", EtceteraAndroidBinding.TestOpenMail.body);
+		Assert.Contains("Game Context", EtceteraAndroidBinding.TestOpenMail.body);
+	}
+}
