@@ -1,6 +1,6 @@
 // The example that plays Unity's part: it puts the start object into the first scene and runs frames
 // until the program quits or the frame count given on the command line is reached.
-// Usage: dotnet run --project host [-- FRAMES]
+// Usage: dotnet run --project host [-- FRAMES] [dm]   (dm: the Dm product's loader instead of Init)
 using System;
 using System.Collections;
 using System.Reflection;
@@ -12,18 +12,25 @@ static class Program
 	static void Main(string[] args)
 	{
 		int frames = 600;
+		bool dm = false;
 		foreach (string arg in args)
 		{
 			int n;
 			if (int.TryParse(arg, out n)) frames = n;
+			else if (arg == "dm") dm = true;
 		}
 
 		// Scenes are not written: the first scene holds the start object; the persistent music scene holds
 		// the object the persistent FSM keeps, blank.
-		PlayerLoop.SceneContents["PreTitleAnimationScene"] = () => new GameObject("Init").AddComponent<Init>();
+		string firstScene = dm ? "SplashScreen" : "PreTitleAnimationScene";
+		PlayerLoop.SceneContents[firstScene] = () =>
+		{
+			if (dm) new GameObject("DmCoreLoader").AddComponent<DmCoreLoader>();
+			else new GameObject("Init").AddComponent<Init>();
+		};
 		PlayerLoop.SceneContents["PersistentMusicScene"] = () => new GameObject("PersistentMusicGameObject");
 
-		PlayerLoop.LoadFirstScene("PreTitleAnimationScene");
+		PlayerLoop.LoadFirstScene(firstScene);
 		int ran = PlayerLoop.Run(frames);
 		if (LgCore.onlyInstance != null)
 		{

@@ -1772,7 +1772,8 @@ namespace UnityEngine
 					}
 				}
 				if (type == typeof(TextAsset)) return null;
-				type = typeof(Texture2D);
+				// An untyped load of what is not a text is taken as a prefab.
+				type = typeof(GameObject);
 			}
 			if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
 			{
