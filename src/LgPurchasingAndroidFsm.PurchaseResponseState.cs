@@ -39,6 +39,12 @@ public partial class LgPurchasingAndroidFsm
         public override void DoUpdate()
         {
             base.DoUpdate();
+            timeOut += GetDeltaTime();
+            if (timeOut >= LgCore.EngineParams.NET_HTTP_TIMEOUT)
+            {
+                LgPurchaseManager.onlyInstance.FirePurchaseFailed(product);
+                SwapState(mainFsm.readyState);
+            }
         }
 
         //-------------------------------------------------------

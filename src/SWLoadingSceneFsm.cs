@@ -4,7 +4,8 @@ using EvbeNia.FsmManagement;
 using Ionic.Zlib;
 
 /// <summary>
-/// The loading scene only sets up the environment. Its idle state does nothing.
+/// The loading scene only sets up the environment. Its idle state does nothing: the scene's
+/// LgSilentSceneLoader moves on to the scene the caller named in LgSilentSceneLoader.SceneToLoad.
 /// </summary>
 public class SwLoadingSceneFsm : LgFsm
 {

@@ -301,12 +301,9 @@ public class SwMainMenuSceneFsm : LgFsm
         
         public override void EnterState()
         {
-            // Counts every entry into this state, including returns from other menus, not only app
-            // launches. The stored count starts at 2 on the first entry, because the default of 1
-            // is incremented before saving.
-            int numLaunches = PlayerPrefs.GetInt("NumLaunches",1);
-            numLaunches++;
-            PlayerPrefs.SetInt("NumLaunches",numLaunches);
+            // The campaign tab reads the launch count under this key: it is the count the pre-title
+            // scene keeps in the settings, so returns from other menus are not counted as launches.
+            PlayerPrefs.SetInt("NumLaunches", SwGameInstance.settings.GameLaunchCount);
             LgiGUIManager.onlyInstance.AddListener(this);
             mainFsm.needToHide = false;
             base.EnterState();
@@ -582,6 +579,7 @@ public class SwMainMenuSceneFsm : LgFsm
                 LgAudioManager.PlaySfx(mainFsm.buttonPressSFX, 0.0f);
                 CreateNewSaveWithDifficulty(SwGlobals.LevelDifficulty.Easy);
                 LgEtceteraWrapper.GetApi().ShowLoadingProgress(true);
+                LgSilentSceneLoader.SceneToLoad = "LevelScene";
                 LgCore.LoadLevel("LoadingScene");
                 processed = true;
             }
@@ -590,6 +588,7 @@ public class SwMainMenuSceneFsm : LgFsm
                 LgAudioManager.PlaySfx(mainFsm.buttonPressSFX, 0.0f);
                 CreateNewSaveWithDifficulty(SwGlobals.LevelDifficulty.Medium);
                 LgEtceteraWrapper.GetApi().ShowLoadingProgress(true);
+                LgSilentSceneLoader.SceneToLoad = "LevelScene";
                 LgCore.LoadLevel("LoadingScene");
                 processed = true;
             }
@@ -598,6 +597,7 @@ public class SwMainMenuSceneFsm : LgFsm
                 LgAudioManager.PlaySfx(mainFsm.buttonPressSFX, 0.0f);
                 CreateNewSaveWithDifficulty(SwGlobals.LevelDifficulty.Hard);
                 LgEtceteraWrapper.GetApi().ShowLoadingProgress(true);
+                LgSilentSceneLoader.SceneToLoad = "LevelScene";
                 LgCore.LoadLevel("LoadingScene");
                 processed = true;
             }

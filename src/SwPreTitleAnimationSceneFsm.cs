@@ -27,8 +27,10 @@ public class SwPreTitleAnimationSceneFsm : DmPanelFsm
 	public override void Start ()
 	{
 		// The launch is counted before base.Start runs, so it is counted once each time this scene
-		// starts, even if the intro is later skipped.
+		// starts, even if the intro is later skipped. It is saved at once, so a launch with no
+		// other save still counts (the main menu hands this count to the campaign's rate prompt).
 		SwGameInstance.settings.GameLaunchCount++;
+		SwGameInstance.SaveSettings();
 		SwPersistentFsm.TrackGameEvent("FinishedLoadingGame", null);
 		
 		base.Start ();

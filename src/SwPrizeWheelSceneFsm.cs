@@ -216,7 +216,7 @@ SwTouchable
 		// Five souls would overflow the soulpit when they take the player above the capacity
 		// listed in the config for the current depth level. In that case the limit variant is
 		// awarded instead: no souls are added, and HandleGifts makes the next spin free.
-		if ((SwGameInstance.player.Souls + 5) > (int)upgradeHash.Soulpit.Depth.GetProperty(SwGameInstance.player.SoulpitDepthLevel.ToString()).Value)
+		if ((SwGameUtils.LevelEventsInfo.currentSouls + 5) > (int)upgradeHash.Soulpit.Depth.GetProperty(SwGameInstance.player.SoulpitDepthLevel.ToString()).Value)
 		{
 			returnValue = false;
 		}
@@ -349,7 +349,7 @@ SwTouchable
 		if(!firstSpin)
 		{
 			// are we able to spend 5 Souls?
-			if( SwGameInstance.HasSufficientCurrency( SwGameInstance.Currency.Souls, 5 ) == false)
+			if( SwGameUtils.LevelEventsInfo.currentSouls < 5 )
 			{
 				return;
 			}

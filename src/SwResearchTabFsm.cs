@@ -105,8 +105,8 @@ public class SwResearchTabFsm : SwTabFsm {
 		insufficientCurrencyState = new InsufficientCurrencyState(this);
 		insufficientDiamondsState = new InsufficientDiamondsState(this);
 
-		// Most purchase states start out pointing at the gold warning. Some of them swap in the
-		// diamond warning themselves when the cost for the next step is charged in diamonds.
+		// Most purchase states start out pointing at the gold warning. They swap in the diamond
+		// warning themselves when the cost for the next step is charged in diamonds.
 		purchaseWallHealth			=
 		new PurchaseWallHealthState
 			(this, wallState, insufficientCurrencyState);
@@ -445,15 +445,17 @@ public class SwResearchTabFsm : SwTabFsm {
 			return SwGameInstance.player.SoulpitDepthLevel;
 		}
 		/// <summary>
-		/// Each row chooses its own currency through UsesDiamond. This state never replaces the
-		/// warning popup it was built with, which is the gold one.
+		/// Each row chooses its own currency through UsesDiamond, and the shortfall warning that
+		/// goes with it.
 		/// </summary>
 		protected override void SetCostsAndCurrancy() {
 			upgradeCost = mainFsm.upgradeConfig.Soulpit.Depth.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Soulpit.Depth.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -650,8 +652,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Lab.Soulbomb.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Lab.Soulbomb.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		/// <summary>
@@ -704,8 +708,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Lab.Ghouglue.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Lab.Ghouglue.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -811,8 +817,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Boneyard.Bunkbeds.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Boneyard.Bunkbeds.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -856,8 +864,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Boneyard.Drawspeed.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Boneyard.Drawspeed.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -1010,8 +1020,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Necrotower.Health.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Necrotower.Health.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -1056,8 +1068,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Necrotower.Intelligence.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Necrotower.Intelligence.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -1171,8 +1185,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Giantscliff.Armstrength.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Giantscliff.Armstrength.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -1217,8 +1233,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Giantscliff.Backstrength.GetProperty(nextLevel.ToString()).Cost;
 			if (mainFsm.upgradeConfig.Giantscliff.Backstrength.GetProperty(nextLevel.ToString()).UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {
@@ -1245,8 +1263,7 @@ public class SwResearchTabFsm : SwTabFsm {
 
 	/// <summary>
 	/// Shale hail is a one-off unlock that reads only the player flag. Its currency comes from the
-	/// UsesDiamond field of row "1", not from a settings flag, and this state keeps the warning
-	/// popup it was built with.
+	/// UsesDiamond field of row "1", not from a settings flag; the shortfall warning follows it.
 	/// </summary>
 	public class PurchaseGiantShaleHailState : SwUnlockingPurchasePopup {
 
@@ -1267,8 +1284,10 @@ public class SwResearchTabFsm : SwTabFsm {
 			upgradeCost = mainFsm.upgradeConfig.Giantscliff.Shalehail.GetProperty("1").Cost;
 			if (mainFsm.upgradeConfig.Giantscliff.Shalehail.GetProperty("1").UsesDiamond == true) {
 				upgradeCurrency = SwGameInstance.Currency.Diamonds;
+				insuficiantCurrencyState = mainFsm.insufficientDiamondsState;
 			} else {
 				upgradeCurrency = SwGameInstance.Currency.Gold;
+				insuficiantCurrencyState = mainFsm.insufficientCurrencyState;
 			}
 		}
 		protected override void ShowPopup() {

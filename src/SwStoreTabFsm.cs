@@ -88,12 +88,12 @@ public class SwStoreTabFsm : SwTabFsm, ILgPurchaseListener
                 Dictionary<string, string> args = new Dictionary<string, string>();
                 string lookupProductID = thisOffer.productID;
                 LgBaseClass.DebugLogWarning("Args : " + thisOffer.productID + " : " + thisOffer.amount);
-                switch (LgCore.EngineParams.DistributionPortal)
+                switch (LgCore.EngineParams.BillingPortal)
                 {
-                    case EvbeNiaParams.DistributionPortals.Google:
+                    case EvbeNiaParams.BillingPortals.Google:
                         args.Add("GoogleId", lookupProductID);
                         break;
-                    case EvbeNiaParams.DistributionPortals.Amazon:
+                    case EvbeNiaParams.BillingPortals.Amazon:
                         args.Add("AmazonId", lookupProductID);
                         break;
                 }
@@ -123,11 +123,11 @@ public class SwStoreTabFsm : SwTabFsm, ILgPurchaseListener
     public void PurchaseSuccess(string productId)
     {
         SwGameInstance.UpdateCurrency(SwGameInstance.Currency.Diamonds, currentOffer.amount,false);
+        SwGameInstance.settings.PurchasesMade++;
         SwGameInstance.SaveSettings();
         LgBaseClass.DebugLogWarning("PurchaseSuccess : " + productId);
         SwCampaignMenuSceneFsm.ObscureLayerShown(false);
 
-        SwGameInstance.settings.PurchasesMade++;
         Dictionary<string, object> eventParam = new Dictionary<string, object>();
         eventParam.Add("ProductID", currentOffer.productID);
         eventParam.Add("OfferAmount", currentOffer.amount);

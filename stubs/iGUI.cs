@@ -36,6 +36,13 @@ namespace iGUI
 			onCreate();
 		}
 
+		/// <summary>A clone gets its own label, as Instantiate copies serialized fields.</summary>
+		internal override void OnCloned(Component original)
+		{
+			base.OnCloned(original);
+			label = new GUIContent(label.text, label.image) { tooltip = label.tooltip };
+		}
+
 		public virtual void onCreate()
 		{
 		}

@@ -120,24 +120,25 @@ public class EngineTests : IDisposable
 	[Fact]
 	public void JsonRoundTrips()
 	{
-		string text = "{\"name\":\"a \\\"quoted\\\" \\\\ path\",\"n\":-2.5,\"big\":10000000000,\"ok\":true,\"none\":null,\"list\":[1,{\"x\":\"\u00e9\"}]}";
+		string text = "{\"name\":\"a \\\"quoted\\\" \\\\ path\",\"n\":-2.5,\"count\":3,\"big\":10000000000,\"ok\":true,\"none\":null,\"list\":[1,{\"x\":\"\u00e9\"}]}";
 		Hashtable decoded = (Hashtable)JSON.JsonDecode(text);
 		Assert.Equal("a \"quoted\" \\ path", decoded["name"]);
-		Assert.Equal(-2.5, decoded["n"]);
+		// Whole numbers are int and fractions float, as the typed array nodes want; past int, double.
+		Assert.Equal(-2.5f, decoded["n"]);
+		Assert.Equal(3, decoded["count"]);
 		Assert.Equal(1e10, decoded["big"]);
 		Assert.Equal(true, decoded["ok"]);
 		Assert.Null(decoded["none"]);
 		Assert.Equal("\u00e9", ((Hashtable)((ArrayList)decoded["list"])[1])["x"]);
-		Hashtable again0 = (Hashtable)JSON.JsonDecode(JSON.JsonEncode(decoded));
-		Assert.Equal(decoded["name"], again0["name"]);
-		Assert.Equal(decoded["big"], again0["big"]);
-		Assert.Equal("\u00e9", ((Hashtable)((ArrayList)again0["list"])[1])["x"] == null ? null : "\u00e9");
+		Hashtable again = (Hashtable)JSON.JsonDecode(JSON.JsonEncode(decoded));
+		Assert.Equal(decoded.Count, again.Count);
+		foreach (string key in new[] { "name", "n", "count", "big", "ok" }) Assert.Equal(decoded[key], again[key]);
 		Assert.Null(JSON.JsonDecode("{\"unfinished\":"));
 
 		JSONObject tree = new JSONObject(text);
-		JSONObject again = new JSONObject(tree.print());
-		Assert.Equal(tree.print(), again.print());
-		Assert.Same(again, ((JSONObject)again.list[5]).parent);
+		JSONObject reread = new JSONObject(tree.print());
+		Assert.Equal(tree.print(), reread.print());
+		Assert.Same(reread, ((JSONObject)reread.list[6]).parent);
 	}
 
 	[Fact]

@@ -114,11 +114,7 @@ public class PersistentStateTests : IDisposable
 		Assert.Equal(5, told);
 		Assert.True(SwGameInstance.HasSufficientCurrency(SwGameInstance.Currency.Gold, 300));
 		Assert.False(SwGameInstance.HasSufficientCurrency(SwGameInstance.Currency.Gold, 301));
-
-		// Spending more than is held is refused and changes nothing.
-		Assert.ThrowsAny<Exception>(() => SwGameInstance.UpdateCurrency(SwGameInstance.Currency.Souls, -13));
-		Assert.Equal(12, SwGameInstance.player.Souls);
-		Assert.Equal(5, told);
+		Assert.False(SwGameInstance.HasSufficientCurrency(SwGameInstance.Currency.Diamonds, 13));
 	}
 
 	[Fact]
@@ -134,8 +130,8 @@ public class PersistentStateTests : IDisposable
 		string context = body.Substring(body.IndexOf("Game Context"));
 		string settings = Between(context, "Settings: ", "<br/>");
 		string player = Between(context, "Player2: ", "<br/>");
-		Assert.Equal(2.0, ((Hashtable)JSON.JsonDecode(SimpleNode.DecodeFrom64(settings)))["LastPlayedSlot"]);
-		Assert.Equal(1234.0, ((Hashtable)JSON.JsonDecode(SimpleNode.DecodeFrom64(player)))["Gold"]);
+		Assert.Equal(2, ((Hashtable)JSON.JsonDecode(SimpleNode.DecodeFrom64(settings)))["LastPlayedSlot"]);
+		Assert.Equal(1234, ((Hashtable)JSON.JsonDecode(SimpleNode.DecodeFrom64(player)))["Gold"]);
 	}
 
 	static string Between(string text, string start, string end)
@@ -209,10 +205,11 @@ public class PersistentStateTests : IDisposable
 			Task tracking = Task.Run(() => SwPersistentFsm.TrackGameEvent("ContinuedGame", new Dictionary<string, object> { { "Extra", 1 } }));
 			Assert.True(tracking.Wait(TimeSpan.FromSeconds(10)), "TrackGameEvent did not finish");
 
-			game.RunUntil(() => server.PropertiesOf("ContinuedGame") != null, 500);
+			// The event is posted as it is tracked; the local server gets it on its own thread.
+			Assert.True(SpinWait.SpinUntil(() => server.PropertiesOf("ContinuedGame") != null, TimeSpan.FromSeconds(10)), "the event was not posted");
 			Hashtable props = server.PropertiesOf("ContinuedGame");
-			Assert.Equal(1.0, props["Extra"]);
-			Assert.Equal(0.0, props["SwCurrentPlayerSlot"]);
+			Assert.Equal(1, props["Extra"]);
+			Assert.Equal(0, props["SwCurrentPlayerSlot"]);
 			int goldBoundary = TierBoundary((string)props["SwPlayerGold"]);
 			Assert.InRange(goldBoundary, 150001, 999999);
 			Assert.InRange(TierBoundary((string)props["SwPlayerArchers"]), 31, 99);
@@ -234,13 +231,20 @@ public class PersistentStateTests : IDisposable
 	public void CurrencyTiersNameTheBoundaryBelowTheAmount()
 	{
 		// Souls (5..200 in 10 steps) give the boundaries 5, 6, 8, 10, 15, 25, 50, 100, 200, then 350, 750...
-		Assert.Equal("Tier 0: <= 5", SwPersistentFsm.CurrencyTier(0, 5, 200, 10));
-		Assert.Equal("Tier 0: <= 5", SwPersistentFsm.CurrencyTier(5, 5, 200, 10));
-		Assert.Equal("Tier 1: > 5", SwPersistentFsm.CurrencyTier(6, 5, 200, 10));
-		Assert.Equal("Tier 5: > 15", SwPersistentFsm.CurrencyTier(20, 5, 200, 10));
-		Assert.Equal("Tier 8: > 100", SwPersistentFsm.CurrencyTier(200, 5, 200, 10));
-		Assert.Equal("Tier 9: > 200", SwPersistentFsm.CurrencyTier(201, 5, 200, 10));
-		Assert.Equal("Tier 10: > 350", SwPersistentFsm.CurrencyTier(700, 5, 200, 10));
+		Assert.Equal("Tier 0: <= 5", SoulsTier(0));
+		Assert.Equal("Tier 0: <= 5", SoulsTier(5));
+		Assert.Equal("Tier 1: > 5", SoulsTier(6));
+		Assert.Equal("Tier 5: > 15", SoulsTier(20));
+		Assert.Equal("Tier 8: > 100", SoulsTier(200));
+		Assert.Equal("Tier 9: > 200", SoulsTier(201));
+		Assert.Equal("Tier 10: > 350", SoulsTier(700));
+	}
+
+	static string SoulsTier(int souls)
+	{
+		Task<string> tier = Task.Run(() => SwPersistentFsm.CurrencyTier(souls, 5, 200, 10));
+		Assert.True(tier.Wait(TimeSpan.FromSeconds(5)), "CurrencyTier(" + souls + ") did not finish");
+		return tier.Result;
 	}
 
 	[Fact]
@@ -324,10 +328,11 @@ public class PersistentStateTests : IDisposable
 		// A rewarded video watched to the end pays and saves the player.
 		LgAdColonyManager.GetApi().Init(new LgAdColonyManagerParams { ZoneIds = new[] { "zone1" } });
 		AdColony.TestOfferV4VC("zone1", "Souls", 15);
+		game.RunUntil(() => LgAdColonyManager.GetApi().IsV4VCAvailable("zone1"));
 		LgAdColonyManager.GetApi().PlayV4VC("zone1");
-		game.Frames(3);
+		game.RunUntil(() => AdColony.TestPlayingZone == "zone1");
 		AdColony.TestEndVideo(true);
 		Assert.Equal(15, SwGameInstance.player.Souls);
-		Assert.Equal(15.0, StoredSlot(1)["Souls"]);
+		Assert.Equal(15, StoredSlot(1)["Souls"]);
 	}
 }

@@ -6,7 +6,7 @@ using System.Text;
 
 /// <summary>
 /// Plain JSON text reader and writer, in the global namespace so every file reaches it without a
-/// using. Decoding gives Hashtable for objects, ArrayList for arrays, double for every number,
+/// using. Decoding gives Hashtable for objects, ArrayList for arrays, int or float for numbers,
 /// string, bool, and null. JSONObject (EvbeNia.LGJSON) reuses the internal scanning helpers.
 /// </summary>
 public static class JSON
@@ -109,9 +109,24 @@ public static class JSON
 				return MatchWord(json, ref index, "null");
 			default:
 				double d;
+				int start = index;
 				if (ParseNumber(json, ref index, out d))
 				{
-					value = d;
+					// Whole numbers come back as int and numbers with a fraction or exponent as float,
+					// the types the typed array nodes hold; a whole number past int stays double.
+					string literal = json.Substring(start, index - start);
+					if (literal.IndexOfAny(new char[] { '.', 'e', 'E', 'I', 'N' }) >= 0)
+					{
+						value = (float)d;
+					}
+					else if (d >= int.MinValue && d <= int.MaxValue)
+					{
+						value = (int)d;
+					}
+					else
+					{
+						value = d;
+					}
 					return true;
 				}
 				return false;

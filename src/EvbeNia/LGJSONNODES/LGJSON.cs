@@ -347,17 +347,17 @@ namespace EvbeNia.LGJSONNODES
 
         public T[] ToArray()
         {
-            // Every element must already be of type T or this throws. For example, a list holding
-            // an int cannot go into a float[].
-            return (T[])this.array.ToArray(typeof(T)); 
+            // Decoded JSON numbers are doubles; each element is converted to T, as the hash
+            // getters convert their values.
+            return Array.ConvertAll(this.array.ToArray(), item => (T)Convert.ChangeType(item, typeof(T))); 
         }
 
         public T this[int index] 
         {
             get 
             {
-                // The cast throws on a wrong element type before the null assert can run.
-                T node = (T)GetOrAssert(index);
+                // Converted as ToArray converts; an element that cannot be converted throws.
+                T node = (T)Convert.ChangeType(GetOrAssert(index), typeof(T));
                 DebugAssert(node != null, "Not expected type: " + typeof(T));
                 return node;
             }

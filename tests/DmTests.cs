@@ -1,0 +1,431 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading;
+using EvbeNia;
+using EvbeNia.Brariren;
+using EvbeNia.LGJSONNODES;
+using EvbeNia.Parse;
+using EvbeNia.UI;
+using iGUI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The Dm product as its core loader (DmCoreLoader) joins it: the data bundle, the splash, the title
+/// screen and its portals (store, incentive portal, credits), the collections, the popups and the Parse user
+/// sync. Each screen's iGUI elements are built by the test as its scene would hold them.</summary>
+public class DmTests : IDisposable
+{
+	/// <summary>The first scene: the host example puts the loader there.</summary>
+	const string LoaderScene = "SplashScreen";
+
+	readonly Harness game = new Harness();
+	LocalServer server;
+
+	public void Dispose()
+	{
+		game.Dispose();
+		if (server != null) server.Dispose();
+	}
+
+	// ------------------------------------------------------------------
+	// Boot
+	// ------------------------------------------------------------------
+
+	/// <summary>Boots the Dm product as the host does, with DmCoreLoader in the first scene instead of Init,
+	/// and runs until its persistent FSM is idle. The first scene also holds the two popup templates the
+	/// popup FSM looks up when the persistent FSM is built. The server message comes from a local server:
+	/// `message` (JSON) when given, otherwise a 404 that leaves the game offline at once.</summary>
+	void BootDm(string message = null, Action scenes = null)
+	{
+		if (server == null) server = new LocalServer();
+		server.Serve("/ServerMessage.json", message == null ? 404 : 200, message ?? "missing");
+
+		game.Quit(); // the engine's statics as a new process starts with them (Harness clears them on quit)
+		PlayerLoop.Reset(game.DataFolder);
+		PlayerLoop.SceneContents.Clear();
+		PlayerLoop.SceneContents[LoaderScene] = () =>
+		{
+			Dialog("35-DialogLarge", true);
+			Dialog("35-DialogSmall", false);
+			new GameObject("DmCoreLoader").AddComponent<DmCoreLoader>();
+		};
+		PlayerLoop.SceneContents["PersistentMusicScene"] = () => new GameObject("PersistentMusicGameObject");
+		if (scenes != null) scenes();
+		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, server.Url + "/ServerMessage.json");
+		try { PlayerLoop.LoadFirstScene(LoaderScene); }
+		finally { Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, null); }
+		game.RunUntil(() => LgCore.CorePersistentFsm != null && LgCore.CorePersistentFsm.IsInitialized());
+	}
+
+	/// <summary>The shipped bundle with its bundle addresses moved to the local server, as the server's
+	/// "SerializedData" custom parameter.</summary>
+	string ServedBundle()
+	{
+		string json = SimpleNode.DecodeFrom64(LgParseSerializedClassData.ReadParseData64FromFile("SerializedData"));
+		return SimpleNode.EncodeTo64(json.Replace("http://localhost:8080", server.Url));
+	}
+
+	static string Message(string extra = "")
+	{
+		return "{\"MessageType\":\"Notice\",\"DisplayFlag\":\"false\"" + extra + "}";
+	}
+
+	// ------------------------------------------------------------------
+	// Scene building
+	// ------------------------------------------------------------------
+
+	static T El<T>(Transform parent, string name, float x = 0, float y = 0, float w = 1, float h = 1) where T : iGUIElement
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent;
+		T e = go.AddComponent<T>();
+		e.positionAndSize = new Rect(x, y, w, h);
+		return e;
+	}
+
+	static Transform Root()
+	{
+		return El<iGUIRoot>(null, "iGUI Root").transform;
+	}
+
+	/// <summary>A popup template: title, text, the OK button, and the cancel button (large) or the progress
+	/// bar (small).</summary>
+	static void Dialog(string name, bool large)
+	{
+		Transform dialog = El<iGUIContainer>(null, name).transform;
+		El<iGUILabel>(dialog, "DialogTitle");
+		El<iGUILabel>(dialog, "DialogText");
+		El<iGUIButton>(dialog, "0-ButtonOne", 0.1f, 0.8f, 60, 30);
+		if (large) El<iGUIButton>(dialog, "1-ButtonTwo", 0.9f, 0.8f, 60, 30);
+		else El<iGUIProgressBar>(dialog, "7-LoadingProgress");
+	}
+
+	/// <summary>A scene object holding named textures, as the asset scenes hold them.</summary>
+	static DmDataArray Textures(string name, params string[] textureNames)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		DmDataArray array = go.AddComponent<DmDataArray>();
+		List<UnityEngine.Object> textures = new List<UnityEngine.Object>();
+		foreach (string t in textureNames) textures.Add(new Texture2D(4, 4) { name = t });
+		array.objects = textures.ToArray();
+		go.SetActive(true);
+		return array;
+	}
+
+	/// <summary>Starts the scene's FSM, as the scene's starter component does.</summary>
+	static void Starter(string fsmName)
+	{
+		new GameObject("SceneFsm").AddComponent<LgSceneFsmStarter>().FsmName = fsmName;
+	}
+
+	/// <summary>Owns the title screen's FSM. Nothing in the repo constructs DmTitleScreenFsm: its play and
+	/// resume actions belong to the product's own title scene component, which is not in the repo. This
+	/// component stands in that owner's place as it would act: it initialises the scene's iGUI root (the title
+	/// FSM does not), builds the FSM with play and resume actions that only count, and starts it.</summary>
+	sealed class TitleOwner : MonoBehaviour
+	{
+		public DmTitleScreenFsm Fsm;
+		public int Plays;
+		public int Resumes;
+
+		void Start()
+		{
+			LgiGUIManager.Init();
+			Fsm = new DmTitleScreenFsm(() => Plays++, () => Resumes++);
+			Fsm.Start();
+		}
+	}
+
+	/// <summary>The title scene: the title screen's elements and those of the portals it opens (store,
+	/// incentive portal, credits), the store's icons and the title's owner; and the music scene it loads.</summary>
+	TitleOwner TitleScene()
+	{
+		TitleOwner owner = null;
+		PlayerLoop.SceneContents["DefaultMusic"] = () => new GameObject("ChapterMusic").AddComponent<AudioSource>();
+		PlayerLoop.SceneContents["TitleScreen"] = () =>
+		{
+			Transform root = Root();
+			El<iGUIContainer>(root, "BottomLetterboxContainer");
+			El<iGUIContainer>(root, "TopLetterboxContainer");
+			Transform menu = El<iGUIContainer>(root, "MainMenuContainer").transform;
+			El<iGUIButton>(menu, "PlayButton", 0.5f, 0.3f, 120, 40);
+			El<iGUIButton>(menu, "ResumeButton", 0.5f, 0.4f, 120, 40);
+			Transform buttons = El<iGUIContainer>(menu, "ButtonContainer").transform;
+			El<iGUIButton>(buttons, "EarnPointsButton", 0.2f, 0.9f, 80, 40);
+			El<iGUIButton>(buttons, "CollectionButton", 0.5f, 0.9f, 80, 40);
+			El<iGUIButton>(buttons, "StoreButton", 0.8f, 0.9f, 80, 40);
+			Transform icons = El<iGUIContainer>(root, "IconButtonContainer").transform;
+			El<iGUIButton>(icons, "1-BugButton", 0.05f, 0.05f, 40, 40);
+			El<iGUIButton>(icons, "1-CreditsButton", 0.15f, 0.05f, 40, 40);
+			El<iGUIButton>(root, "BackButton", 0.02f, 0.02f, 40, 40);
+			El<iGUILabel>(root, "TokenCount", 0.9f, 0.05f, 60, 30);
+
+			Transform store = El<iGUIContainer>(root, "CurrencyContainer").transform;
+			Transform slots = El<iGUIListBox>(store, "CurrencyListBox").transform;
+			for (int i = 0; i < 2; i++)
+			{
+				Transform slot = El<iGUIContainer>(slots, i + "-StoreOffer", 0, i * 0.5f, 1, 0.5f).transform;
+				El<iGUIImage>(slot, "UpgradeImage", 0, 0, 40, 40);
+				El<iGUILabel>(slot, "UpgradeName");
+				El<iGUILabel>(slot, "UpgradeDescription");
+				El<iGUILabel>(slot, "CostLabel");
+				El<iGUIButton>(slot, "BuyButton", 0.9f, 0.5f, 60, 30);
+			}
+
+			Transform incentives = El<iGUIContainer>(root, "IncentivesContainer").transform;
+			El<iGUIPanel>(incentives, "IncentivesPanel");
+			Transform scroll = El<iGUIScrollView>(incentives, "IncentivesScrollView").transform;
+			Transform row = El<iGUIContainer>(scroll, "IAPStoreOfferPrefab", 0, 0, 1, 80).transform;
+			El<iGUILabel>(row, "UpgradeName");
+			El<iGUILabel>(row, "UpgradeDescription");
+			El<iGUILabel>(row, "CostLabel");
+			El<iGUIButton>(row, "BuyButton", 0.9f, 0.5f, 60, 30);
+			El<iGUIContainer>(root, "3-CurrencyCount");
+
+			Transform credits = El<iGUIContainer>(root, "CreditsContainer").transform;
+			El<iGUIImage>(credits, "CreditsImage", 0, 0, 960, 640);
+			El<iGUIScrollView>(credits, "CreditsScroll", 0, 0, 960, 640);
+			El<iGUIButton>(credits, "CreditsBackButton", 0.02f, 0.02f, 40, 40);
+
+			El<iGUIContainer>(root, "FadeContainer");
+			Textures("StoreTexturesParent", "StarsIcon");
+			owner = new GameObject("TitleScreen").AddComponent<TitleOwner>();
+		};
+		LgCore.LoadLevel("TitleScreen");
+		Until(() => owner != null && owner.Fsm != null && owner.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		return owner;
+	}
+
+	static void Tap(string name)
+	{
+		LgiGUIManager.GetElement<iGUIButton>(name).Tap();
+	}
+
+	static bool Shown(string name)
+	{
+		return LgiGUIManager.GetElement<iGUIElement>(name).enabled;
+	}
+
+	// ------------------------------------------------------------------
+	// The player
+	// ------------------------------------------------------------------
+
+	static T Find<T>(string path) where T : Component
+	{
+		GameObject go = GameObject.Find(path);
+		return go == null ? null : go.GetComponent<T>();
+	}
+
+	/// <summary>The popup on screen: the clone of a template under the iGUI root.</summary>
+	static iGUIElement Popup()
+	{
+		iGUIRoot root = LgiGUIManager.GetRoot();
+		if (root == null) return null;
+		foreach (iGUIElement e in root.allItems)
+			if (e.name.StartsWith("35-Dialog") && e.enabled) return e;
+		return null;
+	}
+
+	static string PopupText()
+	{
+		iGUIElement popup = Popup();
+		return popup == null ? null : LgiGUIManager.GetElement<iGUILabel>("DialogText", popup).label.text;
+	}
+
+	/// <summary>Runs frames until the condition holds; a crash of the game fails the test with its exception.</summary>
+	void Until(Func<bool> condition, int maxFrames = 3000)
+	{
+		game.RunUntil(() =>
+		{
+			if (LgCore.CrashException != null) throw new Exception("The game crashed", LgCore.CrashException);
+			return condition();
+		}, maxFrames);
+	}
+
+	/// <summary>The player answers the popup once it listens (its state is entered in a later frame than the
+	/// text is set).</summary>
+	void AnswerPopup(bool ok)
+	{
+		Until(() => Popup() != null && !DmPopupDialogueFsm.IsAvailable());
+		LgiGUIManager.GetElement<iGUIButton>(ok ? "0-ButtonOne" : "1-ButtonTwo", Popup()).Tap();
+		game.Frames(2);
+	}
+
+	// ------------------------------------------------------------------
+	// The local server: the server message and the asset bundles
+	// ------------------------------------------------------------------
+
+	sealed class LocalServer : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly Dictionary<string, KeyValuePair<int, string>> answers = new Dictionary<string, KeyValuePair<int, string>>();
+		public readonly string Url;
+		public readonly List<string> Requests = new List<string>();
+
+		public LocalServer()
+		{
+			int port = 20000 + new System.Random().Next(20000);
+			Url = "http://localhost:" + port;
+			listener.Prefixes.Add(Url + "/");
+			listener.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = listener.GetContext();
+						KeyValuePair<int, string> answer;
+						lock (answers)
+						{
+							Requests.Add(ctx.Request.Url.AbsolutePath);
+							if (!answers.TryGetValue(ctx.Request.Url.AbsolutePath, out answer)) answer = new KeyValuePair<int, string>(404, "missing");
+						}
+						byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);
+						ctx.Response.StatusCode = answer.Key;
+						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (HttpListenerException) { }
+				catch (ObjectDisposedException) { }
+				catch (InvalidOperationException) { }
+			}) { IsBackground = true }.Start();
+		}
+
+		public void Serve(string path, int status, string body)
+		{
+			lock (answers) answers[path] = new KeyValuePair<int, string>(status, body);
+		}
+
+		public void Dispose() { listener.Close(); }
+	}
+
+	// ------------------------------------------------------------------
+	// Jobs
+	// ------------------------------------------------------------------
+
+	[Fact]
+	public void BootLoadsEachDataClassFromTheShippedBundle()
+	{
+		BootDm();
+
+		Assert.False(LgOnlineManager.IsOnline());
+		Assert.IsType<DmGamePersistentFsm>(LgCore.CorePersistentFsm);
+
+		DmDownloadAssetsData assets = DmPersistentFsm.GetPanelAssetData();
+		Assert.Equal(new[] { "CardAssets", "ConceptArt" }, new List<string>(assets.GetBundleIdList().Keys).ToArray());
+		Assert.Equal("ConceptArt", assets.GetAssetByBundleType(DmBundleType.ConceptArt).BundleId);
+		Assert.EndsWith("/Bundles/CardAssets.unity3d", assets.GetAssetByBundleType(DmBundleType.CardAssets).PanelsBundle.url);
+		Assert.Null(assets.GetAssetByBundleType(DmBundleType.ThirdPartyAdvert));
+
+		DmCardsData cards = DmPersistentFsm.GetCardsParams();
+		Assert.Equal(2, cards.GetCardCount());
+		DmCardHash second = cards.GetCard(1);
+		Assert.Equal(100, second.Cost);
+		Assert.Equal("Find the secret panel", second.GetPrereq(0).Description);
+		Assert.Equal(DmUnlockType.UnlockMusic, second.UnlockItem.UnlockType);
+		Assert.Equal("BonusMusic", second.UnlockItem.Music);
+		Assert.Equal(1024f, cards.GetCard(0).UnlockItem.SizeXY.x);
+
+		Assert.Equal(100, DmStoreOffersData.GetOfferByDistributionId("stars_100").Quantity);
+		Assert.Equal(new[] { "stars_100" }, DmStoreOffersData.GetProductIds());
+		Assert.Null(DmPersistentFsm.GetBrarirenAdvertData().GetAdvert());
+		DmIncentedOffersParams[] offers = DmPersistentFsm.GetIncentedOffersData().GetAvailableOffers();
+		Assert.Equal(new[] { DmOfferType.AdColony, DmOfferType.Offerwall }, Array.ConvertAll(offers, o => o.OfferType));
+		Assert.Equal("Welcome!", DmPersistentFsm.GetUserFlagsData().GetFlag("FlagDmLaunched").AwardedText);
+		Assert.Equal("Collect cards by reading and with stars.", LgParseGameParamsData.GetStringValue("CollectionIntroDialog"));
+
+		// The idle state counts the launch and gives the free card named by the game params.
+		Assert.Equal(1, DmInstanceData.data.NumberOfLaunches);
+		Assert.True(DmInstanceData.data.GetUserFlag("FlagDmCard1"));
+	}
+
+
+	/// <summary>The splash scene: the advert container the splash FSM looks up, and its starter.</summary>
+	void SplashScene()
+	{
+		PlayerLoop.SceneContents["MenuMusic"] = () => new GameObject("MenuMusic").AddComponent<AudioSource>();
+		PlayerLoop.SceneContents[LoaderScene] = () =>
+		{
+			Transform advert = El<iGUIContainer>(Root(), "BrarirenAdvertContainer").transform;
+			El<iGUIImage>(advert, "AdvertBackground");
+			El<iGUIImage>(advert, "AdvertButton");
+			El<iGUIImage>(advert, "AdvertContinueButton");
+			Starter("DmSplashScreenFsm");
+		};
+		// The splash FSM reads the loaded data in its constructor, and nothing in the code waits for the
+		// persistent FSM before it or loads the splash scene: the splash scene is shown again with its FSM's
+		// starter once the data is in.
+		LgCore.LoadLevel(LoaderScene);
+	}
+
+	[Fact]
+	public void TheSplashDownloadsTheBundlesAndHandsOffToTheTitleScreen()
+	{
+		server = new LocalServer();
+		server.Serve("/Bundles/CardAssets.unity3d", 200, "card bundle");
+		server.Serve("/Bundles/ConceptArt.unity3d", 200, "concept art bundle");
+		BootDm(Message(",\"SerializedData\":\"" + ServedBundle() + "\""));
+		Assert.True(LgOnlineManager.IsOnline());
+
+		SplashScene();
+		Until(() => PopupText() == "Looks like it's finished! Click continue!");
+		Assert.Contains("/Bundles/CardAssets.unity3d", server.Requests);
+		Assert.Contains("/Bundles/ConceptArt.unity3d", server.Requests);
+		Assert.Equal(2, DmStaticArgs.bundles.Length);
+		Assert.False(DmInstanceData.data.HasLoadedFilesOnce);
+
+		AnswerPopup(true);
+		Until(() => Application.loadedLevelName == "TitleScreen");
+		Assert.True(DmInstanceData.data.HasLoadedFilesOnce);
+	}
+
+	[Fact]
+	public void TheTitleScreenButtonsOpenTheStoreTheIncentivePortalTheCreditsAndTheCollections()
+	{
+		BootDm();
+		TitleOwner title = TitleScene();
+		Assert.Equal("0", LgiGUIManager.GetElement<iGUILabel>("TokenCount").label.text);
+		Assert.False(Shown("ResumeButton"));
+		Assert.Equal(new[] { "You got the first card!", "Welcome!" }, EtceteraAndroidBinding.TestToasts.ToArray());
+
+		// The store shows the active offer, then asks for Facebook; Cancel leaves it.
+		Tap("StoreButton");
+		Until(() => PopupText() != null && PopupText().StartsWith("Please log in to Facebook"));
+		Assert.True(Shown("CurrencyContainer"));
+		iGUIElement offer = LgiGUIManager.GetElement<iGUIElement>("CurrencyListBox").allItems[0];
+		Assert.Equal("Bag of Stars", LgiGUIManager.GetElement<iGUILabel>("UpgradeName", offer).label.text);
+		Assert.True(offer.enabled);
+		AnswerPopup(false);
+		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Assert.False(Shown("CurrencyContainer"));
+
+		// The incentive portal shows a row per offer, then asks for Facebook too.
+		Tap("EarnPointsButton");
+		Until(() => PopupText() != null && PopupText().StartsWith("Please log in to Facebook"));
+		Assert.True(Shown("IncentivesContainer"));
+		List<string> rows = new List<string>();
+		foreach (iGUIElement e in LgiGUIManager.GetElement<iGUIElement>("IncentivesScrollView").allItems)
+			if (e.enabled && e.name != "IAPStoreOfferPrefab") rows.Add(LgiGUIManager.GetElement<iGUILabel>("CostLabel", e).label.text);
+		Assert.Equal(new[] { "WATCH", "VIEW" }, rows.ToArray());
+		AnswerPopup(false);
+		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Assert.False(Shown("IncentivesContainer"));
+
+		// The credits close with their back button.
+		Tap("1-CreditsButton");
+		Until(() => Shown("CreditsContainer"));
+		game.Frames(30); // the credits fade in (0.5 s) before they listen
+		Tap("CreditsBackButton");
+		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Assert.False(Shown("CreditsContainer"));
+
+		Tap("CollectionButton");
+		Until(() => Application.loadedLevelName == "CollectionsScreen");
+		Assert.Equal(0, title.Plays + title.Resumes);
+	}
+}
