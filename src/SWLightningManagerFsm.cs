@@ -277,8 +277,8 @@ public class SwLightningManagerFsm : LgFsm
 
 		public override void EnterState()
 		{
-			// The picks below call RemoveAt on this list directly.
-			List<SwEnemyFsm> enemies = SwEnemySpawnerFsm.onlyInstance.GetActiveEnemies();
+			// The picks below call RemoveAt on a copy, so the spawner's live list keeps every enemy.
+			List<SwEnemyFsm> enemies = new List<SwEnemyFsm>(SwEnemySpawnerFsm.onlyInstance.GetActiveEnemies());
 
 			int enemyPicked = 0;
 			targetList.Clear();

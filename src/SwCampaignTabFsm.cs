@@ -289,6 +289,7 @@ public class SwCampaignTabFsm : SwTabFsm
 		{
 			if (this.GetDeltaTimeSinceLastState() > 1.1f)
 			{
+				LgSilentSceneLoader.SceneToLoad = "LevelScene";
 				LgCore.LoadLevel("LoadingScene");
 			}
 		}
@@ -328,6 +329,7 @@ public class SwCampaignTabFsm : SwTabFsm
 
 			if (this.GetDeltaTimeSinceLastState() > 1.0f)
 			{
+				LgSilentSceneLoader.SceneToLoad = "LevelScene";
 				LgCore.LoadLevel("LoadingScene");
 			}
 		}

@@ -647,6 +647,9 @@ public class SwEnemyFlamerFsm : SwEnemyFsm
     SetGroundMoveSpeed();
     SetFloorForUnit();
 
+    // A pooled flamer comes back with a full tank.
+    flamerFuel = 3.1f;
+
     base.Spawn();
   }
 

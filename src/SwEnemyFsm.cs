@@ -297,6 +297,7 @@ public abstract class SwEnemyFsm : SwTouchable, IProjectileTarget
 	public virtual void Spawn ()
 	{
         unitHealth = unitMaxHealth;
+        numThrowsToKill = unitHash.numberOfThrows;
         isDead = false;
         isDying = false;
         // Death and capture states disable the collider, so it must be re-enabled when a pooled
@@ -539,8 +540,8 @@ public abstract class SwEnemyFsm : SwTouchable, IProjectileTarget
      * otherwise, simply throw them back. */
     protected void CheckNumThrowsAndCheckForKill()
     {
-        // The count is decremented on every hard landing. It is reset only when LoadUnitAttributes
-        // runs, not on Spawn.
+        // The count is decremented on every hard landing. Spawn resets it, so a pooled unit comes
+        // back with its full count.
         numThrowsToKill--;
         if (numThrowsToKill > 0)
         {

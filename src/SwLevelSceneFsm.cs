@@ -255,8 +255,8 @@ public class SwLevelSceneFsm : LgFsm, IProjectileTarget
         necroHailFsm = new SwNecroHailStormFsm();
 
         giantManager = new SwGiantFsm(
-            upgradeHash.Giantscliff.Armstrength.GetProperty(SwGameInstance.player.GiantBackStrengthLevel.ToString()).Value,
-            upgradeHash.Giantscliff.Backstrength.GetProperty(SwGameInstance.player.GiantArmStrengthLevel.ToString()).Value,
+            upgradeHash.Giantscliff.Armstrength.GetProperty(SwGameInstance.player.GiantArmStrengthLevel.ToString()).Value,
+            upgradeHash.Giantscliff.Backstrength.GetProperty(SwGameInstance.player.GiantBackStrengthLevel.ToString()).Value,
             SwGameInstance.player.GiantShaleHailUnlocked);
 
         particleHolder.Init();
@@ -1387,6 +1387,7 @@ public class SwLevelSceneFsm : LgFsm, IProjectileTarget
                 // the next scene would start paused.
                 LgCore.SetPaused(false);
                 LgEtceteraWrapper.GetApi().ShowLoadingProgress(true);
+                LgSilentSceneLoader.SceneToLoad = "LevelScene";
                 LgCore.LoadLevel("LoadingScene");
                 handled = true;
             }

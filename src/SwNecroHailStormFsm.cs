@@ -156,9 +156,9 @@ public class SwNecroHailStormFsm : LgFsm {
             SwEnemySpawnerFsm.ApplyAOEDamageToUnitsInArea(mainFsm.effectArea, 4.0f, DamageSource.Spell, true);
           }
         } else if (mainFsm.particleEffect != null){
-          // particleEffect is not cleared after ReturnTicket, so this call repeats every frame
-          // between 5 s and 7 s.
+          // particleEffect is cleared after ReturnTicket, so the ticket is returned once.
           mainFsm.particleEffect.ReturnTicket();
+          mainFsm.particleEffect = null;
         }
       } else {
         mainFsm.SwapState(mainFsm.notReadyState);

@@ -40,7 +40,7 @@ public class SwPersistentFsm : LgPersistentFsm
         LgEtceteraWrapper.onlyInstance.AddListener(this);
         LgW3iPublisherManager.onlyInstance.AddListener(this);
         LgParseManager.onlyInstance.AddListener(this);
-        //MUT
+        LgAdColonyManager.onlyInstance.AddListener(this);
         loadState               = new LoadState(this);
         idleState               = new IdleState(this);
 

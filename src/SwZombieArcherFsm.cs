@@ -222,10 +222,9 @@ public class SwZombieArcherFsm : LgFsm
             }
             else if (SwLevelSceneFsm.onlyInstance.doubleArcherDamageActive)
             {
-                infoToPass = new FriendlyProjectileData(DamageSource.Arrow, arrowDamage, default(Vector3), 0f);
-                // The tripling comes after infoToPass is built, so the projectile still carries
-                // the unmultiplied damage.
+                // Tripled before infoToPass is built, so the projectile carries the gift's damage.
                 arrowDamage *= 3;
+                infoToPass = new FriendlyProjectileData(DamageSource.Arrow, arrowDamage, default(Vector3), 0f);
                 projToFire = SwProjectileManager.onlyInstance.doubleArrowPool;
                 arrowTarget = mainFsm.myCurTargetFsm;
             }

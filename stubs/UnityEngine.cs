@@ -125,7 +125,7 @@ namespace UnityEngine
 			{
 				string level = pendingAdditive;
 				pendingAdditive = null;
-				BuildScene(level);
+				foreach (string one in level.Split('\n')) BuildScene(one);
 				AsyncOperation.FinishAll();
 			}
 		}
@@ -1506,7 +1506,8 @@ namespace UnityEngine
 
 		public static void LoadLevelAdditive(string name)
 		{
-			PlayerLoop.pendingAdditive = name;
+			// Every additive load asked for in a frame is built at its end (names joined by a line break).
+			PlayerLoop.pendingAdditive = PlayerLoop.pendingAdditive == null ? name : PlayerLoop.pendingAdditive + "\n" + name;
 			isLoadingLevel = true;
 		}
 

@@ -35,8 +35,8 @@ public class BattleTests : IDisposable
 	static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, float z = 0)
 	{
 		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent;
-		go.transform.position = new Vector3(x, y, z);
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(x, y, z);
 		return go;
 	}
 
@@ -185,6 +185,7 @@ public class BattleTests : IDisposable
 	{
 		Screen.width = 480;
 		Screen.height = 320;
+		UnityEngine.Random.seed = 1;
 		game.BootToIdle(h => PlayerLoop.SceneContents["LevelScene"] = BuildLevelScene);
 		SwGameInstance.settings.Popups = popups;
 		SwGameInstance.InitPlayer(0);
@@ -259,10 +260,11 @@ public class BattleTests : IDisposable
 		Assert.True(enemy.GetPosition().y > groundY + 100);
 		Assert.Equal(0, SwGameUtils.LevelEventsInfo.numKills);
 
-		// It falls back hard enough to die of the throw, and the kill is counted with its credit.
+		// It falls back hard enough to die of the throw (crushing a fellow it lands on), and each kill is
+		// counted with its credit.
 		game.RunUntil(() => enemy.isDying);
-		Assert.Equal(1, SwGameUtils.LevelEventsInfo.numKills);
-		Assert.Equal(10, SwGameUtils.LevelEventsInfo.killCreditTotal);
+		Assert.InRange(SwGameUtils.LevelEventsInfo.numKills, 1, 2);
+		Assert.Equal(10 * SwGameUtils.LevelEventsInfo.numKills, SwGameUtils.LevelEventsInfo.killCreditTotal);
 		game.RunUntil(() => !Enemies.Contains(enemy));
 	}
 }

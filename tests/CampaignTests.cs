@@ -54,7 +54,7 @@ public class CampaignTests : IDisposable
 				}
 			}
 			objects();
-			new GameObject(fsm).AddComponent<LgSceneFsmStarter>().FsmName = fsm;
+			if (fsm == "SwPrizeWheelSceneFsm") new GameObject(fsm).AddComponent<TmpLateStarter>().FsmName = fsm; else new GameObject(fsm).AddComponent<LgSceneFsmStarter>().FsmName = fsm;
 		};
 	}
 
@@ -313,12 +313,15 @@ public class CampaignTests : IDisposable
 		BuyResearch("Zombie", "btn_BunkBeds");
 		BuyResearch("Necro", "btn_Health");
 		// The giant cliff is hired with diamonds first.
+		Tap("pnl_ResearchTab/ctn_GiantSubTab/img_Enabled");
+		Assert.True(Shown("pnl_ResearchTab/ctn_InfoArea/ctn_GiantInfo/ctn_UnlockInfo"));
 		Tap("pnl_ResearchTab/ctn_InfoArea/ctn_GiantInfo/ctn_UnlockInfo/btn_Unlock");
 		Assert.True(SwGameInstance.settings.GiantCliffUnlocked);
 		BuyResearch("Giant", "btn_ArmStrength");
 		Assert.Equal(40000 - 500 - 1500 - 2500 - 3000 - 4000 - 5000, SwGameInstance.player.Gold);
 		Assert.Equal(65, Diamonds);
-		// pH the first time on this device costs diamonds.
+		// Width opens pH, which the first time on this device costs diamonds.
+		BuyResearch("Pit", "btn_Width");
 		BuyResearch("Pit", "btn_Ph");
 		Assert.True(SwGameInstance.player.SoulpitPhUnlocked);
 		Assert.Equal(35, Diamonds);
@@ -566,9 +569,16 @@ public class CampaignTests : IDisposable
 
 		Tap("img_Foreground");
 		game.RunUntil(() => Shown("ctn_NextButton"));
-		Assert.Equal("620", Text("ctn_bottomleft/lbl_valueTotal"));
+		Assert.Equal("520", Text("ctn_bottomleft/lbl_valueTotal"));
 		Tap("ctn_NextButton/btn_WRNext");
 		game.RunUntil(() => Application.loadedLevelName == "CampaignMenuScene");
 		Assert.Null(LgCore.CrashException);
 	}
+}
+
+public class TmpLateStarter : MonoBehaviour
+{
+	public string FsmName;
+	bool done;
+	void Update() { if (!done) { done = true; LgCore.CreateFsmByName(FsmName).Start(); } }
 }

@@ -191,12 +191,121 @@ public class DmTests : IDisposable
 			El<iGUIButton>(credits, "CreditsBackButton", 0.02f, 0.02f, 40, 40);
 
 			El<iGUIContainer>(root, "FadeContainer");
+			// The portals are hidden until opened.
+			store.GetComponent<iGUIElement>().enabled = false;
+			incentives.GetComponent<iGUIElement>().enabled = false;
+			credits.GetComponent<iGUIElement>().enabled = false;
 			Textures("StoreTexturesParent", "StarsIcon");
 			owner = new GameObject("TitleScreen").AddComponent<TitleOwner>();
 		};
 		LgCore.LoadLevel("TitleScreen");
 		Until(() => owner != null && owner.Fsm != null && owner.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
 		return owner;
+	}
+
+	/// <summary>The collections scene: the card template, the stats panel and the unlockable viewer, with the
+	/// scene's starter; and the two asset scenes (from the bundles) with the card and concept art textures.</summary>
+	void CollectionsScene()
+	{
+		PlayerLoop.SceneContents["CardAssets"] = () => Textures("CardsParent", "Card1", "Card2");
+		PlayerLoop.SceneContents["ConceptArt"] = () => Textures("ConceptArtParent", "ConceptArt1");
+		PlayerLoop.SceneContents["CollectionsScreen"] = () =>
+		{
+			Transform root = Root();
+			El<iGUIButton>(root, "BackButton", 0.02f, 0.02f, 40, 40);
+			El<iGUILabel>(root, "TokenCount", 0.9f, 0.05f, 60, 30);
+			Transform cards = El<iGUIContainer>(root, "CardParent", 0, 0.2f, 0.8f, 0.6f).transform;
+			Transform scroll = El<iGUIScrollView>(cards, "CardScrollView").transform;
+			Transform card = El<iGUIContainer>(scroll, "CardContainer", 0, 0.5f, 300, 400).transform;
+			card.GetComponent<iGUIElement>().enabled = false;
+			El<iGUILabel>(El<iGUIListBox>(card, "DescriptionList").transform, "CardDescription");
+			El<iGUIContainer>(card, "CommonTierContainer").enabled = false;
+			El<iGUIContainer>(card, "RareTierContainer").enabled = false;
+			El<iGUIImage>(card, "CardImage");
+			El<iGUIImage>(cards, "IndicatorLeft", 0, 0.5f, 20, 40);
+			El<iGUIImage>(cards, "IndicatorRight", 1, 0.5f, 20, 40);
+
+			Transform stats = El<iGUIContainer>(root, "StatsContainer", 1, 0, 0.2f, 1).transform;
+			Transform panel = El<iGUIContainer>(stats, "CardInformationPanel").transform;
+			foreach (string label in new[] { "CardTitleLabel", "CardNumberLabel", "UnlockDescriptionLabel", "UnlocksHeader", "PreReqHeader" })
+				El<iGUILabel>(panel, label);
+			El<iGUIButton>(panel, "EnableButton", 0.5f, 0.8f, 80, 30);
+			El<iGUIButton>(panel, "BuyButton", 0.5f, 0.9f, 80, 30);
+			El<iGUIImage>(panel, "UnlockedImage");
+			Transform reqs = El<iGUIContainer>(panel, "CardReqsScroll").transform;
+			for (int i = 1; i <= 3; i++)
+			{
+				Transform req = El<iGUIContainer>(reqs, i + "-ReqContainer").transform;
+				El<iGUILabel>(req, "CardReqsLabel");
+				El<iGUIImage>(req, "Checkmark");
+			}
+
+			Transform unlockable = El<iGUIContainer>(root, "UnlockableContainer").transform;
+			unlockable.GetComponent<iGUIElement>().enabled = false;
+			El<iGUIImage>(El<iGUIScrollView>(unlockable, "UnlockableScroll").transform, "ImageAsset");
+			El<iGUIButton>(unlockable, "BackButton", 0.02f, 0.02f, 40, 40);
+			El<iGUIContainer>(root, "FadeContainer");
+			Starter("DmCollectionsScreenFsm");
+		};
+		LgCore.LoadLevel("CollectionsScreen");
+	}
+
+	/// <summary>The shown card of the collections: the stats panel's title.</summary>
+	static string ShownCard()
+	{
+		return LgiGUIManager.GetElement<iGUILabel>("CardTitleLabel").label.text;
+	}
+
+	/// <summary>The player swipes the cards to the left, over the card area, with a finger (the mouse).</summary>
+	void SwipeToTheNextCard()
+	{
+		Input.mousePosition = new Vector3(600, 240, 0);
+		Input.SetMouseButton(0, true);
+		game.Frames(1);
+		for (int i = 0; i < 8; i++)
+		{
+			Input.mousePosition -= new Vector3(50, 0, 0);
+			game.Frames(1);
+		}
+		Input.SetMouseButton(0, false);
+		game.Frames(1);
+	}
+
+	static LgParseListener Java
+	{
+		get { return GameObject.Find("LgParseListener").GetComponent<LgParseListener>(); }
+	}
+
+	/// <summary>The device's Parse side: the plugin's init answer, then a Facebook session linked with the Parse
+	/// user (reported outside a login request, as a kept session is).</summary>
+	static void ParseLogsIn()
+	{
+		Java.initSuccess("{\"objectId\":\"user1\",\"sessionToken\":\"session1\"}");
+		Java.loginSuccess("{\"accessToken\":\"token1\",\"fromEpochExpiration\":\"2000000000\",\"linkedWithParse\":\"true\",\"objectId\":\"user1\"}");
+	}
+
+	/// <summary>The Java side answers the request for the user object.</summary>
+	void JavaSendsUser(string json)
+	{
+		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.GetUserJsonState);
+		Java.jsonGetSuccess(json);
+	}
+
+	void JavaSaves(bool ok)
+	{
+		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.SaveUserJsonState);
+		if (ok) Java.jsonSaveSuccess(string.Empty);
+		else Java.jsonSaveFailed("network down");
+	}
+
+	/// <summary>Login, the fetch that readies the user FSM, and the launch's sync (fetch, then save).</summary>
+	void SyncParseUser(string user)
+	{
+		ParseLogsIn();
+		JavaSendsUser(user);
+		JavaSendsUser(user);
+		JavaSaves(true);
+		Until(DmParseUserFsm.IsReady);
 	}
 
 	static void Tap(string name)
@@ -427,5 +536,33 @@ public class DmTests : IDisposable
 		Tap("CollectionButton");
 		Until(() => Application.loadedLevelName == "CollectionsScreen");
 		Assert.Equal(0, title.Plays + title.Resumes);
+	}
+
+	[Fact]
+	public void CollectionsBuyACardWithEnoughStars()
+	{
+		BootDm(Message()); // online: a buy needs the server
+		SyncParseUser("{\"objectId\":\"user1\",\"Stars\":150}");
+		Assert.Equal(150, DmInstanceData.data.Stars);
+
+		CollectionsScene();
+		Until(() => PopupText() == "Collect cards by reading and with stars.");
+		AnswerPopup(true);
+		Assert.Equal("First Card", ShownCard());
+		Assert.False(Shown("BuyButton")); // the free card is owned
+
+		SwipeToTheNextCard();
+		Until(() => ShownCard() == "Second Card");
+		iGUIButton buy = LgiGUIManager.GetElement<iGUIButton>("BuyButton");
+		Assert.True(buy.enabled);
+		Assert.Equal("x100 BUY", buy.label.text);
+
+		buy.Tap();
+		JavaSendsUser("{\"objectId\":\"user1\",\"Stars\":150}");
+		JavaSaves(true);
+		Until(() => PopupText() == "Card unlocked!");
+		Assert.Equal(50, DmInstanceData.data.Stars);
+		Assert.True(DmInstanceData.data.GetUserFlag("FlagDmCard2"));
+		Assert.False(buy.enabled);
 	}
 }

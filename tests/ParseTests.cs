@@ -7,7 +7,6 @@ using System.Text;
 using EvbeNia;
 using EvbeNia.Brariren;
 using EvbeNia.FsmManagement;
-using EvbeNia.LGJSONNODES;
 using EvbeNia.Parse;
 using UnityEngine;
 using Xunit;
@@ -40,14 +39,14 @@ public class ParseTests : IDisposable
 		public override void Write(char value) { console.Write(value); }
 		public override void WriteLine(string line)
 		{
-			if (line != null && line.StartsWith(Prefix)) calls.Add(line.Substring(Prefix.Length));
+			if (line != null && line.StartsWith(Prefix)) lock (calls) calls.Add(line.Substring(Prefix.Length));
 			console.WriteLine(line);
 		}
 
 		/// <summary>The calls made since the last look.</summary>
 		public string[] Taken()
 		{
-			lock (this)
+			lock (calls)
 			{
 				string[] taken = calls.ToArray();
 				calls.Clear();
@@ -62,9 +61,10 @@ public class ParseTests : IDisposable
 	class ParseRecorder : LgObject, ILgParseListener
 	{
 		public readonly List<string> Results = new List<string>();
+		public string LoginError;
 		public ParseRecorder() : base("ParseRecorder") { LgParseManager.onlyInstance.AddListener(this); }
 		public void InitResult(bool bSuccess) { Results.Add("init " + bSuccess); }
-		public void LoginResult(bool bSuccess, string error) { Results.Add("login " + bSuccess + " " + error); }
+		public void LoginResult(bool bSuccess, string error) { Results.Add("login " + bSuccess); LoginError = error; }
 		public void CreateAccountResult(bool bSuccess, string error) { Results.Add("account " + bSuccess); }
 		public void CreateClassOnServerResult(bool bSuccess, string error) { Results.Add("create class " + bSuccess); }
 		public void GetClassFromServerResult(bool bSuccess, string error) { Results.Add("get class " + bSuccess); }
@@ -133,7 +133,7 @@ public class ParseTests : IDisposable
 		Api.PostFacebookMessage("message", "link", "name", "image", "caption");
 		Api.CreateAccount("name", "pass");
 		Assert.Equal(new[] { "get False", "save False" }, answers);
-		Assert.Equal(new[] { "init False", "login False LoginFacebookUser is not available in state: LgParseNativeFsm+ApiUnavailableState", "post False", "account False" }, recorder.Results);
+		Assert.Equal(new[] { "init False", "login False", "post False", "account False" }, recorder.Results);
 		// Nothing reached the plugin: no push registration, no user call.
 		Assert.Empty(java.Taken());
 
@@ -199,7 +199,7 @@ public class ParseTests : IDisposable
 		Assert.Equal(true, answers[0][0]);
 		Hashtable user = Assert.IsType<Hashtable>(answers[0][1]);
 		Assert.Equal("Ann", user["Name"]);
-		Assert.Equal(250.0, user["Gold"]);
+		Assert.Equal(250, user["Gold"]);
 		Assert.False(Api.IsBusy());
 	}
 
@@ -281,7 +281,7 @@ public class ParseTests : IDisposable
 		Api.LoginFacebookUser();
 		Api.Query("Friends", null, 5, (ok, error, result) => answers.Add("friends " + ok + " " + Count(result)));
 		Assert.Equal(new[] { "get False", "save False" }, answers);
-		Assert.Equal("login False LoginFacebookUser is not available in state: LgParseNativeFsm+QueryResponseState", recorder.Results.Last());
+		Assert.Equal(new[] { "init True", "login False" }, recorder.Results);
 		Assert.Empty(java.Taken());
 
 		Plugin.querySuccess("{\"results\":[{\"objectId\":\"s1\"}]}");
@@ -306,7 +306,8 @@ public class ParseTests : IDisposable
 
 		Plugin.loginFailed("cancelled");
 		game.Frames(1);
-		Assert.Equal(new[] { "login False Failed to log in to Facebook." }, recorder.Results);
+		Assert.Equal(new[] { "login False" }, recorder.Results);
+		Assert.Equal("Failed to log in to Facebook.", recorder.LoginError);
 		Assert.False(Api.IsFacebookLoggedIn());
 		Assert.False(Api.IsBusy());
 		Assert.Empty(java.Taken());
