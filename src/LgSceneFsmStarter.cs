@@ -3,15 +3,24 @@ using EvbeNia;
 using EvbeNia.FsmManagement;
 
 /// <summary>
-/// The scene component that starts a scene's FSM: it names the FSM class, and on Start creates it by
-/// name and starts it. The FSM lives until the scene unloads.
+/// The scene component that starts a scene's FSM: it names the FSM class, and creates it by name and
+/// starts it on its first update. That comes after the core's first update in the new scene, which
+/// refreshes the scene's assets (materials, textures, sounds) that FSMs look up when they start.
 /// </summary>
 public class LgSceneFsmStarter : MonoBehaviour
 {
 	public string FsmName = string.Empty;
 
-	void Start()
+	private bool bStarted = false;
+
+	void Update()
 	{
+		if (bStarted)
+		{
+			return;
+		}
+		bStarted = true;
+
 		LgFsm sceneFsm = LgCore.CreateFsmByName(FsmName);
 		if (sceneFsm != null)
 		{

@@ -36,11 +36,15 @@ namespace iGUI
 			onCreate();
 		}
 
-		/// <summary>A clone gets its own label, as Instantiate copies serialized fields.</summary>
+		/// <summary>A clone gets its own label, as Instantiate copies serialized fields, and no callbacks, which
+		/// are not serialized.</summary>
 		internal override void OnCloned(Component original)
 		{
 			base.OnCloned(original);
 			label = new GUIContent(label.text, label.image) { tooltip = label.tooltip };
+			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(this, null);
 		}
 
 		public virtual void onCreate()

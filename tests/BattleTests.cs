@@ -92,7 +92,7 @@ public class BattleTests : IDisposable
 		foreach (string s in new[] { "Moon", "Castle", "AllyPools", "LightningPool", "GiantParent", "ZombieArcherParent", "NecroParent", "ReaperParent" })
 			Obj(s);
 		Obj("SoulShardPool", null, -far, -far);
-		GameObject plane = Obj("SimplePlane", null, far, far);
+		GameObject plane = Obj("SimplePlane");
 		plane.AddComponent<MeshFilter>();
 		plane.AddComponent<MeshRenderer>();
 		GameObject orbs = Obj("SpellOrbs");
@@ -181,13 +181,14 @@ public class BattleTests : IDisposable
 
 	/// <summary>Boots, starts the player's game in slot 0 at a level as the campaign does, and loads the level
 	/// scene; the player set-up runs on the fresh player before the level loads.</summary>
-	void StartLevel(int level, Action<SwDataPlayer> setUp = null, bool popups = false)
+	void StartLevel(int level, Action<SwDataPlayer> setUp = null, bool popups = false, Action<SwDataSettings> setUpSettings = null)
 	{
 		Screen.width = 480;
 		Screen.height = 320;
 		UnityEngine.Random.seed = 1;
 		game.BootToIdle(h => PlayerLoop.SceneContents["LevelScene"] = BuildLevelScene);
 		SwGameInstance.settings.Popups = popups;
+		if (setUpSettings != null) setUpSettings(SwGameInstance.settings);
 		SwGameInstance.InitPlayer(0);
 		SwGameInstance.player.CurrentLevel = level;
 		if (setUp != null) setUp(SwGameInstance.player);
@@ -201,6 +202,27 @@ public class BattleTests : IDisposable
 	static List<SwEnemyFsm> Enemies { get { return SwEnemySpawnerFsm.onlyInstance.GetActiveEnemies(); } }
 
 	static T Element<T>(string name) where T : Component { return LgiGUIManager.GetElement<T>(name); }
+
+	/// <summary>True while the named particle pool has an effect out (shown where it was asked for).</summary>
+	static bool Playing(string pool)
+	{
+		return GameObject.Find(pool).transform.Cast<Transform>().Any(t => t.gameObject.activeSelf);
+	}
+
+	static bool Shows(string name) { return GameObject.Find(name).GetComponent<MeshRenderer>().enabled; }
+
+	/// <summary>Waits until the HUD button is ready, taps it, and returns the share of the mana bar it took.</summary>
+	float CastSpell(SwGlobals.Spellbook book, string spell)
+	{
+		game.RunUntil(() => SwHudFsm.GetReadyStateByName(spell + "Spell"));
+		iGUIProgressBar mana = Element<iGUIProgressBar>("pgb_NecroManaFill");
+		float before = mana.value;
+		iGUIContainer button = LgiGUIManager.GetElement<iGUIContainer>("ctn_Spell" + spell, Element<iGUIContainer>("ctn_" + book));
+		LgiGUIManager.GetElement<iGUIImage>("img_SpellActive", button).Tap();
+		game.Frames(5);
+		Assert.False(SwHudFsm.GetReadyStateByName(spell + "Spell"));
+		return before - mana.value;
+	}
 
 	/// <summary>A finger put down on a world point, moved a step each frame, and lifted.</summary>
 	void Fling(Vector3 world, Vector2 step, int moves)
@@ -266,5 +288,407 @@ public class BattleTests : IDisposable
 		Assert.InRange(SwGameUtils.LevelEventsInfo.numKills, 1, 2);
 		Assert.Equal(10 * SwGameUtils.LevelEventsInfo.numKills, SwGameUtils.LevelEventsInfo.killCreditTotal);
 		game.RunUntil(() => !Enemies.Contains(enemy));
+	}
+
+	/// <summary>A necromancer with the book at level 16, his mana filling at its fastest, a stout wall and archers.</summary>
+	void StartWithNecromancer(SwGlobals.Spellbook book)
+	{
+		StartLevel(16, p => { p.Wizard = true; p.EquippedSpellbook = book; p.NecroWillpowerLevel = 3; p.WallHealthLevel = 4; p.Archers = 5; });
+	}
+
+	[Theory]
+	[InlineData(SwGlobals.Spellbook.BookOfTheDead)]
+	[InlineData(SwGlobals.Spellbook.BookOfIce)]
+	[InlineData(SwGlobals.Spellbook.BookOfThunder)]
+	[InlineData(SwGlobals.Spellbook.BookOfWind)]
+	public void ThePushbackSpellOfEachBookReachesItsEffectAndCostsItsMana(SwGlobals.Spellbook book)
+	{
+		StartWithNecromancer(book);
+		Assert.InRange(CastSpell(book, "Pushback"), 0.39f, 0.41f);
+		switch (book)
+		{
+			case SwGlobals.Spellbook.BookOfTheDead:
+				Assert.True(Shows("WallofBone") && SwLevelSceneFsm.blockerIsPresent);
+				break;
+			case SwGlobals.Spellbook.BookOfIce:
+				Assert.True(Shows("IceWall") && Level.iceWallActive);
+				break;
+			case SwGlobals.Spellbook.BookOfThunder:
+				Assert.True(Playing("UpdraftParticles"));
+				break;
+			case SwGlobals.Spellbook.BookOfWind:
+				Assert.True(Playing("WindWallParticles"));
+				break;
+		}
+	}
+
+	[Fact]
+	public void TheBoltOrbDraggedOntoAnEnemyStrikesItAndCostsItsMana()
+	{
+		StartWithNecromancer(SwGlobals.Spellbook.BookOfTheDead);
+		game.RunUntil(() => SwNecroBoltFsm.onlyInstance.GetCurrentStateName().EndsWith("IdleState") && Enemies.Any(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200));
+		SwEnemyFsm target = Enemies.First(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200);
+		float mana = Element<iGUIProgressBar>("pgb_NecroManaFill").value;
+
+		// The orb waits by the tower; the finger takes it down past the cast line onto the enemy.
+		Vector2 orb = new Vector2(SwNecroBoltFsm.ORB_HOME_X + 240, SwNecroBoltFsm.ORB_HOME_Y + 160);
+		Input.SetTouches(new Touch { position = orb, phase = TouchPhase.Began });
+		game.Frames(1);
+		Input.SetTouches(new Touch { position = new Vector2(target.GetPosition().x + 240, 160 + SwNecroBoltFsm.ORB_Y_CAST - 5), phase = TouchPhase.Moved });
+		game.Frames(5);
+		Input.SetTouches();
+		Assert.True(target.isDead);
+		Assert.Contains(GameObject.Find("LightningPool").GetComponentsInChildren<LineRenderer>(), r => r.enabled);
+		Assert.InRange(mana - Element<iGUIProgressBar>("pgb_NecroManaFill").value, 0.59f, 0.61f);
+		Assert.False(SwHudFsm.GetReadyStateByName("BoltSpell"));
+	}
+
+	[Theory]
+	[InlineData(SwGlobals.Spellbook.BookOfTheDead)]
+	[InlineData(SwGlobals.Spellbook.BookOfIce)]
+	[InlineData(SwGlobals.Spellbook.BookOfThunder)]
+	[InlineData(SwGlobals.Spellbook.BookOfWind)]
+	public void TheUltimateSpellOfEachBookReachesItsEffectAndCostsItsMana(SwGlobals.Spellbook book)
+	{
+		StartWithNecromancer(book);
+		game.RunUntil(() => Enemies.Count > 0 && SwHudFsm.GetReadyStateByName("UltimateSpell"));
+		int enemies = Enemies.Count;
+		Assert.InRange(CastSpell(book, "Ultimate"), 0.99f, 1.01f);
+		switch (book)
+		{
+			case SwGlobals.Spellbook.BookOfTheDead:
+				Assert.True(Playing("PlagueEffectParticles"));
+				break;
+			case SwGlobals.Spellbook.BookOfIce:
+				Assert.True(Shows("HailStormSheet") && Playing("BlizzardEffectParticles") && Level.hailStormActive);
+				break;
+			case SwGlobals.Spellbook.BookOfThunder:
+				// The chain picks its targets without taking them off the field.
+				Assert.True(Enemies.Count == enemies && Playing("ChainLightning"));
+				break;
+			case SwGlobals.Spellbook.BookOfWind:
+				Assert.True(Playing("ChainLightning"));
+				break;
+		}
+	}
+
+	/// <summary>Level 16 with every lab and boneyard power bought, 20 souls, five archers and a stout wall.</summary>
+	void StartWithPowers(Action<SwDataPlayer> more = null)
+	{
+		StartLevel(16, p =>
+		{
+			p.Souls = 20;
+			p.Archers = 5;
+			p.WallHealthLevel = 4;
+			p.BoneyardPukeUnlocked = true;
+			p.LabGhouglueLevel = 1;
+			p.LabSoulbombLevel = 1;
+			p.LabSoulstormUnlocked = true;
+			if (more != null) more(p);
+		});
+	}
+
+	static int Souls { get { return SwGameUtils.LevelEventsInfo.currentSouls; } }
+
+	static void TapPower(string power) { Element<iGUIImage>("img_Power" + power + "Avail").Tap(); }
+
+	[Fact]
+	public void TheReaperIsSummonedForFiveSoulsAndCutsDownEnemies()
+	{
+		StartWithPowers(p => p.Archers = 0);
+		Assert.Equal("20/25", Element<iGUILabel>("lbl_SoulCount").label.text);
+		TapPower("Reaper");
+		game.Frames(2);
+		Assert.Equal(15, Souls);
+		Assert.Equal("15/25", Element<iGUILabel>("lbl_SoulCount").label.text);
+		Assert.NotNull(GameObject.Find("ReaperParent/SW_Sprite_Reaper(Clone)"));
+		Assert.True(SwLevelSceneFsm.blockerIsPresent);
+		// With no archers on the wall, it is the reaper walking out that cuts the first ones down.
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numKills > 0);
+	}
+
+	[Fact]
+	public void TheArchersPukeForFiveSoulsOnTheEnemiesBeforeTheWall()
+	{
+		StartWithPowers();
+		game.RunUntil(() => Enemies.Any(e => e.GetPosition().x < 0));
+		TapPower("Puke");
+		game.Frames(2);
+		Assert.Equal(15, Souls);
+		Assert.True(Playing("ZombiePukeParticles"));
+	}
+
+	[Fact]
+	public void TheSkeletonCrewMendsTheWallForFiveSouls()
+	{
+		StartWithPowers();
+		float health = SwGameUtils.LevelEventsInfo.health;
+		TapPower("SkelCrew");
+		game.Frames(50);
+		Assert.Equal(15, Souls);
+		// Level 1 glue mends 30 a second, for five seconds; no enemy has reached the wall yet.
+		Assert.InRange(SwGameUtils.LevelEventsInfo.health - health, 28f, 32f);
+		game.Frames(250);
+		Assert.InRange(SwGameUtils.LevelEventsInfo.health - health, 148f, 153f);
+	}
+
+	[Fact]
+	public void TheSoulBombIsReleasedForItsSoulsAndBlowsUpOnTheSecondTap()
+	{
+		StartWithPowers(p => p.Archers = 0);
+		game.RunUntil(() => Enemies.Any(e => e.GetPosition().x < 150));
+		TapPower("Soulbomb");
+		game.Frames(2);
+		Assert.Equal(20 - SwGameUtils.curSoulBombSoulCost, Souls);
+		Assert.Equal(5, SwGameUtils.curSoulBombSoulCost);
+
+		// The first bomb of the game stops play to tell how it is set off.
+		iGUIContainer info = Element<iGUIContainer>("InfoPopup");
+		Assert.True(LgCore.IsPaused() && info.enabled);
+		LgiGUIManager.GetElement<iGUIButton>("btn_Okay", info).Tap();
+		game.Frames(2);
+		Assert.False(LgCore.IsPaused());
+
+		Transform bomb = GameObject.Find("AnimationParent/SoulBomb(Clone)").transform;
+		SwEnemyFsm target = Enemies.First(e => e.GetPosition().x < 150);
+		game.RunUntil(() => Math.Abs(bomb.position.x - target.GetPosition().x) < 20);
+		TapPower("Soulbomb");
+		game.Frames(3);
+		Assert.True(target.isDead);
+		Assert.Equal(15, Souls);
+	}
+
+	[Fact]
+	public void TheSoulStormStrikesTheWholeFieldOnceAndItsShardsMakeSouls()
+	{
+		StartWithPowers(p => p.Archers = 0);
+		game.RunUntil(() => Enemies.Count >= 4);
+		TapPower("Soulstorm");
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numKills >= 3);
+		Assert.Equal(20, Souls);
+		Assert.False(Element<iGUIImage>("img_PowerSoulstormAvail").enabled);
+
+		// Each dead enemy leaves a soul shard rising from where it fell; three tapped shards make one soul.
+		game.Frames(25);
+		Transform[] shards = GameObject.Find("SoulShardPool").transform.Cast<Transform>().Where(t => t.localPosition != Vector3.zero).ToArray();
+		Assert.True(shards.Length >= 3);
+		foreach (Transform shard in shards.Take(3))
+		{
+			Input.SetTouches(new Touch { position = new Vector2(shard.position.x + 240, shard.position.y + 160), phase = TouchPhase.Began });
+			game.Frames(1);
+			Input.SetTouches();
+			game.Frames(1);
+		}
+		Assert.Equal(21, Souls);
+	}
+
+	/// <summary>True while one of the pool's projectiles is away from its parking place.</summary>
+	static bool InFlight(string pool)
+	{
+		return GameObject.Find(pool).transform.Cast<Transform>().Any(t => t.localPosition != Vector3.zero);
+	}
+
+	[Fact]
+	public void TheGiftButtonFiresItsGiftOnce()
+	{
+		StartWithPowers(p => p.CurrentGift = SwPrizeWheelSceneFsm.GiftType.GIFT_BLOOD_BATH);
+		Element<iGUIImage>("img_Gift").Tap();
+		game.Frames(2);
+		Assert.True(Level.soulVoidActive && Shows("AutumnSky") && SwGameUtils.LevelEventsInfo.anySpecialUsed);
+		Assert.False(Element<iGUIContainer>("ctn_GiftButton").enabled);
+
+		// While the soul void lasts, powers cost nothing.
+		TapPower("Reaper");
+		game.Frames(2);
+		Assert.Equal(20, Souls);
+	}
+
+	[Fact]
+	public void ArchersAndTheGiantFightFromTheWall()
+	{
+		StartLevel(20, p => { p.Archers = 3; p.WallHealthLevel = 4; }, setUpSettings: s => s.GiantCliffUnlocked = true);
+		Assert.Equal(3, GameObject.Find("ZombieArcherParent").transform.childCount);
+		Assert.NotNull(GameObject.Find("GiantParent/SW_Sprite_Giant(Clone)"));
+		game.RunUntil(() => InFlight("ArrowPool"));
+		game.RunUntil(() => InFlight("RockPool"));
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numKills > 0);
+	}
+
+	[Fact]
+	public void TheWallTakesDamageAndShowsIt()
+	{
+		StartLevel(1);
+		Material front = GameObject.Find("WallFront").GetComponent<MeshRenderer>().material;
+		Assert.Equal("wall_level1b_tex", front.mainTexture.name);
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.health < 1000f);
+		Assert.Equal(1f - SwGameUtils.LevelEventsInfo.health / 1000f, Element<iGUIImage>("img_HealthIndicator").positionAndSize.width, 3);
+		game.RunUntil(() => Element<iGUIImage>("img_HealthTowers").image != null);
+		Assert.Equal("wall_level1_hit_tex", Element<iGUIImage>("img_HealthTowers").image.name);
+
+		// Below three quarters of its health the wall shows its first damage.
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.health < 750f);
+		game.Frames(2);
+		Assert.Equal("wall_level1bdamage1_tex", front.mainTexture.name);
+	}
+
+	[Theory]
+	[InlineData(1, "WarReportScene", false)]
+	[InlineData(19, "PrizeWheelScene", true)]
+	public void WinningFliesTheCastleAwayAndLoadsTheSpoils(int level, string spoils, bool tapDuringTheFlight)
+	{
+		// Five archers with flaming arrows drawn at the fastest, on the strongest wall, win it alone.
+		StartLevel(level, p => { p.Archers = 5; p.BoneyardDrawspeedLevel = 3; p.WallHealthLevel = 5; },
+			setUpSettings: s => s.BoneyardFlamingArrowsUnlocked = true);
+		game.RunUntil(() => InState("EndGameAnimState"), 20000);
+		Assert.True(SwGameUtils.LevelEventsInfo.health > 1000f);
+		Assert.True(SwEnemySpawnerFsm.onlyInstance.IsInAllSpawnedState());
+		Assert.Empty(Enemies);
+		Assert.True(SwLevelSceneFsm.endOfLevel);
+
+		if (tapDuringTheFlight)
+		{
+			game.Frames(20);
+			Input.SetTouches(new Touch { position = new Vector2(240, 160), phase = TouchPhase.Began });
+		}
+		else
+		{
+			game.RunUntil(() => InState("VictoryState"));
+			Assert.True(SwFlyingCastleFsm.onlyInstance.completed);
+			Assert.True(Element<iGUIContainer>("ctn_Victory").enabled);
+		}
+		game.RunUntil(() => Application.loadedLevelName == spoils);
+	}
+
+	[Fact]
+	public void LosingTheWallOffersARebuildFromTheSave()
+	{
+		StartLevel(5);
+		SwDataPlayer playing = SwGameInstance.player;
+		Assert.True(playing.labAvailable);
+		game.RunUntil(() => InState("DefeatState"), 10000);
+		Assert.True(SwGameUtils.LevelEventsInfo.health <= 0);
+		iGUIContainer defeat = Element<iGUIContainer>("ctn_Defeat");
+		Assert.True(defeat.enabled);
+		iGUIButton rebuild = LgiGUIManager.GetElement<iGUIButton>("btn_Rebuild", defeat);
+		Assert.True(rebuild.enabled);
+
+		rebuild.Tap();
+		game.Frames(2);
+		Assert.Equal("CampaignMenuScene", Application.loadedLevelName);
+		// The player is read again from the slot as it was saved before the battle.
+		Assert.NotSame(playing, SwGameInstance.player);
+		Assert.Equal(5, SwGameInstance.player.CurrentLevel);
+		Assert.False(SwGameInstance.player.labAvailable);
+	}
+
+	[Fact]
+	public void PauseStopsTheBattleUntilResumed()
+	{
+		StartLevel(1);
+		game.RunUntil(() => Enemies.Count > 0 && Enemies[0].GetPosition().x < 240);
+		SwEnemyFsm enemy = Enemies[0];
+
+		Element<iGUIButton>("btn_Pause").Tap();
+		game.Frames(2);
+		Assert.True(LgCore.IsPaused() && Element<iGUIContainer>("PausePopup").enabled);
+		Vector3 at = enemy.GetPosition();
+		game.Frames(100);
+		Assert.Equal(at, enemy.GetPosition());
+
+		LgiGUIManager.GetElement<iGUIButton>("btn_Resume", Element<iGUIContainer>("PausePopup")).Tap();
+		game.Frames(10);
+		Assert.False(LgCore.IsPaused() || Element<iGUIContainer>("PausePopup").enabled);
+		Assert.True(enemy.GetPosition().x < at.x);
+
+		// The device sending the game to the background pauses it as well.
+		PlayerLoop.Pause(true);
+		game.Frames(2);
+		Assert.True(LgCore.IsPaused() && InState("PausedState"));
+	}
+
+	// ------------------------------------------------------------------
+	// The rules the battle rests on
+	// ------------------------------------------------------------------
+
+	[Theory]
+	[InlineData(SwGlobals.LevelDifficulty.Easy, 1, 10.075f)]
+	[InlineData(SwGlobals.LevelDifficulty.Medium, 1, 10.2f)]
+	[InlineData(SwGlobals.LevelDifficulty.Hard, 1, 10.45f)]
+	[InlineData(SwGlobals.LevelDifficulty.Medium, 3, 10.6f)]
+	public void EnemiesHitHarderWithTheDifficultyAndTheLevel(SwGlobals.LevelDifficulty difficulty, int level, float blow)
+	{
+		// A weaponless unit's blow is 10, plus the difficulty's damage factor times its level multiplier per level.
+		StartLevel(level, p => p.Difficulty = difficulty);
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.health < 1000f);
+		float lost = 1000f - SwGameUtils.LevelEventsInfo.health;
+		Assert.True(Math.Abs(lost - blow) < 0.01f || Math.Abs(lost - 2 * blow) < 0.01f, "lost " + lost);
+	}
+
+	/// <summary>Takes an enemy up by a finger and lets it go, without a swing, above the world point.</summary>
+	void Drop(SwEnemyFsm enemy, float x)
+	{
+		Vector3 from = enemy.GetPosition();
+		Input.SetTouches(new Touch { position = new Vector2(from.x + 240, from.y + 160), phase = TouchPhase.Began });
+		game.Frames(1);
+		Input.SetTouches(new Touch { position = new Vector2(x + 240, from.y + 200), phase = TouchPhase.Moved });
+		game.Frames(2);
+		Input.SetTouches(new Touch { position = new Vector2(x + 240, from.y + 200), phase = TouchPhase.Ended });
+		game.Frames(1);
+	}
+
+	[Fact]
+	public void TheSoulPitTakesAsManyAtOnceAsItIsWideAndHoldsAsManySoulsAsItIsDeep()
+	{
+		// Unupgraded, the pit is two enemies wide and 25 souls deep; it sits at x 60..140.
+		StartLevel(3, p => p.Souls = 22);
+		game.RunUntil(() => SwEnemySpawnerFsm.onlyInstance.IsInAllSpawnedState() && Enemies.Count(e => e.GetPosition().x < 230) >= 3);
+		SwEnemyFsm[] three = Enemies.Where(e => e.GetPosition().x < 230).Take(3).ToArray();
+		foreach (SwEnemyFsm enemy in three) Drop(enemy, 100);
+		game.Frames(30);
+		Assert.EndsWith("CaptureState", three[0].GetCurrentStateName());
+		Assert.EndsWith("CaptureState", three[1].GetCurrentStateName());
+		Assert.DoesNotContain("Capture", three[2].GetCurrentStateName());
+
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numSoulCaps == 2);
+		Assert.Equal(24, Souls);
+		Assert.Equal("24/25", Element<iGUILabel>("lbl_SoulCount").label.text);
+
+		// One more soul fills it; the next enemy dropped in is refused and the soul count flashes red.
+		SwEnemyFsm fourth = Enemies.First(e => !e.isDying && e.GetCurrentStateName().EndsWith("ChargingState"));
+		Drop(fourth, 100);
+		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numSoulCaps == 3);
+		Assert.Equal(25, Souls);
+		SwEnemyFsm fifth = Enemies.First(e => !e.isDying && e.GetCurrentStateName().EndsWith("ChargingState"));
+		Drop(fifth, 100);
+		game.Frames(30);
+		Assert.DoesNotContain("Capture", fifth.GetCurrentStateName());
+		Assert.Equal(25, Souls);
+		Assert.Equal(new Color(1, 0, 0, 1), Element<iGUILabel>("lbl_SoulCount").color);
+	}
+
+	[Fact]
+	public void WavesComeAfterTheirPaddingAndSubWavesAfterTheirInterval()
+	{
+		// Level 1: wave 1 is one sub-wave of 2; wave 2 comes 5 s of padding plus wave 1's 2 s interval later,
+		// as 2 then 1 two seconds apart.
+		StartLevel(1);
+		List<float> times = new List<float>();
+		List<int> counts = new List<int>();
+		int spawned = 0;
+		while (!SwEnemySpawnerFsm.onlyInstance.IsInAllSpawnedState() || spawned < 5)
+		{
+			int now = Enemies.Count;
+			if (now != spawned)
+			{
+				times.Add(Time.time);
+				counts.Add(now - spawned);
+				spawned = now;
+			}
+			game.Frames(1);
+			Assert.True(times.Count == 0 || Time.time - times[0] < 30f);
+		}
+		Assert.Equal(new[] { 2, 2, 1 }, counts);
+		Assert.InRange(times[1] - times[0], 7f, 7.1f);
+		Assert.InRange(times[2] - times[1], 2f, 2.1f);
 	}
 }

@@ -25,7 +25,6 @@ public class CampaignTests : IDisposable
 		Resources.Folder = resourcesFolder;
 		Screen.width = screenWidth;
 		Screen.height = screenHeight;
-		Input.SetTouches();
 		game.Dispose();
 	}
 
@@ -54,7 +53,7 @@ public class CampaignTests : IDisposable
 				}
 			}
 			objects();
-			if (fsm == "SwPrizeWheelSceneFsm") new GameObject(fsm).AddComponent<TmpLateStarter>().FsmName = fsm; else new GameObject(fsm).AddComponent<LgSceneFsmStarter>().FsmName = fsm;
+			new GameObject(fsm).AddComponent<LgSceneFsmStarter>().FsmName = fsm;
 		};
 	}
 
@@ -377,7 +376,7 @@ public class CampaignTests : IDisposable
 		Tap("ctn_BookOfDead/ctn_Equip/btn_BookEquip");
 		Assert.Equal(SwGlobals.Spellbook.BookOfTheDead, SwGameInstance.player.EquippedSpellbook);
 
-		// The book stays bought on this device, and its page now offers to equip it.
+		// The book stays bought on this device.
 		game.Restart(h => { CampaignMenu(); PrizeWheel(); WarReport(); });
 		Assert.True(SwGameInstance.settings.BookOfIceUnlocked);
 		Assert.Equal(10, Diamonds);
@@ -425,7 +424,13 @@ public class CampaignTests : IDisposable
 		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, server.Url);
 		try { Boot(5, gold, 40); }
 		finally { Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, null); }
-		game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+		// Frames take no real time; the answer does, and a long wait in game time counts as offline.
+		for (int i = 0; i < 2000 && LgOnlineManager.IsWaitingResponse(); i++)
+		{
+			Thread.Sleep(2);
+			game.Frames(1);
+		}
+		Assert.True(LgOnlineManager.IsOnline());
 		ToCampaign();
 		OpenTab("chk_StoreTab");
 	}
@@ -458,7 +463,15 @@ public class CampaignTests : IDisposable
 			Assert.Equal("Error", EtceteraAndroidBinding.TestOpenAlert.title);
 			Assert.Equal(190, Diamonds);
 
+			// The diamonds and the count of purchases are saved with the purchase.
+			game.Restart(h => { CampaignMenu(); PrizeWheel(); WarReport(); });
+			Assert.Equal(190, Diamonds);
+			Assert.Equal(1, SwGameInstance.settings.PurchasesMade);
+
 			// Diamonds for gold and for souls, each confirmed; the gold and souls go straight into the save.
+			SwGameInstance.InitPlayer(0);
+			ToCampaign();
+			OpenTab("chk_StoreTab");
 			Tap("pnl_StoreTab/ctn_GoldSubTab/img_Enabled");
 			Tap("pnl_StoreTab/ctn_InfoArea/ctn_GoldInfo/btn_CoinOfferB");
 			Assert.True(Shown("ConfirmationPopup"));
@@ -471,10 +484,6 @@ public class CampaignTests : IDisposable
 			Assert.Equal(10, SwGameInstance.player.Souls);
 			Assert.Equal(25000, StoredSlot(0)["Gold"]);
 			Assert.Equal(10, StoredSlot(0)["Souls"]);
-
-			game.Restart(h => { CampaignMenu(); PrizeWheel(); WarReport(); });
-			Assert.Equal(160, Diamonds);
-			Assert.Equal(1, SwGameInstance.settings.PurchasesMade);
 			Assert.Null(LgCore.CrashException);
 		}
 	}
@@ -515,29 +524,32 @@ public class CampaignTests : IDisposable
 	[Fact]
 	public void ThePrizeWheelGivesAFreeFirstSpinThenASpinForFiveSoulsAndHandsThePrizeToTheWarReport()
 	{
+		// The player went into the level with no souls and ended it with 12: those are what the wheel counts.
 		ToPrizeWheel(0, 12);
 		Assert.True(Shown("WoDPopup"));
 		Assert.Equal("x12", Text("lbl_soulCount"));
 		Tap("WoDPopup/btn_Okay");
 		Assert.False(Shown("ctn_WaitingToSpin/btn_Continue"));
 
+		// The rolls this seed gives: nothing, then double archer damage.
+		UnityEngine.Random.seed = 5;
 		Spin();
-		Assert.Equal(12 + (Text("TipPopup/pnl_Popup") == "+5 Souls" ? 5 : 0), SwGameUtils.LevelEventsInfo.currentSouls);
+		Assert.Equal("You Lose!", Text("TipPopup/pnl_Popup"));
+		Assert.Equal(12, SwGameUtils.LevelEventsInfo.currentSouls);
 		Tap("TipPopup/btn_Okay");
 		Assert.True(Shown("SpinCompletePopup"));
 		Tap("SpinCompletePopup/btn_Okay");
 		Assert.False(SwGameInstance.player.firstPrizeWheelVisit);
-		int before = SwGameUtils.LevelEventsInfo.currentSouls;
 
 		Spin();
-		string prize = Text("TipPopup/pnl_Popup");
-		Assert.Equal(before - 5 + (prize == "+5 Souls" ? 5 : 0), SwGameUtils.LevelEventsInfo.currentSouls);
-		Assert.Equal("x" + SwGameUtils.LevelEventsInfo.currentSouls, Text("lbl_soulCount"));
+		Assert.Equal("Double Archer Damage", Text("TipPopup/pnl_Popup"));
+		Assert.Equal(7, SwGameUtils.LevelEventsInfo.currentSouls);
+		Assert.Equal("x7", Text("lbl_soulCount"));
 		Tap("TipPopup/btn_Okay");
 		Assert.True(Shown("ctn_WaitingToSpin/btn_Continue"));
 		Tap("ctn_WaitingToSpin/btn_Continue");
 		game.RunUntil(() => Application.loadedLevelName == "WarReportScene");
-		Console.WriteLine("PRIZE " + prize + " " + SwGameInstance.player.CurrentGift);
+		Assert.Equal(SwPrizeWheelSceneFsm.GiftType.GIFT_ARCHER_DAMAGE_ONE_HUNDRED, SwGameInstance.player.CurrentGift);
 		Assert.Null(LgCore.CrashException);
 	}
 
@@ -574,11 +586,229 @@ public class CampaignTests : IDisposable
 		game.RunUntil(() => Application.loadedLevelName == "CampaignMenuScene");
 		Assert.Null(LgCore.CrashException);
 	}
-}
 
-public class TmpLateStarter : MonoBehaviour
-{
-	public string FsmName;
-	bool done;
-	void Update() { if (!done) { done = true; LgCore.CreateFsmByName(FsmName).Start(); } }
+	// ---- rules, branches and error paths
+
+	[Fact]
+	public void TheMapShowsItsHelpOnceThenTheUnlockOfTheLevelAndCountsDownTheFinalStages()
+	{
+		Boot(5, player: p => { p.CampaignPopupSeen = false; p.LabUnlockPopupSeen = false; });
+		ToCampaign();
+		Assert.True(Shown("InfoPopup"));
+		Assert.Equal("Campaign Tab", Text("InfoPopup/pnl_Popup"));
+		Tap("InfoPopup/btn_Okay");
+		Assert.False(Shown("InfoPopup"));
+
+		// The unlock due at this level waits for the next time the map opens, and shows once.
+		OpenTab("chk_ArmyTab");
+		OpenTab("chk_CampaignTab");
+		Assert.Equal("Lab Unlocked!", Text("InfoPopup/pnl_Popup"));
+		Tap("InfoPopup/btn_Okay");
+		OpenTab("chk_ArmyTab");
+		OpenTab("chk_CampaignTab");
+		Assert.False(Shown("InfoPopup"));
+
+		// From stage 51 on the castle stays put and the stages left count down before the level starts.
+		Player(1, 55, 0);
+		ToCampaign();
+		Tap("pnl_CampaignTab/SWPlayButton");
+		game.Frames(10);
+		Assert.InRange(((iGUIImage)ui["pnl_CampaignTab/img_Digit5"]).opacity, 0.5f, 0.95f);
+		Assert.Equal(1f, ((iGUIImage)ui["pnl_CampaignTab/img_Digit4"]).opacity);
+		game.RunUntil(() => Application.loadedLevelName == "LoadingScene", 100);
+		Assert.Null(LgCore.CrashException);
+	}
+
+	/// <summary>Runs the game on a copy of its resources in which one text file is changed.</summary>
+	void ChangeResource(string path, Action<Hashtable> change)
+	{
+		string copy = Path.Combine(game.DataFolder, "Resources");
+		foreach (string file in Directory.GetFiles(Resources.Folder, "*", SearchOption.AllDirectories))
+		{
+			string target = Path.Combine(copy, Path.GetRelativePath(Resources.Folder, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(target));
+			File.Copy(file, target);
+		}
+		Hashtable json = (Hashtable)JSON.JsonDecode(File.ReadAllText(Path.Combine(copy, path + ".txt")));
+		change(json);
+		File.WriteAllText(Path.Combine(copy, path + ".txt"), JSON.JsonEncode(json));
+		Resources.Folder = copy;
+	}
+
+	[Fact]
+	public void AResearchShortfallShowsTheWarningOfTheCurrencyTheNextStepCosts()
+	{
+		Boot(5, 2500, 10);
+		// A configuration in which the second soul bomb level is paid in diamonds.
+		ChangeResource("ConfigFiles/MaelnikUpgrades", upgrades =>
+		{
+			Hashtable second = (Hashtable)((Hashtable)((Hashtable)upgrades["Lab"])["Soulbomb"])["2"];
+			second["Cost"] = 25;
+			second["UsesDiamond"] = true;
+		});
+		ToCampaign();
+		OpenTab("chk_ResearchTab");
+
+		BuyResearch("Lab", "btn_SoulBomb");
+		Assert.Equal(1, SwGameInstance.player.LabSoulbombLevel);
+		Tap("pnl_ResearchTab/ctn_InfoArea/ctn_LabInfo/btn_SoulBomb");
+		Assert.True(Shown("PurchasePopup/lbl_DiamondCost"));
+		Assert.Equal("25", Text("PurchasePopup/lbl_DiamondCost"));
+		Tap("PurchasePopup/btn_Buy");
+		Assert.Equal("Not Enough Diamonds", Text("InfoPopup/pnl_Popup"));
+		Assert.Equal(1, SwGameInstance.player.LabSoulbombLevel);
+		Assert.Equal(10, Diamonds);
+		Tap("InfoPopup/btn_Okay");
+
+		// With the diamonds the step is bought; the next one is paid in gold again, and so is its warning.
+		SwGameInstance.settings.Diamonds = 30;
+		BuyResearch("Lab", "btn_SoulBomb");
+		Assert.Equal(2, SwGameInstance.player.LabSoulbombLevel);
+		Assert.Equal(5, Diamonds);
+		BuyResearch("Lab", "btn_SoulBomb");
+		Assert.Equal("Not Enough Gold", Text("InfoPopup/pnl_Popup"));
+		Assert.Equal(2, SwGameInstance.player.LabSoulbombLevel);
+		Assert.Null(LgCore.CrashException);
+	}
+
+	[Fact]
+	public void AOneOffUnlockCostsDiamondsTheFirstTimeOnTheDeviceIsSavedAtOnceAndCostsGoldForLaterPlayers()
+	{
+		Boot(5, 0, 40, p => p.SoulpitWidthLevel = 1);
+		ToCampaign();
+		OpenTab("chk_ResearchTab");
+		BuyResearch("Pit", "btn_Ph");
+		Assert.Equal(10, Diamonds);
+		Assert.Equal(true, StoredSlot(0)["Upgrade:SoulpitPh"]);
+
+		Player(1, 5, 0, p => p.SoulpitWidthLevel = 1);
+		ToCampaign();
+		OpenTab("chk_ResearchTab");
+		BuyResearch("Pit", "btn_Ph");
+		Assert.True(Shown("PurchasePopup/lbl_GoldCost"));
+		Assert.Equal("8000", Text("PurchasePopup/lbl_GoldCost"));
+		Assert.Equal("Not Enough Gold", Text("InfoPopup/pnl_Popup"));
+		Assert.False(SwGameInstance.player.SoulpitPhUnlocked);
+		Assert.Equal(10, Diamonds);
+		Assert.Null(LgCore.CrashException);
+	}
+
+	[Fact]
+	public void TheStoreAsksNothingOfflineBillsThroughTheBillingPortalAndRefusesShortExchanges()
+	{
+		Boot(5, 0, 40);
+		game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+		ToCampaign();
+		OpenTab("chk_StoreTab");
+		Tap("pnl_StoreTab/ctn_InfoArea/ctn_DiamondInfo/ctn_OfferA/img_OfferImage");
+		Assert.Equal("Offline", EtceteraAndroidBinding.TestOpenAlert.title);
+		Assert.Empty(IABAndroid.TestPurchaseRequests);
+		game.Quit();
+
+		using (LocalServer server = new LocalServer(Offers))
+		{
+			ToStore(server);
+			// A build handed out through another store still pays through Google Play.
+			LgCore.EngineParams.DistributionPortal = EvbeNiaParams.DistributionPortals.Nvidia;
+			Tap("pnl_StoreTab/ctn_InfoArea/ctn_DiamondInfo/ctn_OfferC/img_OfferImage");
+			game.Frames(3);
+			Assert.Equal(new[] { "gems_c" }, IABAndroid.TestPurchaseRequests);
+			Assert.Equal("Error", EtceteraAndroidBinding.TestOpenAlert.title);
+
+			// A "no" changes nothing; once the diamonds are spent, the exchange is refused with the warning.
+			Tap("pnl_StoreTab/ctn_GoldSubTab/img_Enabled");
+			Tap("pnl_StoreTab/ctn_InfoArea/ctn_GoldInfo/btn_CoinOfferA");
+			Tap("ConfirmationPopup/btn_No");
+			Assert.False(Shown("ConfirmationPopup"));
+			Assert.Equal(40, Diamonds);
+			Tap("pnl_StoreTab/ctn_InfoArea/ctn_GoldInfo/btn_CoinOfferC");
+			Tap("ConfirmationPopup/btn_Yes");
+			Assert.Equal(5, Diamonds);
+			Assert.Equal(50000, SwGameInstance.player.Gold);
+			Tap("pnl_StoreTab/ctn_InfoArea/ctn_GoldInfo/btn_CoinOfferA");
+			Assert.Equal("Not Enough Diamonds", Text("InfoPopup/pnl_Popup"));
+			Assert.False(Shown("ConfirmationPopup"));
+			Tap("InfoPopup/btn_Okay");
+			Assert.True(Shown("pnl_StoreTab/ctn_InfoArea/ctn_GoldInfo"));
+			Assert.Equal(5, Diamonds);
+			Assert.Null(LgCore.CrashException);
+		}
+	}
+
+	[Fact]
+	public void TheStoresSpellbooksRefuseABookWithoutFiftyDiamonds()
+	{
+		Boot(15, diamonds: 40);
+		ToCampaign();
+		OpenTab("chk_StoreTab");
+		Tap("pnl_StoreTab/ctn_NecroSubTab/img_Enabled");
+		Assert.True(Shown("ctn_Spellbooks"));
+		Tap("ctn_Spellbooks/ctn_BookOfThunderIcon/btn_BookOfThunder");
+		Tap("ctn_BookOfThunder/ctn_Purchase/btn_BookPurchase");
+		Assert.Equal("Not Enough Diamonds", Text("InfoPopup/pnl_Popup"));
+		Tap("InfoPopup/btn_Okay");
+		Assert.True(Shown("ctn_Spellbooks"));
+		Assert.False(SwGameInstance.settings.BookOfThunderUnlocked);
+		Assert.Equal(40, Diamonds);
+		Assert.Null(LgCore.CrashException);
+	}
+
+	[Fact]
+	public void TheWheelGatesAndFillsThePitWithTheSoulsTheLevelEndedWith()
+	{
+		// The level ended with 23 souls and the pit (depth 0) holds 25: five more souls would spill over.
+		ToPrizeWheel(12, 23);
+		Tap("WoDPopup/btn_Okay");
+		UnityEngine.Random.seed = 9;
+		Spin();
+		Assert.Equal("You won 5 souls but your soulpit is full, so have a free spin", Text("TipPopup/lbl_GiftDescription"));
+		Assert.Equal(23, SwGameUtils.LevelEventsInfo.currentSouls);
+		Tap("TipPopup/btn_Okay");
+		Tap("SpinCompletePopup/btn_Okay");
+
+		// The next level ends with 3 souls: after the free spin there is no spin for five.
+		SwGameUtils.LevelEventsInfo.currentSouls = 3;
+		LgCore.LoadLevel("PrizeWheelScene");
+		game.RunUntil(() => Application.loadedLevelName == "PrizeWheelScene");
+		game.Frames(3);
+		UnityEngine.Random.seed = 3;
+		Spin();
+		Tap("TipPopup/btn_Okay");
+		PullLever();
+		game.Frames(60);
+		Assert.False(Shown("TipPopup"));
+		Assert.True(Shown("ctn_WaitingToSpin"));
+		Assert.Equal(3, SwGameUtils.LevelEventsInfo.currentSouls);
+		Assert.Null(LgCore.CrashException);
+	}
+
+	[Fact]
+	public void TheWarReportScalesKillsByDifficultyPaysTheNoSpellBonusGrantsMilestonesAndAlertsALostNecromancer()
+	{
+		Boot(9, 0, player: p => { p.Difficulty = SwGlobals.LevelDifficulty.Hard; p.Wizard = true; p.necrotowerAvailable = true; });
+		SwGameUtils.LevelEventsInfo.ResetLevelInfo();
+		SwGameUtils.LevelEventsInfo.killCreditTotal = 100;
+		SwGameUtils.LevelEventsInfo.maxHealth = 1000f;
+		SwGameUtils.LevelEventsInfo.health = 500f;
+		SwGameUtils.LevelEventsInfo.necroKilled = true;
+		LgCore.LoadLevel("WarReportScene");
+		game.RunUntil(() => Application.loadedLevelName == "WarReportScene");
+		game.Frames(2);
+
+		// Hard makes the kills 150; no spell cast adds 15% of that; the wall ended at half health.
+		Assert.Equal(150 + 22, SwGameInstance.player.Gold);
+		Assert.Equal(5, SwGameInstance.player.Archers);
+		Assert.False(SwGameInstance.player.Wizard);
+		Tap("img_Foreground");
+		game.RunUntil(() => Shown("InfoPopup"));
+		Assert.Equal("Necromancer Down", Text("InfoPopup/pnl_Popup"));
+		Assert.True(Shown("ctn_NextButton"));
+		Tap("InfoPopup/btn_Okay");
+		Assert.False(Shown("InfoPopup"));
+		Hashtable saved = StoredSlot(0);
+		Assert.Equal(10, saved["CurrentLevel"]);
+		Assert.Equal(5, saved["Archers"]);
+		Assert.Equal(false, saved["Wizard"]);
+		Assert.Null(LgCore.CrashException);
+	}
 }

@@ -56,7 +56,7 @@ public class DmTests : IDisposable
 		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, server.Url + "/ServerMessage.json");
 		try { PlayerLoop.LoadFirstScene(LoaderScene); }
 		finally { Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, null); }
-		game.RunUntil(() => LgCore.CorePersistentFsm != null && LgCore.CorePersistentFsm.IsInitialized());
+		Until(() => LgCore.CorePersistentFsm != null && LgCore.CorePersistentFsm.IsInitialized());
 	}
 
 	/// <summary>The shipped bundle with its bundle addresses moved to the local server, as the server's
@@ -65,6 +65,14 @@ public class DmTests : IDisposable
 	{
 		string json = SimpleNode.DecodeFrom64(LgParseSerializedClassData.ReadParseData64FromFile("SerializedData"));
 		return SimpleNode.EncodeTo64(json.Replace("http://localhost:8080", server.Url));
+	}
+
+	/// <summary>Saved data an earlier launch left on the device.</summary>
+	void SavedBeforeBoot(string key, string value)
+	{
+		PlayerLoop.Reset(game.DataFolder);
+		PlayerPrefs.SetString(key, value);
+		PlayerPrefs.Save();
 	}
 
 	static string Message(string extra = "")
@@ -141,7 +149,7 @@ public class DmTests : IDisposable
 
 	/// <summary>The title scene: the title screen's elements and those of the portals it opens (store,
 	/// incentive portal, credits), the store's icons and the title's owner; and the music scene it loads.</summary>
-	TitleOwner TitleScene()
+	TitleOwner TitleScene(Action leadThere = null)
 	{
 		TitleOwner owner = null;
 		PlayerLoop.SceneContents["DefaultMusic"] = () => new GameObject("ChapterMusic").AddComponent<AudioSource>();
@@ -179,6 +187,7 @@ public class DmTests : IDisposable
 			El<iGUIPanel>(incentives, "IncentivesPanel");
 			Transform scroll = El<iGUIScrollView>(incentives, "IncentivesScrollView").transform;
 			Transform row = El<iGUIContainer>(scroll, "IAPStoreOfferPrefab", 0, 0, 1, 80).transform;
+			row.GetComponent<iGUIElement>().enabled = false;
 			El<iGUILabel>(row, "UpgradeName");
 			El<iGUILabel>(row, "UpgradeDescription");
 			El<iGUILabel>(row, "CostLabel");
@@ -198,7 +207,8 @@ public class DmTests : IDisposable
 			Textures("StoreTexturesParent", "StarsIcon");
 			owner = new GameObject("TitleScreen").AddComponent<TitleOwner>();
 		};
-		LgCore.LoadLevel("TitleScreen");
+		if (leadThere != null) leadThere(); // what loads the title scene
+		else LgCore.LoadLevel("TitleScreen");
 		Until(() => owner != null && owner.Fsm != null && owner.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
 		return owner;
 	}
@@ -253,7 +263,30 @@ public class DmTests : IDisposable
 	/// <summary>The shown card of the collections: the stats panel's title.</summary>
 	static string ShownCard()
 	{
-		return LgiGUIManager.GetElement<iGUILabel>("CardTitleLabel").label.text;
+		iGUIRoot root = LgiGUIManager.GetRoot();
+		iGUILabel title = root == null ? null : LgiGUIManager.TryGetElement<iGUILabel>("CardTitleLabel", root);
+		return title == null ? null : title.label.text;
+	}
+
+	/// <summary>The player opens the collections, answers their intro (on the first visit) and swipes to the
+	/// second card; its buy button.</summary>
+	iGUIButton OpenTheSecondCard()
+	{
+		bool firstVisit = DmInstanceData.data.FirstTimeCollection;
+		CollectionsScene();
+		if (firstVisit)
+		{
+			Until(() => PopupText() == "Collect cards by reading and with stars.");
+			AnswerPopup(true);
+		}
+		else
+		{
+			Until(() => ShownCard() == "First Card" && !Shown("FadeContainer")); // faded in
+			game.Frames(2);
+		}
+		SwipeToTheNextCard();
+		Until(() => ShownCard() == "Second Card");
+		return LgiGUIManager.GetElement<iGUIButton>("BuyButton");
 	}
 
 	/// <summary>The player swipes the cards to the left, over the card area, with a finger (the mouse).</summary>
@@ -281,6 +314,11 @@ public class DmTests : IDisposable
 	static void ParseLogsIn()
 	{
 		Java.initSuccess("{\"objectId\":\"user1\",\"sessionToken\":\"session1\"}");
+		FacebookSessionKept();
+	}
+
+	static void FacebookSessionKept()
+	{
 		Java.loginSuccess("{\"accessToken\":\"token1\",\"fromEpochExpiration\":\"2000000000\",\"linkedWithParse\":\"true\",\"objectId\":\"user1\"}");
 	}
 
@@ -289,6 +327,7 @@ public class DmTests : IDisposable
 	{
 		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.GetUserJsonState);
 		Java.jsonGetSuccess(json);
+		Until(() => !(LgParseManager.GetApi() is LgParseNativeFsm.GetUserJsonState));
 	}
 
 	void JavaSaves(bool ok)
@@ -296,16 +335,38 @@ public class DmTests : IDisposable
 		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.SaveUserJsonState);
 		if (ok) Java.jsonSaveSuccess(string.Empty);
 		else Java.jsonSaveFailed("network down");
+		Until(() => !(LgParseManager.GetApi() is LgParseNativeFsm.SaveUserJsonState));
 	}
 
 	/// <summary>Login, the fetch that readies the user FSM, and the launch's sync (fetch, then save).</summary>
 	void SyncParseUser(string user)
 	{
 		ParseLogsIn();
+		SyncParseUserLoggedIn(user);
+	}
+
+	void SyncParseUserLoggedIn(string user)
+	{
 		JavaSendsUser(user);
 		JavaSendsUser(user);
 		JavaSaves(true);
 		Until(DmParseUserFsm.IsReady);
+	}
+
+	/// <summary>The incentive portal's shown rows, by their cost label.</summary>
+	static List<string> OfferRows()
+	{
+		List<string> rows = new List<string>();
+		foreach (iGUIElement e in LgiGUIManager.GetElement<iGUIElement>("IncentivesScrollView").allItems)
+			if (e.enabled) rows.Add(LgiGUIManager.GetElement<iGUILabel>("CostLabel", e).label.text);
+		return rows;
+	}
+
+	static iGUIButton OfferRowButton(string cost)
+	{
+		foreach (iGUIElement e in LgiGUIManager.GetElement<iGUIElement>("IncentivesScrollView").allItems)
+			if (e.enabled && LgiGUIManager.GetElement<iGUILabel>("CostLabel", e).label.text == cost) return LgiGUIManager.GetElement<iGUIButton>("BuyButton", e);
+		return null;
 	}
 
 	static void Tap(string name)
@@ -344,12 +405,15 @@ public class DmTests : IDisposable
 		return popup == null ? null : LgiGUIManager.GetElement<iGUILabel>("DialogText", popup).label.text;
 	}
 
-	/// <summary>Runs frames until the condition holds; a crash of the game fails the test with its exception.</summary>
+	/// <summary>Runs frames until the condition holds; a crash of the game fails the test with its exception.
+	/// Frames are paced at about a millisecond: game time runs at 20 ms a frame, and the local server's
+	/// answers take real time, so an unpaced loop would reach the game's network timeouts before them.</summary>
 	void Until(Func<bool> condition, int maxFrames = 3000)
 	{
 		game.RunUntil(() =>
 		{
 			if (LgCore.CrashException != null) throw new Exception("The game crashed", LgCore.CrashException);
+			Thread.Sleep(1);
 			return condition();
 		}, maxFrames);
 	}
@@ -472,13 +536,19 @@ public class DmTests : IDisposable
 		LgCore.LoadLevel(LoaderScene);
 	}
 
-	[Fact]
-	public void TheSplashDownloadsTheBundlesAndHandsOffToTheTitleScreen()
+	/// <summary>Boots online with the server's copy of the bundle, whose asset bundles the local server holds.</summary>
+	void BootDmWithBundles()
 	{
 		server = new LocalServer();
 		server.Serve("/Bundles/CardAssets.unity3d", 200, "card bundle");
 		server.Serve("/Bundles/ConceptArt.unity3d", 200, "concept art bundle");
 		BootDm(Message(",\"SerializedData\":\"" + ServedBundle() + "\""));
+	}
+
+	[Fact]
+	public void TheSplashDownloadsTheBundlesAndHandsOffToTheTitleScreen()
+	{
+		BootDmWithBundles();
 		Assert.True(LgOnlineManager.IsOnline());
 
 		SplashScene();
@@ -488,8 +558,7 @@ public class DmTests : IDisposable
 		Assert.Equal(2, DmStaticArgs.bundles.Length);
 		Assert.False(DmInstanceData.data.HasLoadedFilesOnce);
 
-		AnswerPopup(true);
-		Until(() => Application.loadedLevelName == "TitleScreen");
+		TitleScene(() => AnswerPopup(true)); // Continue leads to the title screen
 		Assert.True(DmInstanceData.data.HasLoadedFilesOnce);
 	}
 
@@ -517,10 +586,7 @@ public class DmTests : IDisposable
 		Tap("EarnPointsButton");
 		Until(() => PopupText() != null && PopupText().StartsWith("Please log in to Facebook"));
 		Assert.True(Shown("IncentivesContainer"));
-		List<string> rows = new List<string>();
-		foreach (iGUIElement e in LgiGUIManager.GetElement<iGUIElement>("IncentivesScrollView").allItems)
-			if (e.enabled && e.name != "IAPStoreOfferPrefab") rows.Add(LgiGUIManager.GetElement<iGUILabel>("CostLabel", e).label.text);
-		Assert.Equal(new[] { "WATCH", "VIEW" }, rows.ToArray());
+		Assert.Equal(new[] { "WATCH", "VIEW" }, OfferRows().ToArray());
 		AnswerPopup(false);
 		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
 		Assert.False(Shown("IncentivesContainer"));
@@ -564,5 +630,238 @@ public class DmTests : IDisposable
 		Assert.Equal(50, DmInstanceData.data.Stars);
 		Assert.True(DmInstanceData.data.GetUserFlag("FlagDmCard2"));
 		Assert.False(buy.enabled);
+	}
+
+	[Fact]
+	public void TheStoreGrantsNothingForAnOfferTheBillingAnswersUnpaid()
+	{
+		BootDm();
+		ParseLogsIn(); // the store asks for no Facebook login
+		TitleScene();
+		Tap("StoreButton");
+		Until(() => Shown("CurrencyContainer") && !Shown("FadeContainer")); // faded in
+		game.Frames(2);
+		iGUIButton buy = LgiGUIManager.GetElement<iGUIButton>("BuyButton", LgiGUIManager.GetElement<iGUIElement>("CurrencyListBox").allItems[0]);
+
+		buy.Tap();
+		Until(() => PopupText() == "Your purchase did not complete successfully! Try again later!");
+		Assert.Equal(new[] { "stars_100" }, IABAndroid.TestPurchaseRequests.ToArray());
+		Assert.Equal(0, DmInstanceData.data.Stars);
+		Assert.Equal(0, DmInstanceData.data.TotalCreditsPurchased);
+		AnswerPopup(true);
+
+		IABAndroid.TestMarkNextPurchasePaid("stars_100");
+		buy.Tap();
+		Until(() => PopupText() == "You received 100 of Credits");
+		Assert.Equal(100, DmInstanceData.data.Stars);
+		Assert.Equal(100, DmInstanceData.data.TotalCreditsPurchased);
+		game.Frames(2);
+		Assert.Equal("100", LgiGUIManager.GetElement<iGUILabel>("TokenCount").label.text);
+	}
+
+	[Fact]
+	public void APopupIsShownAndThePlayersAnswerReachesItsAsker()
+	{
+		BootDm();
+		TitleScene();
+
+		Tap("1-BugButton");
+		Until(() => PopupText() != null && PopupText().StartsWith("Thank you for wanting to give feedback"));
+		Assert.Equal("Cancel", LgiGUIManager.GetElement<iGUIButton>("1-ButtonTwo", Popup()).label.text);
+		AnswerPopup(false);
+		Assert.Null(Popup());
+		Assert.Null(EtceteraAndroidBinding.TestOpenMail);
+
+		Tap("1-BugButton");
+		AnswerPopup(true);
+		Until(() => EtceteraAndroidBinding.TestOpenMail != null);
+		Assert.Equal("bugs@studio.example", EtceteraAndroidBinding.TestOpenMail.toAddress);
+		Assert.Contains("Please describe your bug: ", EtceteraAndroidBinding.TestOpenMail.body);
+		Assert.Null(Popup());
+	}
+
+	[Fact]
+	public void TheParseUserSyncTakesTheServersStarsAndFlagsAndReportsTheLocalStars()
+	{
+		SavedBeforeBoot("DmInstanceData", "{\"StarsLocalUnreported\":30}"); // stars earned offline at an earlier launch
+		BootDm();
+		Assert.Equal(30, DmInstanceData.data.Stars);
+
+		ParseLogsIn();
+		JavaSendsUser("{\"objectId\":\"user1\",\"Stars\":150,\"FlagDmSecretPanel\":true}");
+		Until(DmParseUserFsm.IsReady);
+		Assert.Equal(150, DmInstanceData.data.StarsFromServer);
+		Assert.True(DmInstanceData.data.GetUserFlag("FlagDmSecretPanel"));
+		Assert.Equal(180, DmInstanceData.data.Stars);
+
+		// The launch's sync fetches the user again and saves the local stars onto the server's.
+		JavaSendsUser("{\"objectId\":\"user1\",\"Stars\":150,\"FlagDmSecretPanel\":true}");
+		JavaSaves(true);
+		Until(DmParseUserFsm.IsReady);
+		Assert.Equal(180, DmInstanceData.data.StarsFromServer);
+		Assert.Equal(0, DmInstanceData.data.StarsLocalUnreported);
+		Assert.Contains("\"StarsFromServer\":180", PlayerPrefs.GetString("DmInstanceData"));
+	}
+
+	// ------------------------------------------------------------------
+	// Rules and error paths
+	// ------------------------------------------------------------------
+
+	[Fact]
+	public void AnOfflineLaunchReadsTheServersDataKeptFromTheLastOnlineLaunch()
+	{
+		server = new LocalServer();
+		BootDm(Message(",\"SerializedData\":\"" + ServedBundle() + "\""));
+		Assert.StartsWith(server.Url, DmPersistentFsm.GetPanelAssetData().GetAssetByBundleType(DmBundleType.CardAssets).PanelsBundle.url);
+
+		BootDm(); // offline: the shipped file is read, and the kept copy of the server's data wins over it
+		Assert.StartsWith(server.Url, DmPersistentFsm.GetPanelAssetData().GetAssetByBundleType(DmBundleType.CardAssets).PanelsBundle.url);
+	}
+
+	[Fact]
+	public void TheSplashStopsOnAFailedDownloadAndOnAHaltMessage()
+	{
+		// A bundle that does not download: the error popup's only answer quits.
+		server = new LocalServer();
+		server.Serve("/Bundles/CardAssets.unity3d", 200, "card bundle");
+		BootDm(Message(",\"SerializedData\":\"" + ServedBundle() + "\""));
+		SplashScene();
+		Until(() => PopupText() != null && PopupText().StartsWith("There was an error communicating with our server."));
+		Assert.Equal("Quit", LgiGUIManager.GetElement<iGUIButton>("0-ButtonOne", Popup()).label.text);
+		Assert.False(DmInstanceData.data.HasLoadedFilesOnce);
+		AnswerPopup(true);
+		Assert.True(PlayerLoop.HasQuit);
+
+		// A halt message without a button: its popup shows with the OK button disabled, and the splash goes
+		// no further.
+		BootDm("{\"MessageType\":\"Halt\",\"DisplayFlag\":\"true\",\"MessageTitle\":\"Closed\",\"MessageBody\":\"Back soon.\"}");
+		SplashScene();
+		Until(() => PopupText() == "Back soon.");
+		game.Frames(100);
+		Assert.False(LgiGUIManager.GetElement<iGUIButton>("0-ButtonOne", Popup()).enabled);
+		Assert.Equal(LoaderScene, Application.loadedLevelName);
+		Assert.Null(LgCore.CrashException);
+	}
+
+	[Fact]
+	public void ThePlayButtonWantsDownloadedAssets()
+	{
+		BootDm();
+		TitleOwner title = TitleScene();
+		Tap("PlayButton");
+		Until(() => PopupText() != null && PopupText().StartsWith("You have not downloaded the necessary assets"));
+		Assert.Equal(0, title.Plays);
+		Assert.Equal("false", PlayerPrefs.GetString("ShowResume", "false"));
+	}
+
+	[Fact]
+	public void CollectionsRefuseABuyLoggedOutWithoutEnoughStarsOrOffline()
+	{
+		// Logged out: the buy asks for Facebook; the Java side's login fails (twice, with the retry).
+		BootDm(Message());
+		Java.initSuccess("{\"objectId\":\"user1\",\"sessionToken\":\"session1\"}");
+		iGUIButton buy = OpenTheSecondCard();
+		buy.Tap();
+		Until(() => PopupText() == "You need to be logged into Facebook to make purchases.");
+		AnswerPopup(true);
+		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.FacebookLoginResponseState);
+		Java.loginFailed("cancelled");
+		game.Frames(2);
+		Java.loginFailed("cancelled");
+		Until(() => PopupText() == "Issue logging into Facebook. Verify you have a valid network connection");
+		AnswerPopup(true);
+
+		// Logged in with 150 stars, but the server's count, fetched again before spending, is 40.
+		FacebookSessionKept();
+		SyncParseUserLoggedIn("{\"objectId\":\"user1\",\"Stars\":150}");
+		buy.Tap();
+		JavaSendsUser("{\"objectId\":\"user1\",\"Stars\":40}");
+		Until(() => PopupText() == "Not enough stars to complete transaction.");
+		AnswerPopup(true);
+
+		// Now 40 stars on the device too: refused before asking the server.
+		buy.Tap();
+		Until(() => PopupText() == "Not enough currency!");
+		Assert.True(LgParseManager.GetApi() is LgParseNativeFsm.ReadyState);
+		Assert.False(DmInstanceData.data.GetUserFlag("FlagDmCard2"));
+		Assert.Equal(40, DmInstanceData.data.Stars);
+
+		// Offline: refused before anything else.
+		BootDm();
+		SyncParseUser("{\"objectId\":\"user1\",\"Stars\":150}");
+		OpenTheSecondCard().Tap();
+		Until(() => PopupText() == "Can't communicate with the server. Check your Internet connection.");
+		Assert.False(DmInstanceData.data.GetUserFlag("FlagDmCard2"));
+	}
+
+	// ------------------------------------------------------------------
+	// Faults mended in the Dm layer
+	// ------------------------------------------------------------------
+
+	[Fact]
+	public void AResumeCountsAsALaunchOncePerDay()
+	{
+		BootDm();
+		for (int i = 0; i < 2; i++)
+		{
+			PlayerLoop.Pause(true);
+			game.Frames(1);
+			PlayerLoop.Pause(false);
+			game.Frames(1);
+		}
+		// The day of the last counted launch is written under the key it is read by.
+		Assert.Equal(DateTime.UtcNow.DayOfYear, PlayerPrefs.GetInt("LastDayLaunched"));
+		Assert.Equal(1, PlayerPrefs.GetInt("NumberOfLaunches"));
+	}
+
+	[Fact]
+	public void ResumeRunsItsActionOnceThoughALaterFadeCompletes()
+	{
+		BootDmWithBundles();
+		SplashScene();
+		Until(() => PopupText() == "Looks like it's finished! Click continue!");
+		TitleOwner title = TitleScene(() => AnswerPopup(true));
+		Tap("PlayButton");
+		Assert.Equal(1, title.Plays);
+
+		// Back at the title later (the play action would have left it): Resume is offered.
+		title = TitleScene();
+		Assert.True(Shown("ResumeButton"));
+		Tap("ResumeButton");
+		Until(() => title.Resumes == 1);
+
+		// The test's owner only counts, so the title stays: opening the credits fades the title out again.
+		Tap("1-CreditsButton");
+		Until(() => Shown("CreditsContainer"));
+		game.Frames(30);
+		Assert.Equal(1, title.Resumes);
+	}
+
+	[Fact]
+	public void TheIncentivePortalCreditsARewardedVideoOnceAndListsEachOfferOnce()
+	{
+		BootDm();
+		ParseLogsIn(); // the portal asks for no Facebook login
+		AdColony.TestOfferV4VC(DmStaticData.INCENTIVE_SCREEN_AD_ID, "Credits", 25);
+		TitleOwner title = TitleScene();
+		Tap("EarnPointsButton");
+		Until(() => Shown("IncentivesContainer") && !Shown("FadeContainer")); // faded in
+		game.Frames(2);
+		Assert.Equal(new[] { "WATCH", "VIEW" }, OfferRows().ToArray());
+
+		OfferRowButton("WATCH").Tap();
+		Until(() => AdColony.TestPlayingZone != null);
+		AdColony.TestEndVideo(true);
+		game.Frames(2);
+		Assert.Equal(25, DmInstanceData.data.Stars);
+		Assert.Equal(25, DmInstanceData.data.TotalCreditsEarned);
+		Assert.Equal("25", LgiGUIManager.GetElement<iGUILabel>("TokenCount").label.text);
+
+		// Out and in again: the rows of the first visit are gone.
+		Tap("BackButton");
+		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Tap("EarnPointsButton");
+		Until(() => Shown("IncentivesContainer") && !Shown("FadeContainer"));
+		Assert.Equal(new[] { "WATCH", "VIEW" }, OfferRows().ToArray());
 	}
 }
