@@ -4,8 +4,9 @@ using EvbeNia.FsmManagement;
 
 /// <summary>
 /// The scene component that starts a scene's FSM: it names the FSM class, and creates it by name and
-/// starts it on its first update. That comes after the core's first update in the new scene, which
-/// refreshes the scene's assets (materials, textures, sounds) that FSMs look up when they start.
+/// starts it on its first update once the persistent FSM is initialised. That comes after the core's
+/// first update in the new scene, which refreshes the scene's assets (materials, textures, sounds)
+/// that FSMs look up when they start, and after the persistent FSM has loaded the game's data.
 /// </summary>
 public class LgSceneFsmStarter : MonoBehaviour
 {
@@ -15,7 +16,7 @@ public class LgSceneFsmStarter : MonoBehaviour
 
 	void Update()
 	{
-		if (bStarted)
+		if (bStarted || LgCore.CorePersistentFsm == null || !LgCore.CorePersistentFsm.IsInitialized())
 		{
 			return;
 		}

@@ -224,6 +224,15 @@ public class BattleTests : IDisposable
 		return before - mana.value;
 	}
 
+	/// <summary>True when a finger on the enemy lands on it, not on another one in front.</summary>
+	static bool Reachable(SwEnemyFsm enemy)
+	{
+		Vector3 p = enemy.GetPosition();
+		RaycastHit hit;
+		return p.x < 230 && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(p.x + 240, p.y + 160, 0)), out hit)
+			&& hit.transform.parent == enemy.GetGameObject().transform;
+	}
+
 	/// <summary>A finger put down on a world point, moved a step each frame, and lifted.</summary>
 	void Fling(Vector3 world, Vector2 step, int moves)
 	{
@@ -273,8 +282,8 @@ public class BattleTests : IDisposable
 	public void ATapGrabsAndThrowsAnEnemyAndTheKillIsCredited()
 	{
 		StartLevel(1);
-		game.RunUntil(() => Enemies.Count > 0 && Enemies[0].GetPosition().x < 200);
-		SwEnemyFsm enemy = Enemies[0];
+		game.RunUntil(() => Enemies.Any(Reachable));
+		SwEnemyFsm enemy = Enemies.First(Reachable);
 		float groundY = enemy.GetPosition().y;
 
 		Fling(enemy.GetPosition(), new Vector2(0, 30), 5);
@@ -633,7 +642,7 @@ public class BattleTests : IDisposable
 		Input.SetTouches(new Touch { position = new Vector2(x + 240, from.y + 200), phase = TouchPhase.Moved });
 		game.Frames(2);
 		Input.SetTouches(new Touch { position = new Vector2(x + 240, from.y + 200), phase = TouchPhase.Ended });
-		game.Frames(1);
+		game.Frames(2);
 	}
 
 	[Fact]
@@ -641,8 +650,8 @@ public class BattleTests : IDisposable
 	{
 		// Unupgraded, the pit is two enemies wide and 25 souls deep; it sits at x 60..140.
 		StartLevel(3, p => p.Souls = 22);
-		game.RunUntil(() => SwEnemySpawnerFsm.onlyInstance.IsInAllSpawnedState() && Enemies.Count(e => e.GetPosition().x < 230) >= 3);
-		SwEnemyFsm[] three = Enemies.Where(e => e.GetPosition().x < 230).Take(3).ToArray();
+		game.RunUntil(() => SwEnemySpawnerFsm.onlyInstance.IsInAllSpawnedState() && Enemies.Count(Reachable) >= 3);
+		SwEnemyFsm[] three = Enemies.Where(Reachable).Take(3).ToArray();
 		foreach (SwEnemyFsm enemy in three) Drop(enemy, 100);
 		game.Frames(30);
 		Assert.EndsWith("CaptureState", three[0].GetCurrentStateName());
@@ -654,11 +663,13 @@ public class BattleTests : IDisposable
 		Assert.Equal("24/25", Element<iGUILabel>("lbl_SoulCount").label.text);
 
 		// One more soul fills it; the next enemy dropped in is refused and the soul count flashes red.
-		SwEnemyFsm fourth = Enemies.First(e => !e.isDying && e.GetCurrentStateName().EndsWith("ChargingState"));
+		game.RunUntil(() => Enemies.Any(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState")));
+		SwEnemyFsm fourth = Enemies.First(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState"));
 		Drop(fourth, 100);
 		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numSoulCaps == 3);
 		Assert.Equal(25, Souls);
-		SwEnemyFsm fifth = Enemies.First(e => !e.isDying && e.GetCurrentStateName().EndsWith("ChargingState"));
+		game.RunUntil(() => Enemies.Any(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState")));
+		SwEnemyFsm fifth = Enemies.First(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState"));
 		Drop(fifth, 100);
 		game.Frames(30);
 		Assert.DoesNotContain("Capture", fifth.GetCurrentStateName());
@@ -690,5 +701,59 @@ public class BattleTests : IDisposable
 		Assert.Equal(new[] { 2, 2, 1 }, counts);
 		Assert.InRange(times[1] - times[0], 7f, 7.1f);
 		Assert.InRange(times[2] - times[1], 2f, 2.1f);
+	}
+
+	[Fact]
+	public void TheArcherDamageGiftTriplesTheArrowsItLooses()
+	{
+		// One archer's arrow does 49; a level 1 weaponless unit has 104 health, so only a tripled arrow kills.
+		StartLevel(1, p => { p.Archers = 1; p.CurrentGift = SwPrizeWheelSceneFsm.GiftType.GIFT_ARCHER_DAMAGE_ONE_HUNDRED; });
+		Element<iGUIImage>("img_Gift").Tap();
+		game.RunUntil(() => InFlight("DoubleArrowDamagePool"));
+		game.Frames(20);
+		Assert.Equal(1, SwGameUtils.LevelEventsInfo.numKills);
+	}
+
+	[Fact]
+	public void TheGiantsBackSetsThePaceOfItsThrows()
+	{
+		// Back strength level 0 rests the giant 6 s between throws; its arm is at level 3.
+		StartLevel(20, p => { p.GiantArmStrengthLevel = 3; p.Archers = 5; p.WallHealthLevel = 4; }, setUpSettings: s => s.GiantCliffUnlocked = true);
+		Transform[] rocks = GameObject.Find("RockPool").transform.Cast<Transform>().ToArray();
+		List<float> throws = new List<float>();
+		bool[] flying = new bool[rocks.Length];
+		game.RunUntil(() =>
+		{
+			for (int i = 0; i < rocks.Length; i++)
+			{
+				bool now = rocks[i].localPosition != Vector3.zero;
+				if (now && !flying[i]) throws.Add(Time.time);
+				flying[i] = now;
+			}
+			return throws.Count == 3;
+		});
+		Assert.InRange(throws[1] - throws[0], 6f, 7.5f);
+		Assert.InRange(throws[2] - throws[1], 6f, 7.5f);
+	}
+
+	[Fact]
+	public void AnEnemyBackFromThePoolTakesItsFullCountOfThrows()
+	{
+		// Axemen die on their second hard landing. The first one killed goes back to the pool and is the
+		// next axeman to march in; it must again survive its first landing.
+		StartLevel(7);
+		game.RunUntil(() => Enemies.Any(e => e.type == SwEnemyType.Axeman && Reachable(e)));
+		SwEnemyFsm axeman = Enemies.First(e => e.type == SwEnemyType.Axeman && Reachable(e));
+		Fling(axeman.GetPosition(), new Vector2(0, 30), 5);
+		game.RunUntil(() => axeman.GetCurrentStateName().EndsWith("ChargingState") && Reachable(axeman));
+		Fling(axeman.GetPosition(), new Vector2(0, 30), 5);
+		game.RunUntil(() => axeman.isDying);
+		game.RunUntil(() => !Enemies.Contains(axeman));
+
+		game.RunUntil(() => Enemies.Contains(axeman) && Reachable(axeman));
+		Fling(axeman.GetPosition(), new Vector2(0, 30), 5);
+		game.RunUntil(() => !axeman.GetCurrentStateName().EndsWith("InAirState"));
+		Assert.EndsWith("RecoveringState", axeman.GetCurrentStateName());
+		Assert.False(axeman.isDying);
 	}
 }

@@ -37,7 +37,7 @@ public class DmTests : IDisposable
 	/// and runs until its persistent FSM is idle. The first scene also holds the two popup templates the
 	/// popup FSM looks up when the persistent FSM is built. The server message comes from a local server:
 	/// `message` (JSON) when given, otherwise a 404 that leaves the game offline at once.</summary>
-	void BootDm(string message = null, Action scenes = null)
+	void BootDm(string message = null)
 	{
 		if (server == null) server = new LocalServer();
 		server.Serve("/ServerMessage.json", message == null ? 404 : 200, message ?? "missing");
@@ -52,11 +52,19 @@ public class DmTests : IDisposable
 			new GameObject("DmCoreLoader").AddComponent<DmCoreLoader>();
 		};
 		PlayerLoop.SceneContents["PersistentMusicScene"] = () => new GameObject("PersistentMusicGameObject");
-		if (scenes != null) scenes();
 		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, server.Url + "/ServerMessage.json");
 		try { PlayerLoop.LoadFirstScene(LoaderScene); }
 		finally { Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, null); }
 		Until(() => LgCore.CorePersistentFsm != null && LgCore.CorePersistentFsm.IsInitialized());
+	}
+
+	/// <summary>Boots online with the server's copy of the bundle, whose asset bundles the local server holds.</summary>
+	void BootDmWithBundles()
+	{
+		server = new LocalServer();
+		server.Serve("/Bundles/CardAssets.unity3d", 200, "card bundle");
+		server.Serve("/Bundles/ConceptArt.unity3d", 200, "concept art bundle");
+		BootDm(Message(",\"SerializedData\":\"" + ServedBundle() + "\""));
 	}
 
 	/// <summary>The shipped bundle with its bundle addresses moved to the local server, as the server's
@@ -127,6 +135,24 @@ public class DmTests : IDisposable
 	static void Starter(string fsmName)
 	{
 		new GameObject("SceneFsm").AddComponent<LgSceneFsmStarter>().FsmName = fsmName;
+	}
+
+	/// <summary>The splash scene: the advert container the splash FSM looks up, and its starter.</summary>
+	void SplashScene()
+	{
+		PlayerLoop.SceneContents["MenuMusic"] = () => new GameObject("MenuMusic").AddComponent<AudioSource>();
+		PlayerLoop.SceneContents[LoaderScene] = () =>
+		{
+			Transform advert = El<iGUIContainer>(Root(), "BrarirenAdvertContainer").transform;
+			El<iGUIImage>(advert, "AdvertBackground");
+			El<iGUIImage>(advert, "AdvertButton");
+			El<iGUIImage>(advert, "AdvertContinueButton");
+			Starter("DmSplashScreenFsm");
+		};
+		// The splash FSM reads the loaded data in its constructor, and nothing in the code waits for the
+		// persistent FSM before it or loads the splash scene: the splash scene is shown again with its FSM's
+		// starter once the data is in.
+		LgCore.LoadLevel(LoaderScene);
 	}
 
 	/// <summary>Owns the title screen's FSM. Nothing in the repo constructs DmTitleScreenFsm: its play and
@@ -260,6 +286,10 @@ public class DmTests : IDisposable
 		LgCore.LoadLevel("CollectionsScreen");
 	}
 
+	// ------------------------------------------------------------------
+	// The player
+	// ------------------------------------------------------------------
+
 	/// <summary>The shown card of the collections: the stats panel's title.</summary>
 	static string ShownCard()
 	{
@@ -330,6 +360,13 @@ public class DmTests : IDisposable
 		Until(() => !(LgParseManager.GetApi() is LgParseNativeFsm.GetUserJsonState));
 	}
 
+	void JavaFailsUser()
+	{
+		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.GetUserJsonState);
+		Java.jsonGetFailed("network down");
+		Until(() => !(LgParseManager.GetApi() is LgParseNativeFsm.GetUserJsonState));
+	}
+
 	void JavaSaves(bool ok)
 	{
 		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.SaveUserJsonState);
@@ -377,16 +414,6 @@ public class DmTests : IDisposable
 	static bool Shown(string name)
 	{
 		return LgiGUIManager.GetElement<iGUIElement>(name).enabled;
-	}
-
-	// ------------------------------------------------------------------
-	// The player
-	// ------------------------------------------------------------------
-
-	static T Find<T>(string path) where T : Component
-	{
-		GameObject go = GameObject.Find(path);
-		return go == null ? null : go.GetComponent<T>();
 	}
 
 	/// <summary>The popup on screen: the clone of a template under the iGUI root.</summary>
@@ -515,34 +542,6 @@ public class DmTests : IDisposable
 		// The idle state counts the launch and gives the free card named by the game params.
 		Assert.Equal(1, DmInstanceData.data.NumberOfLaunches);
 		Assert.True(DmInstanceData.data.GetUserFlag("FlagDmCard1"));
-	}
-
-
-	/// <summary>The splash scene: the advert container the splash FSM looks up, and its starter.</summary>
-	void SplashScene()
-	{
-		PlayerLoop.SceneContents["MenuMusic"] = () => new GameObject("MenuMusic").AddComponent<AudioSource>();
-		PlayerLoop.SceneContents[LoaderScene] = () =>
-		{
-			Transform advert = El<iGUIContainer>(Root(), "BrarirenAdvertContainer").transform;
-			El<iGUIImage>(advert, "AdvertBackground");
-			El<iGUIImage>(advert, "AdvertButton");
-			El<iGUIImage>(advert, "AdvertContinueButton");
-			Starter("DmSplashScreenFsm");
-		};
-		// The splash FSM reads the loaded data in its constructor, and nothing in the code waits for the
-		// persistent FSM before it or loads the splash scene: the splash scene is shown again with its FSM's
-		// starter once the data is in.
-		LgCore.LoadLevel(LoaderScene);
-	}
-
-	/// <summary>Boots online with the server's copy of the bundle, whose asset bundles the local server holds.</summary>
-	void BootDmWithBundles()
-	{
-		server = new LocalServer();
-		server.Serve("/Bundles/CardAssets.unity3d", 200, "card bundle");
-		server.Serve("/Bundles/ConceptArt.unity3d", 200, "concept art bundle");
-		BootDm(Message(",\"SerializedData\":\"" + ServedBundle() + "\""));
 	}
 
 	[Fact]
@@ -792,6 +791,25 @@ public class DmTests : IDisposable
 		OpenTheSecondCard().Tap();
 		Until(() => PopupText() == "Can't communicate with the server. Check your Internet connection.");
 		Assert.False(DmInstanceData.data.GetUserFlag("FlagDmCard2"));
+	}
+
+	[Fact]
+	public void TheParseSyncKeepsTheLocalStarsWhenTheJavaSideFails()
+	{
+		SavedBeforeBoot("DmInstanceData", "{\"StarsLocalUnreported\":30}");
+		BootDm();
+		ParseLogsIn();
+		JavaFailsUser();
+		Until(DmParseUserFsm.IsReady);
+		Assert.Equal(0, DmInstanceData.data.StarsFromServer);
+
+		// The launch's sync: the fetch works, the save fails; the 30 stars stay to be reported next time.
+		JavaSendsUser("{\"objectId\":\"user1\",\"Stars\":150}");
+		JavaSaves(false);
+		Until(DmParseUserFsm.IsReady);
+		Assert.Equal(150, DmInstanceData.data.StarsFromServer);
+		Assert.Equal(30, DmInstanceData.data.StarsLocalUnreported);
+		Assert.Equal(180, DmInstanceData.data.Stars);
 	}
 
 	// ------------------------------------------------------------------

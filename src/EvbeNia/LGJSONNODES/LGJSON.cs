@@ -347,8 +347,8 @@ namespace EvbeNia.LGJSONNODES
 
         public T[] ToArray()
         {
-            // Decoded JSON numbers are doubles; each element is converted to T, as the hash
-            // getters convert their values.
+            // Decoded JSON numbers are ints or floats; each element is converted to T, as the
+            // hash getters convert their values.
             return Array.ConvertAll(this.array.ToArray(), item => (T)Convert.ChangeType(item, typeof(T))); 
         }
 
