@@ -78,7 +78,7 @@ public class SwJunkProjectileFsm : SwTouchable
         // motion was last set.
         inAirState.SetMotionVelocity(velocity);
 
-        bombObject.transform.localEulerAngles = new Vector3(0, 180, 0);
+        bombObject.transform.localEulerAngles.Set(0, 180, 0);
         bombObject.active = true;
         // Reset for pooled reuse; otherwise a bomb grabbed in an earlier life would still hit
         // enemies instead of the wall.

@@ -279,7 +279,7 @@ public class SwNecroBoltFsm : SwTouchable {
       if (enemyAtPointer != null) {
         SwNecroFsm.FireBoltSpell(SwGameUtils.Vec3ToVec2(enemyAtPointer.GetPosition()));
         fire = true;
-      } else if (targetLoc.y < ORB_Y_CAST - 100) {
+      } else if (targetLoc.y < ORB_Y_CAST) {
         // Dragging below the cast line fires at once, with the target clamped onto that line.
         SwNecroFsm.FireBoltSpell(new Vector2(targetLoc.x, ORB_Y_CAST));
         fire = true;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvbeNia;
+using EvbeNia.FsmManagement;
 using EvbeNia.UI;
 using iGUI;
 using UnityEngine;
@@ -40,9 +41,9 @@ public class BattleTests : IDisposable
 		return go;
 	}
 
-	static GameObject Shown(string name, Transform parent = null)
+	static GameObject Shown(string name)
 	{
-		GameObject go = Obj(name, parent);
+		GameObject go = Obj(name);
 		go.AddComponent<MeshRenderer>();
 		return go;
 	}
@@ -198,7 +199,8 @@ public class BattleTests : IDisposable
 	}
 
 	static SwLevelSceneFsm Level { get { return SwLevelSceneFsm.onlyInstance; } }
-	static bool InState(string state) { return (Level.GetCurrentStateName() ?? "").EndsWith(state); }
+	static bool InState(string state) { return StateOf(Level).EndsWith(state); }
+	static string StateOf(LgFsm fsm) { return fsm.GetCurrentStateName() ?? string.Empty; }
 	static List<SwEnemyFsm> Enemies { get { return SwEnemySpawnerFsm.onlyInstance.GetActiveEnemies(); } }
 
 	static T Element<T>(string name) where T : Component { return LgiGUIManager.GetElement<T>(name); }
@@ -224,7 +226,7 @@ public class BattleTests : IDisposable
 		return before - mana.value;
 	}
 
-	/// <summary>True when a finger on the enemy lands on it, not on another one in front.</summary>
+	/// <summary>True when the enemy is on the screen and a finger on it lands on it, not on another one in front.</summary>
 	static bool Reachable(SwEnemyFsm enemy)
 	{
 		Vector3 p = enemy.GetPosition();
@@ -274,7 +276,7 @@ public class BattleTests : IDisposable
 		// The first one to arrive stands at the wall's attack line and swings at it.
 		SwEnemyFsm first = Enemies.OrderBy(e => e.GetPosition().x).First();
 		Assert.InRange(first.GetPosition().x, -45f, -30f);
-		Assert.EndsWith("AttackingState", first.GetCurrentStateName());
+		Assert.EndsWith("AttackingState", StateOf(first));
 		Assert.Equal("LevelScene", Application.loadedLevelName);
 	}
 
@@ -287,7 +289,7 @@ public class BattleTests : IDisposable
 		float groundY = enemy.GetPosition().y;
 
 		Fling(enemy.GetPosition(), new Vector2(0, 30), 5);
-		Assert.EndsWith("InAirState", enemy.GetCurrentStateName());
+		Assert.EndsWith("InAirState", StateOf(enemy));
 		Assert.True(enemy.GetPosition().y > groundY + 100);
 		Assert.Equal(0, SwGameUtils.LevelEventsInfo.numKills);
 
@@ -335,7 +337,7 @@ public class BattleTests : IDisposable
 	public void TheBoltOrbDraggedOntoAnEnemyStrikesItAndCostsItsMana()
 	{
 		StartWithNecromancer(SwGlobals.Spellbook.BookOfTheDead);
-		game.RunUntil(() => SwNecroBoltFsm.onlyInstance.GetCurrentStateName().EndsWith("IdleState") && Enemies.Any(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200));
+		game.RunUntil(() => StateOf(SwNecroBoltFsm.onlyInstance).EndsWith("IdleState") && Enemies.Any(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200));
 		SwEnemyFsm target = Enemies.First(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200);
 		float mana = Element<iGUIProgressBar>("pgb_NecroManaFill").value;
 
@@ -654,25 +656,25 @@ public class BattleTests : IDisposable
 		SwEnemyFsm[] three = Enemies.Where(Reachable).Take(3).ToArray();
 		foreach (SwEnemyFsm enemy in three) Drop(enemy, 100);
 		game.Frames(30);
-		Assert.EndsWith("CaptureState", three[0].GetCurrentStateName());
-		Assert.EndsWith("CaptureState", three[1].GetCurrentStateName());
-		Assert.DoesNotContain("Capture", three[2].GetCurrentStateName());
+		Assert.EndsWith("CaptureState", StateOf(three[0]));
+		Assert.EndsWith("CaptureState", StateOf(three[1]));
+		Assert.DoesNotContain("Capture", StateOf(three[2]));
 
 		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numSoulCaps == 2);
 		Assert.Equal(24, Souls);
 		Assert.Equal("24/25", Element<iGUILabel>("lbl_SoulCount").label.text);
 
 		// One more soul fills it; the next enemy dropped in is refused and the soul count flashes red.
-		game.RunUntil(() => Enemies.Any(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState")));
-		SwEnemyFsm fourth = Enemies.First(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState"));
+		game.RunUntil(() => Enemies.Any(e => Reachable(e) && StateOf(e).EndsWith("ChargingState")));
+		SwEnemyFsm fourth = Enemies.First(e => Reachable(e) && StateOf(e).EndsWith("ChargingState"));
 		Drop(fourth, 100);
 		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numSoulCaps == 3);
 		Assert.Equal(25, Souls);
-		game.RunUntil(() => Enemies.Any(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState")));
-		SwEnemyFsm fifth = Enemies.First(e => Reachable(e) && e.GetCurrentStateName().EndsWith("ChargingState"));
+		game.RunUntil(() => Enemies.Any(e => Reachable(e) && StateOf(e).EndsWith("ChargingState")));
+		SwEnemyFsm fifth = Enemies.First(e => Reachable(e) && StateOf(e).EndsWith("ChargingState"));
 		Drop(fifth, 100);
 		game.Frames(30);
-		Assert.DoesNotContain("Capture", fifth.GetCurrentStateName());
+		Assert.DoesNotContain("Capture", StateOf(fifth));
 		Assert.Equal(25, Souls);
 		Assert.Equal(new Color(1, 0, 0, 1), Element<iGUILabel>("lbl_SoulCount").color);
 	}
@@ -745,15 +747,33 @@ public class BattleTests : IDisposable
 		game.RunUntil(() => Enemies.Any(e => e.type == SwEnemyType.Axeman && Reachable(e)));
 		SwEnemyFsm axeman = Enemies.First(e => e.type == SwEnemyType.Axeman && Reachable(e));
 		Fling(axeman.GetPosition(), new Vector2(0, 30), 5);
-		game.RunUntil(() => axeman.GetCurrentStateName().EndsWith("ChargingState") && Reachable(axeman));
+		game.RunUntil(() => StateOf(axeman).EndsWith("ChargingState") && Reachable(axeman));
 		Fling(axeman.GetPosition(), new Vector2(0, 30), 5);
 		game.RunUntil(() => axeman.isDying);
 		game.RunUntil(() => !Enemies.Contains(axeman));
 
 		game.RunUntil(() => Enemies.Contains(axeman) && Reachable(axeman));
 		Fling(axeman.GetPosition(), new Vector2(0, 30), 5);
-		game.RunUntil(() => !axeman.GetCurrentStateName().EndsWith("InAirState"));
-		Assert.EndsWith("RecoveringState", axeman.GetCurrentStateName());
+		game.RunUntil(() => !StateOf(axeman).EndsWith("InAirState"));
+		Assert.EndsWith("RecoveringState", StateOf(axeman));
 		Assert.False(axeman.isDying);
+	}
+
+	[Fact]
+	public void AFlamerBackFromThePoolComesWithAFullTank()
+	{
+		// A flamer burns the wall until its fuel is spent, then walks on towards it to blow up. Thrown to its
+		// death then, it goes back to the pool and is the next flamer to march in: it must stop to burn the
+		// wall again.
+		StartLevel(12, p => p.WallHealthLevel = 4);
+		Func<SwEnemyFsm, bool> burntOut = e => e.type == SwEnemyType.Flamer && e.GetPosition().x < 70 && StateOf(e).EndsWith("ChargingState") && Reachable(e);
+		game.RunUntil(() => Enemies.Any(burntOut));
+		SwEnemyFsm flamer = Enemies.First(burntOut);
+		Fling(flamer.GetPosition(), new Vector2(0, 30), 5);
+		game.RunUntil(() => !Enemies.Contains(flamer));
+
+		game.RunUntil(() => Enemies.Contains(flamer) && StateOf(flamer).EndsWith("ChargingState"));
+		game.RunUntil(() => !StateOf(flamer).EndsWith("ChargingState"));
+		Assert.EndsWith("AttackingState", StateOf(flamer));
 	}
 }
