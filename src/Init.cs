@@ -15,8 +15,17 @@ public class Init : MonoBehaviour
 
 	void Awake()
 	{
+		LgCore.Create(EngineParams("SwPersistentFsm"));
+	}
+
+	/// <summary>
+	/// The engine params of this Android build, with the service managers the persistent FSM registers
+	/// with, for the named persistent FSM.
+	/// </summary>
+	public static EvbeNiaParams EngineParams(string persistentFsmName)
+	{
 		EvbeNiaParams eParams = new EvbeNiaParams();
-		eParams.persistentFsmName = "SwPersistentFsm";
+		eParams.persistentFsmName = persistentFsmName;
 		eParams.GameVersion = "1.0";
 		eParams.buildDate = "2026-12-13";
 		eParams.DistributionPortal = EvbeNiaParams.DistributionPortals.Google;
@@ -30,8 +39,7 @@ public class Init : MonoBehaviour
 
 		eParams.ServerMessageURL = Setting(SERVER_MESSAGE_URL_SETTING, "http://localhost:8080/ServerMessage.json");
 		LgMixpanel.ServerUrl = Setting(ANALYTICS_URL_SETTING, string.Empty);
-
-		LgCore.Create(eParams);
+		return eParams;
 	}
 
 	private static string Setting(string name, string defaultValue)

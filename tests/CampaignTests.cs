@@ -30,31 +30,9 @@ public class CampaignTests : IDisposable
 
 	// ---- what the scenes hold
 
-	/// <summary>What a scene holds when it loads: an "iGUI Root" with the elements on the paths ("a/b" puts b in a;
-	/// the name's prefix picks the kind; panels, popups and outer containers start hidden), its other objects, and the starter of its FSM.</summary>
 	void Scene(string scene, string fsm, IEnumerable<string> paths, Action objects)
 	{
-		PlayerLoop.SceneContents[scene] = () =>
-		{
-			Dictionary<string, Transform> made = new Dictionary<string, Transform> { { "", new GameObject("iGUI Root").AddComponent<iGUIRoot>().transform } };
-			foreach (string[] names in paths.Select(p => p.Split('/')))
-			{
-				for (int i = 1; i <= names.Length; i++)
-				{
-					string path = string.Join("/", names, 0, i), name = names[i - 1];
-					if (made.ContainsKey(path)) continue;
-					GameObject go = new GameObject(name);
-					go.transform.parent = made[string.Join("/", names, 0, i - 1)];
-					made[path] = go.transform;
-					ui[path] = (iGUIElement)go.AddComponent(name.StartsWith("pnl_") ? typeof(iGUIPanel) : name.StartsWith("lbl_") ? typeof(iGUILabel)
-						: name.StartsWith("img_") || name == "GiftImage" ? typeof(iGUIImage) : name.StartsWith("chk_") ? typeof(iGUICheckboxGroup)
-						: name.StartsWith("btn_") || name.StartsWith("SW") ? typeof(iGUIButton) : typeof(iGUIContainer));
-					ui[path].enabled = !name.StartsWith("pnl_") && !name.EndsWith("Popup") && !(i == 1 && name.StartsWith("ctn_"));
-				}
-			}
-			objects();
-			new GameObject(fsm).AddComponent<LgSceneFsmStarter>().FsmName = fsm;
-		};
+		Scenes.Define(scene, fsm, paths, objects, ui);
 	}
 
 	static IEnumerable<string> Under(string parent, params string[] children) { return children.Select(c => parent + "/" + c); }
@@ -383,45 +361,13 @@ public class CampaignTests : IDisposable
 		Assert.Null(LgCore.CrashException);
 	}
 
-	/// <summary>Serves the server message, with the store's product ids, on a local port.</summary>
-	sealed class LocalServer : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		public readonly string Url;
-
-		public LocalServer(string body)
-		{
-			int port = 20000 + new System.Random().Next(20000);
-			Url = "http://localhost:" + port + "/ServerMessage.json";
-			listener.Prefixes.Add("http://localhost:" + port + "/");
-			listener.Start();
-			new Thread(() =>
-			{
-				try
-				{
-					while (true)
-					{
-						HttpListenerContext ctx = listener.GetContext();
-						byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
-						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-						ctx.Response.Close();
-					}
-				}
-				catch (HttpListenerException) { }
-				catch (ObjectDisposedException) { }
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose() { listener.Close(); }
-	}
-
 	const string Offers = "{\"DiamondPurchaseOfferA\":\"gems_a\",\"DiamondPurchaseOfferB\":\"gems_b\",\"DiamondPurchaseOfferC\":\"gems_c\","
 		+ "\"DiamondPurchaseOfferD\":\"gems_d\",\"DiamondPurchaseOfferE\":\"gems_e\",\"DiamondPurchaseOfferF\":\"gems_f\"}";
 
 	/// <summary>Boots online (the server message carries the product ids) and opens the store.</summary>
 	void ToStore(LocalServer server, int gold = 0)
 	{
-		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, server.Url);
+		Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, server.Url + "/ServerMessage.json");
 		try { Boot(5, gold, 40); }
 		finally { Environment.SetEnvironmentVariable(Init.SERVER_MESSAGE_URL_SETTING, null); }
 		// Frames take no real time; the answer does, and a long wait in game time counts as offline.
@@ -438,7 +384,7 @@ public class CampaignTests : IDisposable
 	[Fact]
 	public void TheStoreGrantsDiamondsOnlyForAPaidPurchaseOnceAndExchangesDiamondsForGoldAndSouls()
 	{
-		using (LocalServer server = new LocalServer(Offers))
+		using (LocalServer server = new LocalServer("/ServerMessage.json", 200, Offers))
 		{
 			ToStore(server);
 			Assert.True(Shown("pnl_StoreTab/ctn_InfoArea/ctn_DiamondInfo"));
@@ -705,7 +651,7 @@ public class CampaignTests : IDisposable
 		Assert.Empty(IABAndroid.TestPurchaseRequests);
 		game.Quit();
 
-		using (LocalServer server = new LocalServer(Offers))
+		using (LocalServer server = new LocalServer("/ServerMessage.json", 200, Offers))
 		{
 			ToStore(server);
 			// A build handed out through another store still pays through Google Play.

@@ -458,52 +458,6 @@ public class DmTests : IDisposable
 	// The local server: the server message and the asset bundles
 	// ------------------------------------------------------------------
 
-	sealed class LocalServer : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		readonly Dictionary<string, KeyValuePair<int, string>> answers = new Dictionary<string, KeyValuePair<int, string>>();
-		public readonly string Url;
-		public readonly List<string> Requests = new List<string>();
-
-		public LocalServer()
-		{
-			int port = 20000 + new System.Random().Next(20000);
-			Url = "http://localhost:" + port;
-			listener.Prefixes.Add(Url + "/");
-			listener.Start();
-			new Thread(() =>
-			{
-				try
-				{
-					while (true)
-					{
-						HttpListenerContext ctx = listener.GetContext();
-						KeyValuePair<int, string> answer;
-						lock (answers)
-						{
-							Requests.Add(ctx.Request.Url.AbsolutePath);
-							if (!answers.TryGetValue(ctx.Request.Url.AbsolutePath, out answer)) answer = new KeyValuePair<int, string>(404, "missing");
-						}
-						byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);
-						ctx.Response.StatusCode = answer.Key;
-						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-						ctx.Response.Close();
-					}
-				}
-				catch (HttpListenerException) { }
-				catch (ObjectDisposedException) { }
-				catch (InvalidOperationException) { }
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Serve(string path, int status, string body)
-		{
-			lock (answers) answers[path] = new KeyValuePair<int, string>(status, body);
-		}
-
-		public void Dispose() { listener.Close(); }
-	}
-
 	// ------------------------------------------------------------------
 	// Jobs
 	// ------------------------------------------------------------------

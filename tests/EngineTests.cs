@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using EvbeNia;
@@ -180,37 +181,40 @@ public class EngineTests : IDisposable
 		LgiGUIManager.onlyInstance.RemoveListener(menu);
 	}
 
-	/// <summary>Serves one fixed answer on a local port for the server message.</summary>
-	sealed class LocalServer : IDisposable
+	[Fact]
+	public void AScaleAnimationPingPongsItsElementUntilTheSceneUnloads()
 	{
-		readonly HttpListener listener = new HttpListener();
-		public readonly string Url;
+		game.BootToIdle();
+		iGUIButton ok = new GameObject("OkButton").AddComponent<iGUIButton>();
+		LgiGUIAnimationManager.LgiGUIScaleAnimation flash = new LgiGUIAnimationManager.LgiGUIScaleAnimation(0.6f,
+			LgiGUIAnimationManager.LgLoopType.pingpong, LgiGUIAnimationManager.LgInterpType.linear, ok, null, 1.0f, 0.85f);
+		LgiGUIAnimationManager.onlyInstance.AddListener(flash);
 
-		public LocalServer(int status, string body)
+		List<float> scales = new List<float>();
+		for (int i = 0; i < 60; i++)
 		{
-			int port = 20000 + new System.Random().Next(20000);
-			Url = "http://localhost:" + port + "/ServerMessage.json";
-			listener.Prefixes.Add("http://localhost:" + port + "/");
-			listener.Start();
-			new Thread(() =>
-			{
-				try
-				{
-					while (true)
-					{
-						HttpListenerContext ctx = listener.GetContext();
-						byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
-						ctx.Response.StatusCode = status;
-						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-						ctx.Response.Close();
-					}
-				}
-				catch (HttpListenerException) { }
-				catch (ObjectDisposedException) { }
-			}) { IsBackground = true }.Start();
+			game.Frames(1);
+			scales.Add(ok.scale.x);
 		}
+		// Down to 0.85 over 0.6 s, then back up to 1.
+		Assert.InRange(scales.Min(), 0.85f, 0.87f);
+		Assert.True(scales.IndexOf(scales.Min()) is >= 27 and <= 31);
+		Assert.InRange(scales[scales.Count - 1], 0.98f, 1.0f);
 
-		public void Dispose() { listener.Close(); }
+		LgCore.LoadLevel("MainMenuScene");
+		game.Frames(2);
+		Assert.False(ok);
+		Assert.False(LgiGUIAnimationManager.onlyInstance.IsListener(flash));
+	}
+
+	/// <summary>Frames take no real time here, so the answer gets a little per frame to arrive in.</summary>
+	void AwaitServerAnswer()
+	{
+		game.RunUntil(() =>
+		{
+			Thread.Sleep(2);
+			return !LgOnlineManager.IsWaitingResponse();
+		});
 	}
 
 	static void WithServerMessageUrl(string url, Action act)
@@ -223,10 +227,10 @@ public class EngineTests : IDisposable
 	[Fact]
 	public void TheServerMessageComesFromTheLocalServer()
 	{
-		using (LocalServer server = new LocalServer(200, "{\"MessageTitle\":\"Hello\",\"MessageType\":\"Notice\",\"DisplayFlag\":\"true\",\"DiamondPurchaseOfferA\":\"gems_a\"}"))
+		using (LocalServer server = new LocalServer("/ServerMessage.json", 200, "{\"MessageTitle\":\"Hello\",\"MessageType\":\"Notice\",\"DisplayFlag\":\"true\",\"DiamondPurchaseOfferA\":\"gems_a\"}"))
 		{
-			WithServerMessageUrl(server.Url, () => game.BootToIdle());
-			game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+			WithServerMessageUrl(server.Url + "/ServerMessage.json", () => game.BootToIdle());
+			AwaitServerAnswer();
 			Assert.True(LgOnlineManager.IsOnline());
 			Assert.Equal("Hello", LgOnlineManager.GetMessageTitle());
 			Assert.Equal(LgOnlineManager.ServerMessageTypes.NOTICE, LgOnlineManager.GetMessageType());
@@ -238,16 +242,16 @@ public class EngineTests : IDisposable
 	[Fact]
 	public void AnErrorAnswerOrNoServerLeavesTheGameOffline()
 	{
-		using (LocalServer server = new LocalServer(404, "missing"))
+		using (LocalServer server = new LocalServer())
 		{
-			WithServerMessageUrl(server.Url, () => game.BootToIdle());
-			game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+			WithServerMessageUrl(server.Url + "/ServerMessage.json", () => game.BootToIdle());
+			AwaitServerAnswer();
 			Assert.False(LgOnlineManager.IsOnline());
 			Assert.Equal("invalidOffer", LgOnlineManager.GetCustomParam("DiamondPurchaseOfferA", "invalidOffer"));
 		}
 		game.Quit();
 		WithServerMessageUrl("http://localhost:1/ServerMessage.json", () => game.BootToIdle());
-		game.RunUntil(() => !LgOnlineManager.IsWaitingResponse());
+		AwaitServerAnswer();
 		Assert.False(LgOnlineManager.IsOnline());
 	}
 

@@ -16,31 +16,9 @@ public class MenuTests : IDisposable
 
 	public void Dispose() { Input.SetMouseButton(0, false); game.Dispose(); }
 
-	/// <summary>What a scene holds when it loads: an "iGUI Root" with the elements on the paths ("a/b" puts b in a;
-	/// the name's prefix picks the kind; panels and popups start hidden), its other objects, and the starter of its FSM.</summary>
 	void Scene(string scene, string fsm, IEnumerable<string> paths, Action objects = null)
 	{
-		PlayerLoop.SceneContents[scene] = () =>
-		{
-			Dictionary<string, Transform> made = new Dictionary<string, Transform> { { "", new GameObject("iGUI Root").AddComponent<iGUIRoot>().transform } };
-			foreach (string[] names in paths.Select(p => p.Split('/')))
-			{
-				for (int i = 1; i <= names.Length; i++)
-				{
-					string path = string.Join("/", names, 0, i), name = names[i - 1];
-					if (made.ContainsKey(path)) continue;
-					GameObject go = new GameObject(name);
-					go.transform.parent = made[string.Join("/", names, 0, i - 1)];
-					made[path] = go.transform;
-					ui[path] = (iGUIElement)go.AddComponent(name.StartsWith("pnl_") ? typeof(iGUIPanel) : name.StartsWith("lbl_") ? typeof(iGUILabel)
-						: name.StartsWith("img_") ? typeof(iGUIImage) : name.StartsWith("chk_") ? typeof(iGUICheckboxGroup)
-						: name.StartsWith("btn_") || name.StartsWith("SW") ? typeof(iGUIButton) : typeof(iGUIContainer));
-					ui[path].enabled = !name.StartsWith("pnl_") && !name.EndsWith("Popup");
-				}
-			}
-			if (objects != null) objects();
-			new GameObject(fsm).AddComponent<LgSceneFsmStarter>().FsmName = fsm;
-		};
+		Scenes.Define(scene, fsm, paths, objects, ui);
 	}
 
 	/// <summary>A model as a cutscene holds it: a root whose Animation has the clip "part1", its named meshes, and the fade plane.</summary>

@@ -142,56 +142,24 @@ public class PersistentStateTests : IDisposable
 		return text.Substring(from, text.IndexOf(end, from) - from);
 	}
 
-	/// <summary>Takes the analytics service's place on a local port and keeps what it is sent.</summary>
-	sealed class AnalyticsServer : IDisposable
+	/// <summary>The properties of the first event of that name the analytics server was sent, or null.</summary>
+	static Hashtable PropertiesOf(LocalServer analytics, string eventName)
 	{
-		readonly HttpListener listener = new HttpListener();
-		public readonly string Url;
-		public readonly List<Hashtable> Events = new List<Hashtable>();
-
-		public AnalyticsServer()
+		foreach (string body in analytics.BodiesSoFar())
 		{
-			int port = 20000 + new System.Random().Next(20000);
-			Url = "http://localhost:" + port + "/track";
-			listener.Prefixes.Add("http://localhost:" + port + "/");
-			listener.Start();
-			new Thread(() =>
-			{
-				try
-				{
-					while (true)
-					{
-						HttpListenerContext ctx = listener.GetContext();
-						string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-						string data = (string)((Hashtable)JSON.JsonDecode(body))["data"];
-						ArrayList batch = (ArrayList)JSON.JsonDecode(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)));
-						lock (Events) foreach (Hashtable e in batch) Events.Add(e);
-						ctx.Response.StatusCode = 200;
-						ctx.Response.Close();
-					}
-				}
-				catch (HttpListenerException) { }
-				catch (ObjectDisposedException) { }
-			}) { IsBackground = true }.Start();
+			string data = (string)((Hashtable)JSON.JsonDecode(body))["data"];
+			foreach (Hashtable e in (ArrayList)JSON.JsonDecode(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data))))
+				if ((string)e["event"] == eventName) return (Hashtable)e["properties"];
 		}
-
-		public Hashtable PropertiesOf(string eventName)
-		{
-			lock (Events)
-				foreach (Hashtable e in Events)
-					if ((string)e["event"] == eventName) return (Hashtable)e["properties"];
-			return null;
-		}
-
-		public void Dispose() { listener.Close(); }
+		return null;
 	}
 
 	[Fact]
 	public void ATrackedEventWithLargeCurrencyValuesFinishesAndReportsTheirTiers()
 	{
-		using (AnalyticsServer server = new AnalyticsServer())
+		using (LocalServer server = new LocalServer("/track", 200, string.Empty))
 		{
-			Environment.SetEnvironmentVariable(Init.ANALYTICS_URL_SETTING, server.Url);
+			Environment.SetEnvironmentVariable(Init.ANALYTICS_URL_SETTING, server.Url + "/track");
 			try { game.BootToIdle(); }
 			finally { Environment.SetEnvironmentVariable(Init.ANALYTICS_URL_SETTING, null); }
 			SwGameInstance.InitPlayer(0);
@@ -206,8 +174,8 @@ public class PersistentStateTests : IDisposable
 			Assert.True(tracking.Wait(TimeSpan.FromSeconds(10)), "TrackGameEvent did not finish");
 
 			// The event is posted as it is tracked; the local server gets it on its own thread.
-			Assert.True(SpinWait.SpinUntil(() => server.PropertiesOf("ContinuedGame") != null, TimeSpan.FromSeconds(10)), "the event was not posted");
-			Hashtable props = server.PropertiesOf("ContinuedGame");
+			Assert.True(SpinWait.SpinUntil(() => PropertiesOf(server, "ContinuedGame") != null, TimeSpan.FromSeconds(10)), "the event was not posted");
+			Hashtable props = PropertiesOf(server, "ContinuedGame");
 			Assert.Equal(1, props["Extra"]);
 			Assert.Equal(0, props["SwCurrentPlayerSlot"]);
 			int goldBoundary = TierBoundary((string)props["SwPlayerGold"]);

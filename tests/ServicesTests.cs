@@ -21,19 +21,9 @@ public class ServicesTests : IDisposable
 
 		void Awake()
 		{
-			EvbeNiaParams eParams = new EvbeNiaParams();
-			eParams.persistentFsmName = "SwPersistentFsm";
-			eParams.GameVersion = "1.0";
-			eParams.buildDate = "2026-12-13";
-			eParams.DistributionPortal = EvbeNiaParams.DistributionPortals.Google;
+			EvbeNiaParams eParams = Init.EngineParams("SwPersistentFsm");
 			eParams.BillingPortal = Billing;
-			eParams.UseLgEtcetera = true;
-			eParams.UseLgW3iPublisherManager = true;
-			eParams.UseLgParseManager = true;
-			eParams.UseLgPurchaseManager = true;
-			eParams.UseAdColonyManager = true;
 			eParams.UseGameCircle = true;
-			eParams.ServerMessageURL = "http://localhost:8080/ServerMessage.json";
 			LgCore.Create(eParams);
 		}
 	}

@@ -169,28 +169,35 @@ public static class JSON
 			// A repeated key keeps the last value.
 			table[key] = member;
 
-			SkipWhitespace(json, ref index);
-			if (index >= json.Length)
+			int step = NextSeparator(json, ref index, '}');
+			if (step != 0)
 			{
-				return false;
-			}
-			if (json[index] == ',')
-			{
-				index++;
-				SkipWhitespace(json, ref index);
-			}
-			else if (json[index] == '}')
-			{
-				index++;
 				value = table;
-				return true;
-			}
-			else
-			{
-				return false;
+				return step > 0;
 			}
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// After a member or element: 0 when a comma leads to the next one, 1 when the closing mark ends
+	/// the object or array (both are stepped over), -1 when the text is broken.
+	/// </summary>
+	internal static int NextSeparator(string json, ref int index, char close)
+	{
+		SkipWhitespace(json, ref index);
+		if (index < json.Length && json[index] == ',')
+		{
+			index++;
+			SkipWhitespace(json, ref index);
+			return 0;
+		}
+		if (index < json.Length && json[index] == close)
+		{
+			index++;
+			return 1;
+		}
+		return -1;
 	}
 
 	private static bool ParseArray(string json, ref int index, int depth, out object value)
@@ -215,25 +222,11 @@ public static class JSON
 			}
 			array.Add(element);
 
-			SkipWhitespace(json, ref index);
-			if (index >= json.Length)
+			int step = NextSeparator(json, ref index, ']');
+			if (step != 0)
 			{
-				return false;
-			}
-			if (json[index] == ',')
-			{
-				index++;
-				SkipWhitespace(json, ref index);
-			}
-			else if (json[index] == ']')
-			{
-				index++;
 				value = array;
-				return true;
-			}
-			else
-			{
-				return false;
+				return step > 0;
 			}
 		}
 		return false;

@@ -394,24 +394,10 @@ namespace EvbeNia.LGJSON
 					node.keys.Add(key);
 					node.list.Add(child);
 
-					global::JSON.SkipWhitespace(text, ref index);
-					if (index >= text.Length)
+					int step = global::JSON.NextSeparator(text, ref index, '}');
+					if (step != 0)
 					{
-						return false;
-					}
-					if (text[index] == ',')
-					{
-						index++;
-						global::JSON.SkipWhitespace(text, ref index);
-					}
-					else if (text[index] == '}')
-					{
-						index++;
-						return true;
-					}
-					else
-					{
-						return false;
+						return step > 0;
 					}
 				}
 				return false;
@@ -436,24 +422,10 @@ namespace EvbeNia.LGJSON
 					child.parent = node;
 					node.list.Add(child);
 
-					global::JSON.SkipWhitespace(text, ref index);
-					if (index >= text.Length)
+					int step = global::JSON.NextSeparator(text, ref index, ']');
+					if (step != 0)
 					{
-						return false;
-					}
-					if (text[index] == ',')
-					{
-						index++;
-						global::JSON.SkipWhitespace(text, ref index);
-					}
-					else if (text[index] == ']')
-					{
-						index++;
-						return true;
-					}
-					else
-					{
-						return false;
+						return step > 0;
 					}
 				}
 				return false;
