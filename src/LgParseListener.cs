@@ -7,7 +7,7 @@ using UnityEngine;
 using EvbeNia;
 
 /// <summary>
-/// Receives the messages the Java plugin (com.Leviathan.LgParse.LgParseBinding) sends to the
+/// Receives the messages the Java plugin (the one LgParseBinding calls) sends to the
 /// GameObject "LgParseListener" and raises them as events. Each message is named after its event
 /// without the "Event" suffix and carries one string: JSON for initSuccess, loginSuccess and
 /// jsonGetSuccess, the raw reply JSON for querySuccess, the error text for postMessageFailed, and

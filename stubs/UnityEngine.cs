@@ -1906,8 +1906,8 @@ namespace UnityEngine
 		public bool Contains(string name) { return false; }
 	}
 
-	/// <summary>A real HTTP request (only ever to this machine); the body arrives on another thread and is seen
-	/// through isDone.</summary>
+	/// <summary>A real HTTP request to this machine (an outside address fails as unreachable); the body arrives on
+	/// another thread and is seen through isDone.</summary>
 	public class WWW : IDisposable
 	{
 		static readonly System.Net.Http.HttpClient client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -1937,6 +1937,12 @@ namespace UnityEngine
 		{
 			try
 			{
+				// Only this machine is reached; an outside address fails as an unreachable host would.
+				if (!new Uri(url).IsLoopback)
+				{
+					failure = "Could not resolve host: " + new Uri(url).Host;
+					return;
+				}
 				System.Net.Http.HttpRequestMessage req = new System.Net.Http.HttpRequestMessage(
 					postData == null ? System.Net.Http.HttpMethod.Get : System.Net.Http.HttpMethod.Post, url);
 				if (postData != null)

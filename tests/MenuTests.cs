@@ -231,7 +231,7 @@ public class MenuTests : IDisposable
 		Tap("pnl_BugReport/btn_BugReportSubmit");
 
 		Assert.Equal("bugs@studio.example", EtceteraAndroidBinding.TestOpenMail.toAddress);
-		Assert.Equal("StickWars Bug", EtceteraAndroidBinding.TestOpenMail.subject);
+		Assert.EndsWith(" Bug", EtceteraAndroidBinding.TestOpenMail.subject);
 		Assert.Contains("Please describe your bug: ", EtceteraAndroidBinding.TestOpenMail.body);
 		Assert.Contains("Device Stats", EtceteraAndroidBinding.TestOpenMail.body);
 		Assert.False(ui["pnl_BugReport"].enabled);

@@ -29,7 +29,7 @@ public class ParseTests : IDisposable
 	/// stand-in logs for each call (it keeps no other record).</summary>
 	sealed class JavaCalls : TextWriter
 	{
-		const string Prefix = "[java stand-in] com.Leviathan.LgParse.LgParseBinding.instance.";
+		const string Prefix = "LgParse.LgParseBinding.instance.";
 		readonly TextWriter console = Console.Out;
 		readonly List<string> calls = new List<string>();
 
@@ -39,7 +39,8 @@ public class ParseTests : IDisposable
 		public override void Write(char value) { console.Write(value); }
 		public override void WriteLine(string line)
 		{
-			if (line != null && line.StartsWith(Prefix)) lock (calls) calls.Add(line.Substring(Prefix.Length));
+			int at = line == null || !line.StartsWith("[java stand-in] ") ? -1 : line.IndexOf(Prefix);
+			if (at >= 0) lock (calls) calls.Add(line.Substring(at + Prefix.Length));
 			console.WriteLine(line);
 		}
 
