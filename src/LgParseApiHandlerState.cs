@@ -26,6 +26,18 @@ public abstract class LgParseApiHandlerState : LgFsmState, ILgParseApi
         return error;
     }
 
+    /// <summary>
+    /// A call with a callback that the state does not handle answers it with failure.
+    /// </summary>
+    private void FailCallback(string call, Action<bool, string, object> callback)
+    {
+        string error = NotHandled(call);
+        if (callback != null)
+        {
+            callback(false, error, null);
+        }
+    }
+
     //   *******************************************************  ILgParseApi
 
     /// <summary>
@@ -131,47 +143,27 @@ public abstract class LgParseApiHandlerState : LgFsmState, ILgParseApi
 
     public virtual void Query(string classname, string @where, int limit, Action<bool, string, object> callback)
     {
-        string error = NotHandled("Query");
-        if (callback != null)
-        {
-            callback(false, error, null);
-        }
+        FailCallback("Query", callback);
     }
 
     public virtual void GetUser(string objectId, Action<bool, string, object> callback)
     {
-        string error = NotHandled("GetUser");
-        if (callback != null)
-        {
-            callback(false, error, null);
-        }
+        FailCallback("GetUser", callback);
     }
 
     public void GetClassInstance(string classname, string objectId, Action<bool, string, object> callback)
     {
-        string error = NotHandled("GetClassInstance");
-        if (callback != null)
-        {
-            callback(false, error, null);
-        }
+        FailCallback("GetClassInstance", callback);
     }
 
     public virtual void SaveUser(object thisJson, Action<bool, string, object> callback)
     {
-        string error = NotHandled("SaveUser");
-        if (callback != null)
-        {
-            callback(false, error, null);
-        }
+        FailCallback("SaveUser", callback);
     }
 
     public virtual void SaveObject(string classname, object thisJson, Action<bool, string, object> callback)
     {
-        string error = NotHandled("SaveObject");
-        if (callback != null)
-        {
-            callback(false, error, null);
-        }
+        FailCallback("SaveObject", callback);
     }
 
     public virtual void PostFacebookMessage(string message, string link, string linkName, string linkToImage, string caption)

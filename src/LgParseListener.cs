@@ -34,26 +34,6 @@ public class LgParseListener : MonoBehaviour
 
 	#endregion
 
-	private void Awake()
-	{
-		// The Parse FSM builds this receiver and then subscribes to it, so a receiver built for a
-		// new FSM (a new start of the engine) starts without the handlers of an earlier one.
-		initFailedEvent = null;
-		initSuccessEvent = null;
-		loginFailedEvent = null;
-		loginSuccessEvent = null;
-		registerFailedEvent = null;
-		registerSuccessEvent = null;
-		jsonSaveFailedEvent = null;
-		jsonSaveSuccessEvent = null;
-		jsonGetFailedEvent = null;
-		jsonGetSuccessEvent = null;
-		postMessageFailedEvent = null;
-		postMessageSuccessEvent = null;
-		queryFailedEvent = null;
-		querySuccessEvent = null;
-	}
-
 	/// <summary>
 	/// The payload is a JSON object with "objectId" and "sessionToken".
 	/// </summary>

@@ -1,7 +1,8 @@
 // Stand-in for Unity's bridge to the device's Java side (AndroidJavaObject, AndroidJavaClass). The Java side
-// is not here: every call is logged and returns the default of the asked type (a blank Java object where a
-// Java object is asked for), and nothing calls back.
+// is not here: every call is logged (and kept in TestCalls) and returns the default of the asked type (a blank
+// Java object where a Java object is asked for), and nothing calls back.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,9 +15,18 @@ namespace UnityEngine
 			this.className = className;
 		}
 
+		/// <summary>Every call made on the Java side, "owner.method", oldest first.</summary>
+		public static readonly List<string> TestCalls = new List<string>();
+
+		public static void TestReset()
+		{
+			lock (TestCalls) TestCalls.Clear();
+		}
+
 		static T Default<T>(string owner, string method)
 		{
 			Debug.Log("[java stand-in] " + owner + "." + method);
+			lock (TestCalls) TestCalls.Add(owner + "." + method);
 			if (typeof(T) == typeof(AndroidJavaObject))
 			{
 				return (T)(object)new AndroidJavaObject(owner + "." + method);

@@ -33,7 +33,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static string pendingLevel;
-		internal static string pendingAdditive;
+		internal static readonly List<string> pendingAdditive = new List<string>();
 		internal static int pendingDelay;
 		internal static int loadingFramesLeft;
 		internal static readonly List<string> levelNames = new List<string>();
@@ -46,7 +46,8 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) go.MarkDestroyed();
 			objects.Clear();
 			destroyQueue.Clear();
-			pendingLevel = pendingAdditive = null;
+			pendingLevel = null;
+			pendingAdditive.Clear();
 			pendingDelay = loadingFramesLeft = 0;
 			HasQuit = false;
 			Time.Reset();
@@ -98,7 +99,7 @@ namespace UnityEngine
 			Broadcast("OnGUI");
 			Input.EndFrame();
 			EndOfFrame();
-			if (!loadingThisFrame && loadingFramesLeft == 0 && pendingLevel == null && pendingAdditive == null)
+			if (!loadingThisFrame && loadingFramesLeft == 0 && pendingLevel == null && pendingAdditive.Count == 0)
 				Application.isLoadingLevel = false;
 		}
 
@@ -121,11 +122,11 @@ namespace UnityEngine
 				pendingLevel = null;
 				SwitchScene(level);
 			}
-			if (pendingAdditive != null)
+			if (pendingAdditive.Count > 0)
 			{
-				string level = pendingAdditive;
-				pendingAdditive = null;
-				foreach (string one in level.Split('\n')) BuildScene(one);
+				string[] levels = pendingAdditive.ToArray();
+				pendingAdditive.Clear();
+				foreach (string level in levels) BuildScene(level);
 				AsyncOperation.FinishAll();
 			}
 		}
@@ -459,7 +460,7 @@ namespace UnityEngine
 			{
 				foreach (MonoBehaviour b in Behaviours(true))
 				{
-					if (!b.activeAndEnabledNow()) continue;
+					if (!b.isActiveAndEnabled) continue;
 					b.Wake();
 					if (!before.Contains(b)) PlayerLoop.Send(b, "OnEnable");
 				}
@@ -756,7 +757,6 @@ namespace UnityEngine
 
 		public bool isActiveAndEnabled { get { return isEnabled && go != null && !destroyed && go.activeInHierarchy; } }
 
-		internal bool activeAndEnabledNow() { return isActiveAndEnabled; }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -1467,7 +1467,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = string.Empty;
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isLoadingLevel { get; internal set; }
-		public static bool isLoadingLevelAdditive { get { return PlayerLoop.pendingAdditive != null; } }
+		public static bool isLoadingLevelAdditive { get { return PlayerLoop.pendingAdditive.Count > 0; } }
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string persistentDataPath { get { return PlayerLoop.DataFolder; } }
 		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
@@ -1507,7 +1507,7 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name)
 		{
 			// Every additive load asked for in a frame is built at its end (names joined by a line break).
-			PlayerLoop.pendingAdditive = PlayerLoop.pendingAdditive == null ? name : PlayerLoop.pendingAdditive + "\n" + name;
+			PlayerLoop.pendingAdditive.Add(name);
 			isLoadingLevel = true;
 		}
 

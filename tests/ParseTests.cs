@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using EvbeNia;
@@ -13,7 +12,7 @@ using Xunit;
 
 /// <summary>The Parse service as LgCore creates it (LgParseManager and its native FSM), with the test playing
 /// the Java plugin: it answers through LgParseListener as the plugin's UnitySendMessage would, and reads the
-/// calls the game makes on the plugin from the device stand-in's log. Also the server's serialized data.</summary>
+/// calls the game makes on the plugin from the device stand-in's record. Also the server's serialized data.</summary>
 public class ParseTests : IDisposable
 {
 	readonly Harness game = new Harness();
@@ -22,40 +21,24 @@ public class ParseTests : IDisposable
 	public void Dispose()
 	{
 		game.Dispose();
-		java.Dispose();
 	}
 
-	/// <summary>The names of the calls the game makes on the Parse plugin, read from the lines the Java
-	/// stand-in logs for each call (it keeps no other record).</summary>
-	sealed class JavaCalls : TextWriter
+	/// <summary>The names of the calls the game makes on the Parse plugin, from the Java stand-in's record.</summary>
+	sealed class JavaCalls
 	{
 		const string Prefix = "LgParse.LgParseBinding.instance.";
-		readonly TextWriter console = Console.Out;
-		readonly List<string> calls = new List<string>();
-
-		public JavaCalls() { Console.SetOut(TextWriter.Synchronized(this)); }
-
-		public override Encoding Encoding { get { return console.Encoding; } }
-		public override void Write(char value) { console.Write(value); }
-		public override void WriteLine(string line)
-		{
-			int at = line == null || !line.StartsWith("[java stand-in] ") ? -1 : line.IndexOf(Prefix);
-			if (at >= 0) lock (calls) calls.Add(line.Substring(at + Prefix.Length));
-			console.WriteLine(line);
-		}
 
 		/// <summary>The calls made since the last look.</summary>
 		public string[] Taken()
 		{
-			lock (calls)
+			lock (AndroidJavaObject.TestCalls)
 			{
-				string[] taken = calls.ToArray();
-				calls.Clear();
+				string[] taken = AndroidJavaObject.TestCalls.Where(c => c.Contains(Prefix)).Select(c => c.Substring(c.IndexOf(Prefix) + Prefix.Length)).ToArray();
+				AndroidJavaObject.TestCalls.Clear();
 				return taken;
 			}
 		}
 
-		protected override void Dispose(bool disposing) { Console.SetOut(console); }
 	}
 
 	/// <summary>A listener of the manager, as the game's FSMs are, writing down what it hears.</summary>

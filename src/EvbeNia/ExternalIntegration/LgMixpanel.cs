@@ -59,11 +59,17 @@ namespace EvbeNia.ExternalIntegration
 		/// </summary>
 		public static bool Track_Events
 		{
-			get
-			{
-				return LgCore.EngineParams != null && LgCore.EngineParams.UseMixpanel &&
-					(LgOnlineManager.onlyInstance == null || LgOnlineManager.GetCustomParam("TrackEvents", "true") != "false");
-			}
+			get { return MainFlag() && ActiveFlag(); }
+		}
+
+		private static bool MainFlag()
+		{
+			return LgCore.EngineParams != null && LgCore.EngineParams.UseMixpanel;
+		}
+
+		private static bool ActiveFlag()
+		{
+			return LgOnlineManager.onlyInstance == null || LgOnlineManager.GetCustomParam("TrackEvents", "true") != "false";
 		}
 
 		public static int GetSegmentWeekOfYear()
@@ -93,12 +99,13 @@ namespace EvbeNia.ExternalIntegration
 			}
 
 			ArrayList batch = new ArrayList();
+			bool mainFlag = MainFlag();
+			bool activeFlag = ActiveFlag();
 			string disabled = "," + (LgOnlineManager.onlyInstance != null ? LgOnlineManager.GetCustomParam("DisabledEvents", string.Empty) : string.Empty) + ",";
 			while (eventQueue.Count > 0)
 			{
 				MixPanelEvent e = eventQueue.Dequeue();
-				bool mainFlag = LgCore.EngineParams != null && LgCore.EngineParams.UseMixpanel;
-				if ((!mainFlag && !e.ignoreMainFlag) || (!Track_Events && !e.ignoreActiveFlag) ||
+				if ((!mainFlag && !e.ignoreMainFlag) || (!activeFlag && !e.ignoreActiveFlag) ||
 					(disabled.Contains("," + e.name + ",") && !e.ignoreDisabledList))
 				{
 					continue;
