@@ -78,7 +78,8 @@ public class SwJunkProjectileFsm : SwTouchable
         // motion was last set.
         inAirState.SetMotionVelocity(velocity);
 
-        bombObject.transform.localEulerAngles.Set(0, 180, 0);
+        // A pooled bomb keeps the turn it picked up while rolling; its flight moves along its own axes.
+        bombObject.transform.localRotation = Quaternion.identity;
         bombObject.active = true;
         // Reset for pooled reuse; otherwise a bomb grabbed in an earlier life would still hit
         // enemies instead of the wall.
@@ -136,9 +137,9 @@ public class SwJunkProjectileFsm : SwTouchable
         public override void DoUpdate()
         {   
             // Negative speed along Vector3.back combined with a leftward translate of 200 units
-            // per second makes it look like it rolls toward the wall.
+            // per second in world space makes it roll toward the wall.
             mainFsm.bombObject.transform.RotateAroundLocal(Vector3.back, -10*GetDeltaTime());
-            mainFsm.bombObject.transform.Translate(-200 * GetDeltaTime(), 0, 0);
+            mainFsm.bombObject.transform.Translate(-200 * GetDeltaTime(), 0, 0, Space.World);
             
             // With a blocker present the bomb explodes on reaching the blocker's x; otherwise it
             // rolls on to x = -60.

@@ -991,6 +991,11 @@ public class SwLevelSceneFsm : LgFsm, IProjectileTarget
                 SwHudFsm.CheckActivateNecroPanel();
                 initialized = true;
             }
+            else if (SwGameInstance.player.WallHealthLevel == 5)
+            {
+                // ExitState stopped the wall's auto defence for the pause or popup.
+                mainFsm.wadFsm.Start();
+            }
         }
 
         public override void OnApplicationPaused()

@@ -776,4 +776,44 @@ public class BattleTests : IDisposable
 		game.RunUntil(() => !StateOf(flamer).EndsWith("ChargingState"));
 		Assert.EndsWith("AttackingState", StateOf(flamer));
 	}
+
+	[Fact]
+	public void TheWallsAutoDefenceWaitsOutAPauseAndFiresAgainOnResume()
+	{
+		// At wall level 5 the wall fires by itself every 30 s of play; a pause holds it and resuming carries on.
+		StartLevel(1, p => p.WallHealthLevel = 5);
+		Element<iGUIButton>("btn_Pause").Tap();
+		game.Frames(1600);
+		Assert.False(Playing("WallAutoDefenseParticles"));
+		LgiGUIManager.GetElement<iGUIButton>("btn_Resume", Element<iGUIContainer>("PausePopup")).Tap();
+		game.RunUntil(() => Playing("WallAutoDefenseParticles"), 1700);
+	}
+
+	[Fact]
+	public void TheTitansBombsRollToTheWallAndBlowUpThereThrowAfterThrow()
+	{
+		// With no defences every bomb flies onto the field, lands, rolls left and blows up at x -60 for the
+		// damage the titan gives it; a bomb back from the pool is thrown again and does the same.
+		StartLevel(60, p => p.WallHealthLevel = 4);
+		Transform[] bombs = GameObject.Find("JunkTitanBombPool").transform.Cast<Transform>().ToArray();
+		bool[] thrown = bombs.Select(b => b.gameObject.activeSelf).ToArray();
+		int[] blasts = new int[bombs.Length];
+		float health = SwGameUtils.LevelEventsInfo.health;
+		game.RunUntil(() =>
+		{
+			for (int i = 0; i < bombs.Length; i++)
+			{
+				if (thrown[i] && !bombs[i].gameObject.activeSelf)
+				{
+					Assert.InRange(bombs[i].position.x, -61f, -60f);
+					Assert.Equal(-SwEnemyJunkTitanFsm.GetProjectileDamage(), health - SwGameUtils.LevelEventsInfo.health, 3);
+					blasts[i]++;
+				}
+				thrown[i] = bombs[i].gameObject.activeSelf;
+				if (thrown[i]) Assert.True(bombs[i].position.x > -250f, "bomb " + i + " left the field at " + bombs[i].position);
+			}
+			health = SwGameUtils.LevelEventsInfo.health;
+			return blasts.Any(n => n == 2);
+		}, 1000);
+	}
 }
