@@ -42,7 +42,8 @@ public class Init : MonoBehaviour
 		return eParams;
 	}
 
-	private static string Setting(string name, string defaultValue)
+	/// <summary>A setting (environment variable), or the default where it is unset.</summary>
+	public static string Setting(string name, string defaultValue)
 	{
 		string value = Environment.GetEnvironmentVariable(name);
 		return string.IsNullOrEmpty(value) ? defaultValue : value;

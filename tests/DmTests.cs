@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using EvbeNia;
 using EvbeNia.Brariren;
+using EvbeNia.FsmManagement;
 using EvbeNia.LGJSONNODES;
 using EvbeNia.Parse;
 using EvbeNia.UI;
@@ -68,11 +69,11 @@ public class DmTests : IDisposable
 	}
 
 	/// <summary>The shipped bundle with its bundle addresses moved to the local server, as the server's
-	/// "SerializedData" custom parameter.</summary>
-	string ServedBundle()
+	/// "SerializedData" custom parameter; a test may change one more part of it.</summary>
+	string ServedBundle(string part = "http://localhost:8080", string changedTo = null)
 	{
 		string json = SimpleNode.DecodeFrom64(LgParseSerializedClassData.ReadParseData64FromFile("SerializedData"));
-		return SimpleNode.EncodeTo64(json.Replace("http://localhost:8080", server.Url));
+		return SimpleNode.EncodeTo64(json.Replace("http://localhost:8080", server.Url).Replace(part, changedTo ?? server.Url));
 	}
 
 	/// <summary>Saved data an earlier launch left on the device.</summary>
@@ -155,29 +156,17 @@ public class DmTests : IDisposable
 		LgCore.LoadLevel(LoaderScene);
 	}
 
-	/// <summary>Owns the title screen's FSM. Nothing in the repo constructs DmTitleScreenFsm: its play and
-	/// resume actions belong to the product's own title scene component, which is not in the repo. This
-	/// component stands in that owner's place as it would act: it initialises the scene's iGUI root (the title
-	/// FSM does not), builds the FSM with play and resume actions that only count, and starts it.</summary>
-	sealed class TitleOwner : MonoBehaviour
+	/// <summary>True once the title screen's FSM is idle.</summary>
+	static bool TitleIdle()
 	{
-		public DmTitleScreenFsm Fsm;
-		public int Plays;
-		public int Resumes;
-
-		void Start()
-		{
-			LgiGUIManager.Init();
-			Fsm = new DmTitleScreenFsm(() => Plays++, () => Resumes++);
-			Fsm.Start();
-		}
+		int count;
+		return LgFsmManager.ListActiveFsms(out count).Contains("TitleIdleState");
 	}
 
 	/// <summary>The title scene: the title screen's elements and those of the portals it opens (store,
-	/// incentive portal, credits), the store's icons and the title's owner; and the music scene it loads.</summary>
-	TitleOwner TitleScene(Action leadThere = null)
+	/// incentive portal, credits), the store's icons and the scene's starter; and the music scene it loads.</summary>
+	void TitleScene(Action leadThere = null)
 	{
-		TitleOwner owner = null;
 		PlayerLoop.SceneContents["DefaultMusic"] = () => new GameObject("ChapterMusic").AddComponent<AudioSource>();
 		PlayerLoop.SceneContents["TitleScreen"] = () =>
 		{
@@ -231,12 +220,11 @@ public class DmTests : IDisposable
 			incentives.GetComponent<iGUIElement>().enabled = false;
 			credits.GetComponent<iGUIElement>().enabled = false;
 			Textures("StoreTexturesParent", "StarsIcon");
-			owner = new GameObject("TitleScreen").AddComponent<TitleOwner>();
+			Starter("DmGameTitleScreenFsm");
 		};
 		if (leadThere != null) leadThere(); // what loads the title scene
 		else LgCore.LoadLevel("TitleScreen");
-		Until(() => owner != null && owner.Fsm != null && owner.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
-		return owner;
+		Until(TitleIdle);
 	}
 
 	/// <summary>The collections scene: the card template, the stats panel and the unlockable viewer, with the
@@ -519,7 +507,7 @@ public class DmTests : IDisposable
 	public void TheTitleScreenButtonsOpenTheStoreTheIncentivePortalTheCreditsAndTheCollections()
 	{
 		BootDm();
-		TitleOwner title = TitleScene();
+		TitleScene();
 		Assert.Equal("0", LgiGUIManager.GetElement<iGUILabel>("TokenCount").label.text);
 		Assert.False(Shown("ResumeButton"));
 		Assert.Equal(new[] { "You got the first card!", "Welcome!" }, EtceteraAndroidBinding.TestToasts.ToArray());
@@ -532,7 +520,7 @@ public class DmTests : IDisposable
 		Assert.Equal("Bag of Stars", LgiGUIManager.GetElement<iGUILabel>("UpgradeName", offer).label.text);
 		Assert.True(offer.enabled);
 		AnswerPopup(false);
-		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Until(TitleIdle);
 		Assert.False(Shown("CurrencyContainer"));
 
 		// The incentive portal shows a row per offer, then asks for Facebook too.
@@ -541,7 +529,7 @@ public class DmTests : IDisposable
 		Assert.True(Shown("IncentivesContainer"));
 		Assert.Equal(new[] { "WATCH", "VIEW" }, OfferRows().ToArray());
 		AnswerPopup(false);
-		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Until(TitleIdle);
 		Assert.False(Shown("IncentivesContainer"));
 
 		// The credits close with their back button.
@@ -549,12 +537,11 @@ public class DmTests : IDisposable
 		Until(() => Shown("CreditsContainer"));
 		game.Frames(30); // the credits fade in (0.5 s) before they listen
 		Tap("CreditsBackButton");
-		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Until(TitleIdle);
 		Assert.False(Shown("CreditsContainer"));
 
 		Tap("CollectionButton");
 		Until(() => Application.loadedLevelName == "CollectionsScreen");
-		Assert.Equal(0, title.Plays + title.Resumes);
 	}
 
 	[Fact]
@@ -700,10 +687,11 @@ public class DmTests : IDisposable
 	public void ThePlayButtonWantsDownloadedAssets()
 	{
 		BootDm();
-		TitleOwner title = TitleScene();
+		TitleScene();
 		Tap("PlayButton");
 		Until(() => PopupText() != null && PopupText().StartsWith("You have not downloaded the necessary assets"));
-		Assert.Equal(0, title.Plays);
+		game.Frames(30);
+		Assert.Equal("TitleScreen", Application.loadedLevelName);
 		Assert.Equal("false", PlayerPrefs.GetString("ShowResume", "false"));
 	}
 
@@ -787,26 +775,43 @@ public class DmTests : IDisposable
 	}
 
 	[Fact]
-	public void ResumeRunsItsActionOnceThoughALaterFadeCompletes()
+	public void PlayLoadsTheFirstPanelAndResumeThePanelLastReached()
 	{
 		BootDmWithBundles();
 		SplashScene();
 		Until(() => PopupText() == "Looks like it's finished! Click continue!");
-		TitleOwner title = TitleScene(() => AnswerPopup(true));
+		TitleScene(() => AnswerPopup(true));
 		Tap("PlayButton");
-		Assert.Equal(1, title.Plays);
+		Until(() => Application.loadedLevelName == "Panel0a");
 
-		// Back at the title later (the play action would have left it): Resume is offered.
-		title = TitleScene();
+		// A panel loads the next one as the player reads on; back at the title, Resume is offered and goes there.
+		DmStaticArgs.LoadLevel("Panel2b", string.Empty, false, false, true);
+		TitleScene();
 		Assert.True(Shown("ResumeButton"));
 		Tap("ResumeButton");
-		Until(() => title.Resumes == 1);
+		Until(() => Application.loadedLevelName == "Panel2b");
+	}
 
-		// The test's owner only counts, so the title stays: opening the credits fades the title out again.
-		Tap("1-CreditsButton");
-		Until(() => Shown("CreditsContainer"));
-		game.Frames(30);
-		Assert.Equal(1, title.Resumes);
+	[Fact]
+	public void TheLikeOfferOpensTheProductsPageAndPaysOnTheWayBack()
+	{
+		server = new LocalServer();
+		Environment.SetEnvironmentVariable(DmCoreLoader.PRODUCT_PAGE_URL_SETTING, server.Url + "/ProductPage");
+		try { BootDm(Message(",\"SerializedData\":\"" + ServedBundle("\"Offerwall\"", "\"FacebookLike\"") + "\"")); }
+		finally { Environment.SetEnvironmentVariable(DmCoreLoader.PRODUCT_PAGE_URL_SETTING, null); }
+		ParseLogsIn();
+		TitleScene();
+		Tap("EarnPointsButton");
+		Until(() => Shown("IncentivesContainer") && !Shown("FadeContainer"));
+		game.Frames(2);
+		Assert.Equal(new[] { "WATCH", "LIKE" }, OfferRows().ToArray());
+
+		OfferRowButton("LIKE").Tap();
+		game.Frames(2);
+		Assert.Equal(server.Url + "/ProductPage", EtceteraAndroidBinding.TestOpenWebViewUrl);
+		EtceteraAndroidBinding.TestCloseWebView();
+		game.Frames(2);
+		Assert.Equal(250, DmInstanceData.data.Stars);
 	}
 
 	[Fact]
@@ -815,7 +820,7 @@ public class DmTests : IDisposable
 		BootDm();
 		ParseLogsIn(); // the portal asks for no Facebook login
 		AdColony.TestOfferV4VC(DmStaticData.INCENTIVE_SCREEN_AD_ID, "Credits", 25);
-		TitleOwner title = TitleScene();
+		TitleScene();
 		Tap("EarnPointsButton");
 		Until(() => Shown("IncentivesContainer") && !Shown("FadeContainer")); // faded in
 		game.Frames(2);
@@ -831,7 +836,7 @@ public class DmTests : IDisposable
 
 		// Out and in again: the rows of the first visit are gone.
 		Tap("BackButton");
-		Until(() => title.Fsm.GetCurrentStateName().EndsWith("TitleIdleState"));
+		Until(TitleIdle);
 		Tap("EarnPointsButton");
 		Until(() => Shown("IncentivesContainer") && !Shown("FadeContainer"));
 		Assert.Equal(new[] { "WATCH", "VIEW" }, OfferRows().ToArray());
