@@ -12,6 +12,7 @@ public class Init : MonoBehaviour
 {
 	public const string SERVER_MESSAGE_URL_SETTING = "EVBENIA_SERVER_MESSAGE_URL";
 	public const string ANALYTICS_URL_SETTING = "EVBENIA_ANALYTICS_URL";
+	public const string FACEBOOK_GRAPH_URL_SETTING = "EVBENIA_FACEBOOK_GRAPH_URL";
 
 	void Awake()
 	{
@@ -39,6 +40,7 @@ public class Init : MonoBehaviour
 
 		eParams.ServerMessageURL = Setting(SERVER_MESSAGE_URL_SETTING, "http://localhost:8080/ServerMessage.json");
 		LgMixpanel.ServerUrl = Setting(ANALYTICS_URL_SETTING, string.Empty);
+		LgParseNativeFsm.FacebookGraphUrl = Setting(FACEBOOK_GRAPH_URL_SETTING, LgParseNativeFsm.FacebookGraphUrl);
 		return eParams;
 	}
 

@@ -169,14 +169,22 @@ public class LgAdColonyNativeFsm : LgAdColonyApiHandlerFsm {
 		if (CurrentState != readyState) { 
 			SwapState(readyState);
 		}
+		foreach(AudioSource s in sourcesOffForVideo)
+		{
+		    if (s != null) ((Behaviour)s).enabled = true;
+		}
+		sourcesOffForVideo = new AudioSource[0];
 	}
 	
+	// The audio sources OnVideoStarted switched off, switched on again when the video finishes.
+	private AudioSource[] sourcesOffForVideo = new AudioSource[0];
+
 	void OnVideoStarted() {
 		LgBaseClass.DebugLog("OnVideoStarted");
-		// Every audio source in the scene is disabled while the video plays; nothing here enables
-		// them again.
+		// Every enabled audio source in the scene is disabled while the video plays.
 		AudioSource[] objects = UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)) as AudioSource[];
-		foreach(AudioSource s in objects)
+		sourcesOffForVideo = System.Array.FindAll(objects, s => ((Behaviour)s).enabled);
+		foreach(AudioSource s in sourcesOffForVideo)
 		{
 		    ((Behaviour)s).enabled = false;
 		}

@@ -8,6 +8,9 @@ using EvbeNia.FsmManagement;
 
 public class LgParseNativeFsm : LgParseApiHandlerFsm
 {
+	/// <summary>The Facebook graph address the login's profile fetch goes to; Init sets it from its setting.</summary>
+	public static string FacebookGraphUrl = "https://graph.facebook.com";
+
 	#region Fsm states
 	public struct QueryRequests
 	{
@@ -416,7 +419,7 @@ public class LgParseNativeFsm : LgParseApiHandlerFsm
 		public override void EnterState ()
 		{
 			base.EnterState ();
-			wwwRequest = new WWW("https://graph.facebook.com/me?access_token=" + mainFsm.fbToken);
+			wwwRequest = new WWW(FacebookGraphUrl + "/me?access_token=" + mainFsm.fbToken);
 		}
 	}
 	#endregion

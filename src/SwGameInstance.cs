@@ -49,6 +49,7 @@ public class SwGameInstance : LgBaseClass {
 
                 if(player.EquippedSpellbook == SwGlobals.Spellbook.DEBUG_NONE)
                         player.EquippedSpellbook = SwGlobals.Spellbook.BookOfTheDead;
+                SwGameUtils.SetSoulBombCost();
 
 	}
 

@@ -538,6 +538,7 @@ public class SwMainMenuSceneFsm : LgFsm
         {
             SwGameInstance.InitPlayer (SwGameInstance.FirstFreeSlot());
             SwGameInstance.player.Difficulty = difficulty;
+            SwGameInstance.SavePlayer();
             
             SwPersistentFsm.TrackGameEvent("StartedNewGame", null);
         } // CreateNewSaveWithDifficulty()

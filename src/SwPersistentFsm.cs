@@ -288,6 +288,7 @@ public class SwPersistentFsm : LgPersistentFsm
         TrackGameEvent("RatedApp");
 
         SwGameInstance.UpdateCurrency(SwGameInstance.Currency.Diamonds, 3, false);
+        SwGameInstance.SaveSettings();
     }
 
     public void MailComposerComplete()
@@ -411,6 +412,8 @@ public class SwPersistentFsm : LgPersistentFsm
             data.Add("SoulsGained", souls);
 
             TrackGameEvent("W3iOfferRedeemed", data);
+            // Saved as V4VCFinished saves: the offer wall does not pay a balance twice.
+            if (SwGameInstance.IsPlayerInitialized()) SwGameInstance.SavePlayer(); else SwGameInstance.SaveSettings();
         }
     }
 

@@ -146,7 +146,7 @@ public class SwStoreTabFsm : SwTabFsm, ILgPurchaseListener
         eventParam.Add("OfferAmount", currentOffer.amount);
         SwPersistentFsm.TrackGameEvent("PurchaseFailed", eventParam);
         LgEtceteraWrapper.GetApi().ShowAlertWithTitleMessageAndButton("Error", "There was an error completing your purchase. Your account has not been charged. Please try again later.", "Ok");
-        currentOffer = null;
+        // The offer is kept: a purchase failed by the response timeout may still be answered paid.
     }
 
     #endregion

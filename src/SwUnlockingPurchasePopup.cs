@@ -33,6 +33,7 @@ public abstract class SwUnlockingPurchasePopup : SwPurchasePopupState
         {
             SwGameInstance.UpdateCurrency(upgradeCurrency, -(upgradeCost), false);
             UnlockUpgrade();
+            SwGameInstance.SaveSettings();
             ax.SwapState(returnState);
         }
         else

@@ -138,6 +138,7 @@ public abstract class SwUpgradingPurchasePopup : SwPurchasePopupState {
 		if (SwGameInstance.HasSufficientCurrency(upgradeCurrency, upgradeCost)) {
 			SwGameInstance.UpdateCurrency(upgradeCurrency, -upgradeCost, false);
 			IncrimentUpgradeLevel();
+			SwGameInstance.SaveSettings();
 			
 			LgAudioManager.PlaySfx(purchaseSFX);
 			

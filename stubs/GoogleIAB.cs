@@ -3,7 +3,8 @@
 // Play's answers. Google Play is not here: every purchase request is answered unpaid, with
 // purchaseFailedEvent, unless the test itself has called IABAndroid.TestMarkNextPurchasePaid for that
 // product; no setting or start-up switch makes a purchase paid. Answers to the code's calls reach the
-// receiver on its next Update, as the device's messages would; nothing is raised without a call.
+// receiver on its next Update, as the device's messages would (while a test keeps the player in Google Play's
+// dialog, TestPlayerInDialog, they wait); nothing is raised without a call.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +37,9 @@ public static class IABAndroid
 	/// <summary>The key init was given, or null.</summary>
 	public static string TestPublicKey { get; private set; }
 
+	/// <summary>While true, answers wait, as while the player is still in Google Play's purchase dialog.</summary>
+	public static bool TestPlayerInDialog;
+
 	/// <summary>Every product id a purchase was requested for, oldest first.</summary>
 	public static readonly List<string> TestPurchaseRequests = new List<string>();
 
@@ -51,6 +55,7 @@ public static class IABAndroid
 	public static void TestReset()
 	{
 		paidMarks.Clear();
+		TestPlayerInDialog = false;
 		TestPublicKey = null;
 		TestPurchaseRequests.Clear();
 		IABAndroidManager.ClearAll();
@@ -76,7 +81,7 @@ public class IABAndroidManager : MonoBehaviour
 	// Delivers the answers to the calls made so far.
 	void Update()
 	{
-		while (answers.Count > 0) answers.Dequeue()();
+		while (!IABAndroid.TestPlayerInDialog && answers.Count > 0) answers.Dequeue()();
 	}
 
 	internal static void RaiseBillingSupported(bool supported) { Action<bool> h = billingSupportedEvent; if (h != null) h(supported); }

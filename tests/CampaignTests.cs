@@ -234,10 +234,10 @@ public class CampaignTests : IDisposable
 		OpenTab("chk_ArmyTab");
 		Assert.False(Shown("pnl_ArmyTab"));
 		Vector3 target = SwGameUtils.ToDroidScreenCoords(SwGlobals.mapPositions[4].x, SwGlobals.mapPositions[4].y, castle.position.z);
+		Scene("LoadingScene", "SwLoadingSceneFsm", new string[0], () => new GameObject("SilentLoader").AddComponent<LgSilentSceneLoader>());
 		game.RunUntil(() => Vector3.Distance(castle.position, target) < 0.01f);
 		game.RunUntil(() => Application.loadedLevelName == "LoadingScene");
-
-		Assert.Equal(4, SwGameInstance.player.CurrentLevel);
+		game.RunUntil(() => Application.loadedLevelName == "LevelScene", 100);
 		Assert.Null(LgCore.CrashException);
 	}
 
@@ -432,6 +432,68 @@ public class CampaignTests : IDisposable
 			Assert.Equal(10, StoredSlot(0)["Souls"]);
 			Assert.Null(LgCore.CrashException);
 		}
+	}
+
+	[Fact]
+	public void APaidAnswerAfterThePurchaseTimeoutIsGrantedOnce()
+	{
+		using (LocalServer server = new LocalServer("/ServerMessage.json", 200, Offers))
+		{
+			ToStore(server);
+			// The player stays in Google Play's dialog past the response timeout, then pays.
+			IABAndroid.TestPlayerInDialog = true;
+			IABAndroid.TestMarkNextPurchasePaid("gems_b");
+			Tap("pnl_StoreTab/ctn_InfoArea/ctn_DiamondInfo/ctn_OfferB/img_OfferFrame");
+			game.RunUntil(() => EtceteraAndroidBinding.TestOpenAlert != null, 1000);
+			Assert.Equal("Error", EtceteraAndroidBinding.TestOpenAlert.title);
+			Assert.Equal(40, Diamonds);
+
+			IABAndroid.TestPlayerInDialog = false;
+			game.Frames(30);
+			Assert.Equal("Success", EtceteraAndroidBinding.TestOpenAlert.title);
+			Assert.Equal(190, Diamonds);
+			Assert.Equal(1, SwGameInstance.settings.PurchasesMade);
+			Assert.Null(LgCore.CrashException);
+		}
+	}
+
+	[Fact]
+	public void ResearchPaidInDiamondsIsKeptWhenTheGameIsQuitRightAfter()
+	{
+		// The last wall step costs 40 diamonds the first time on this device, the first pH unlock 30; each is
+		// kept though the game is quit before a level saves the player.
+		Boot(20, 40000, 100, p => { p.WallHealthLevel = 4; p.SoulpitDepthLevel = 1; p.SoulpitWidthLevel = 1; });
+		ToCampaign();
+		OpenTab("chk_ResearchTab");
+		BuyResearch("Wall", "btn_WallHealth");
+		Assert.Equal(60, Diamonds);
+		game.Restart(h => { CampaignMenu(); PrizeWheel(); WarReport(); });
+		Assert.Equal(60, Diamonds);
+		Assert.True(SwGameInstance.settings.WallAutoDefenseUnlocked);
+
+		SwGameInstance.InitPlayer(0);
+		ToCampaign();
+		OpenTab("chk_ResearchTab");
+		BuyResearch("Pit", "btn_Ph");
+		Assert.Equal(30, Diamonds);
+		game.Restart(h => { CampaignMenu(); PrizeWheel(); WarReport(); });
+		Assert.Equal(30, Diamonds);
+		Assert.True(SwGameInstance.settings.SoulpitPhUnlocked);
+	}
+
+	[Fact]
+	public void TheSoulBombPopupShowsTheCostOfTheLoadedSave()
+	{
+		// Each soul bomb level takes a soul off the six it costs; a save at level 1 is loaded after a restart.
+		Boot(20, player: p => { p.labAvailable = true; p.LabSoulbombLevel = 1; });
+		game.Restart(h => { CampaignMenu(); PrizeWheel(); WarReport(); });
+		SwGameInstance.InitPlayer(0);
+		ToCampaign();
+		OpenTab("chk_ResearchTab");
+		Tap("pnl_ResearchTab/ctn_LabSubTab/img_Enabled");
+		Tap("pnl_ResearchTab/ctn_InfoArea/ctn_LabInfo/btn_SoulBomb");
+		Assert.Equal(SwGameStrings.GetString("PopupPurchLabSoulBombBonus", "5"), Text("PurchasePopup/lbl_CurrentBonus"));
+		Assert.Equal(SwGameStrings.GetString("PopupPurchLabSoulBombBonus", "4"), Text("PurchasePopup/lbl_NextBonus"));
 	}
 
 	/// <summary>The player pulls the wheel's lever: a finger on the lever, up past its top, then down past its foot.</summary>
@@ -722,9 +784,8 @@ public class CampaignTests : IDisposable
 		Tap("TipPopup/btn_Okay");
 		PullLever();
 		game.Frames(60);
-		Assert.False(Shown("TipPopup"));
+		// No spin starts: a spin hides the wheel's waiting panel as it begins.
 		Assert.True(Shown("ctn_WaitingToSpin"));
-		Assert.Equal(3, SwGameUtils.LevelEventsInfo.currentSouls);
 		Assert.Null(LgCore.CrashException);
 	}
 

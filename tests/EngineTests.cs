@@ -23,8 +23,8 @@ public class EngineTests : IDisposable
 	/// <summary>An FSM whose states write down what the engine calls on them.</summary>
 	class RecordingFsm : LgFsm
 	{
-		public readonly List<string> Calls = new List<string>();
-		public RecordingFsm() : base("RecordingFsm") { }
+		public readonly List<string> Calls;
+		public RecordingFsm(List<string> calls = null) : base("RecordingFsm") { Calls = calls ?? new List<string>(); }
 	}
 
 	class RecordingState : LgFsmState
@@ -85,16 +85,21 @@ public class EngineTests : IDisposable
 		RecordingState b = new RecordingState(fsm, "b");
 		fsm.SwapState(a);
 		fsm.Start();
-		game.RunUntil(() => fsm.Calls.Contains("update a"));
+		// A second FSM, updated after the first, writes to the same record.
+		RecordingFsm other = new RecordingFsm(fsm.Calls);
+		other.SwapState(new RecordingState(other, "c"));
+		other.Start();
+		game.RunUntil(() => fsm.Calls.Contains("update c"));
 
 		a.OnUpdate = () => a.Swap(b);
 		fsm.Calls.Clear();
 		game.RunUntil(() => fsm.Calls.Contains("enter b"));
 
-		// The state that asked to leave gets no update after asking; the new one enters after the exit.
-		Assert.Equal(new[] { "update a", "exit a", "enter b" }, fsm.Calls.GetRange(0, 3));
+		// Every FSM updates before the swap is applied in LateUpdate; the new state enters after the exit.
+		Assert.Equal(new[] { "update a", "update c", "exit a", "enter b" }, fsm.Calls.GetRange(0, 4));
 		fsm.Calls.Clear();
 		game.RunUntil(() => fsm.Calls.Count > 0);
+		// The state that asked to leave gets no update after asking.
 		Assert.Equal("update b", fsm.Calls[0]);
 	}
 

@@ -124,6 +124,12 @@ public class MenuTests : IDisposable
 		Assert.Equal(SwGlobals.LevelDifficulty.Hard, SwGameInstance.player.Difficulty);
 		Assert.Equal(1, SwGameInstance.settings.LastPlayedSlot);
 		game.RunUntil(() => Application.loadedLevelName == "LevelScene", 100);
+
+		// The new game is in its slot though the game is quit during the first level.
+		game.Restart(h => MainMenu());
+		Assert.True(SwGameInstance.SaveSlotUsed(1));
+		SwGameInstance.InitPlayer(1);
+		Assert.Equal(SwGlobals.LevelDifficulty.Hard, SwGameInstance.player.Difficulty);
 	}
 
 	[Fact]

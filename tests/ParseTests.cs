@@ -133,7 +133,10 @@ public class ParseTests : IDisposable
 	[Fact]
 	public void FacebookLoginTakesTheUserFromThePluginsAnswer()
 	{
-		BootAndInit();
+		using LocalServer graph = new LocalServer("/me", 200, "{\"id\":\"f1\",\"name\":\"Ann\"}");
+		Environment.SetEnvironmentVariable(Init.FACEBOOK_GRAPH_URL_SETTING, graph.Url);
+		try { BootAndInit(); }
+		finally { Environment.SetEnvironmentVariable(Init.FACEBOOK_GRAPH_URL_SETTING, null); }
 		Api.LoginFacebookUser();
 		game.Frames(1);
 		Assert.Equal(new[] { "loginParse" }, java.Taken());
@@ -143,8 +146,18 @@ public class ParseTests : IDisposable
 		Assert.True(Api.IsFacebookLoggedIn());
 		Assert.True(Api.IsParseLoggedIn());
 		Assert.Equal("u2", Api.GetUserId());
-		// The login's last step fetches the profile from https://graph.facebook.com/me, a fixed outside
-		// address, on the next frame; the test runs no further frame, so that request is never made.
+
+		// The login's last step fetches the player's profile from the Facebook graph address (Init's setting).
+		// Frames take no real time; the answer does.
+		ParseRecorder recorder = new ParseRecorder();
+		for (int i = 0; i < 2000 && recorder.Results.Count == 0; i++)
+		{
+			System.Threading.Thread.Sleep(2);
+			game.Frames(1);
+		}
+		Assert.Equal(new[] { "login True" }, recorder.Results);
+		Assert.Equal("Ann", Api.GetFacebookUsername());
+		Assert.Equal(new[] { "/me" }, graph.Requests);
 	}
 
 	[Fact]

@@ -259,6 +259,8 @@ public class ServicesTests : IDisposable
 
 		Assert.Equal(new[] { "RatingComplete" }, screen.Calls);
 		Assert.Equal(13, SwGameInstance.settings.Diamonds);
+		game.Restart();
+		Assert.Equal(13, SwGameInstance.settings.Diamonds);
 	}
 
 	[Fact]
@@ -303,12 +305,18 @@ public class ServicesTests : IDisposable
 		Assert.Equal(1, W3iPublisherBinding.TestOfferWallShown);
 		// The player completes an offer outside the game and comes back to it.
 		W3iPublisherBinding.TestEarnCurrency("Diamonds", 40);
+		W3iPublisherBinding.TestEarnCurrency("Gold", 500);
 		PlayerLoop.Pause(true);
 		PlayerLoop.Pause(false);
 		game.RunUntil(() => screen.Calls.Count > 0);
 		game.Frames(10);
 
-		Assert.Equal(new[] { "CurrentBalance Diamonds=40" }, screen.Calls);
+		Assert.Equal(new[] { "CurrentBalance Diamonds=40 Gold=500" }, screen.Calls);
+		// SwPersistentFsm, a registered listener too, credits it to the last played game and saves it at once.
+		game.Restart();
+		Assert.Equal(50, SwGameInstance.settings.Diamonds);
+		SwGameInstance.InitPlayer(SwGameInstance.settings.LastPlayedSlot);
+		Assert.Equal(500, SwGameInstance.player.Gold);
 	}
 
 	[Fact]
@@ -352,7 +360,7 @@ public class ServicesTests : IDisposable
 	}
 
 	[Fact]
-	public void ARewardedVideosResultReachesV4VCFinishedOnce()
+	public void ARewardedVideoSilencesTheGameWhileItPlaysAndItsResultReachesV4VCFinishedOnce()
 	{
 		game.BootToIdle();
 		SwGameInstance.InitPlayer(0);
@@ -360,11 +368,19 @@ public class ServicesTests : IDisposable
 		InitVideoAds("reward");
 		AdColony.TestOfferV4VC("reward", "Diamonds", 5);
 		game.RunUntil(() => LgAdColonyManager.GetApi().IsV4VCAvailable("reward"));
+		AudioSource music = new GameObject("Music").AddComponent<AudioSource>();
+		AudioSource off = new GameObject("Off").AddComponent<AudioSource>();
+		off.enabled = false;
 
+		// The game's sound is off while the video plays and back when it ends; a source that was off stays off.
 		LgAdColonyManager.GetApi().PlayV4VC("reward");
 		game.RunUntil(() => AdColony.TestPlayingZone != null);
+		game.Frames(2);
+		Assert.False(music.enabled);
 		AdColony.TestEndVideo(true);
 		game.Frames(10);
+		Assert.True(music.enabled);
+		Assert.False(off.enabled);
 
 		Assert.Equal(new[] { "V4VCFinished True Diamonds 5", "AdFinished" }, screen.Calls);
 		// SwPersistentFsm, a registered listener too, pays it once.
