@@ -70,10 +70,10 @@ public class DmTests : IDisposable
 
 	/// <summary>The shipped bundle with its bundle addresses moved to the local server, as the server's
 	/// "SerializedData" custom parameter; a test may change one more part of it.</summary>
-	string ServedBundle(string part = "http://localhost:8080", string changedTo = null)
+	string ServedBundle(string part = null, string changedTo = null)
 	{
-		string json = SimpleNode.DecodeFrom64(LgParseSerializedClassData.ReadParseData64FromFile("SerializedData"));
-		return SimpleNode.EncodeTo64(json.Replace("http://localhost:8080", server.Url).Replace(part, changedTo ?? server.Url));
+		string json = SimpleNode.DecodeFrom64(LgParseSerializedClassData.ReadParseData64FromFile("SerializedData")).Replace("http://localhost:8080", server.Url);
+		return SimpleNode.EncodeTo64(part == null ? json : json.Replace(part, changedTo));
 	}
 
 	/// <summary>Saved data an earlier launch left on the device.</summary>
