@@ -96,6 +96,7 @@ public class DmARGBAnimationFsm : LgFsm
         base.Start ();
         // The duration is set before the swap, so the first update already uses it.
         fadeState.timeToFade = time;
+        fadeState.elapsedTime = 0f;
         SwapState (fadeState);
     }
 
