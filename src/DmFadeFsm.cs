@@ -157,6 +157,7 @@ public class DmFadeFsm : LgFsm {
 				// completion.
 				mainFsm.fadeContainer.opacity = Mathf.Lerp(0f, 1f, percentage);
 			} else {
+				mainFsm.fadeContainer.opacity = 1f;
 				mainFsm.InvokeAction();
 				SwapState(null);
 			}
