@@ -237,7 +237,7 @@ public class DmIncentivePortalFsm : LgFsm, ILgAdColonyListener, ILgEtceteraListe
 
 			// facebookOffer is set in FacebookPostClickEvent, which starts the post this result
 			// answers.
-			if(!string.IsNullOrEmpty(facebookOffer.FlagName)) {
+			if(facebookOffer != null && !string.IsNullOrEmpty(facebookOffer.FlagName)) {
 				DmInstanceData.data.SetUserFlag(facebookOffer.FlagName, true);
 			}
 			// Cleared so a later result cannot reuse the offer from an earlier post.
