@@ -59,14 +59,14 @@ public class DmObjectPulse
 		
 		deltaTime = deltaTime + Time.deltaTime;	
 
-		// t is seconds divided by fadeTime, but below it is compared to fadeTime itself.
+		// t is seconds divided by fadeTime, so it reaches 1 after fadeTime seconds.
 		float t = ( (deltaTime ) / fadeTime );
 
 		// get the range of fade as a percentage......
-		if (t >= fadeTime) {
-			// Mirrors t downward. With fadeTime 2, t rises to 2 after 4 s, then falls and reaches
-			// 0 after 8 s, where the cycle restarts.
-			t = fadeTime*2f - t;
+		if (t >= 1f) {
+			// Mirrors t downward. With fadeTime 2, t rises to 1 after 2 s, then falls and reaches
+			// 0 after 4 s, where the cycle restarts.
+			t = 2f - t;
 		} 
 		
 		if (t <= 0) {
@@ -74,8 +74,8 @@ public class DmObjectPulse
 			deltaTime = 0;
 		}
 		
-		// The result is scaled as if maxFadeAmount were on a 0-255 scale; for example t 2 with max
-		// 255 gives alpha 2.
+		// The result is scaled as if maxFadeAmount were on a 0-255 scale; for example t 1 with max
+		// 255 gives alpha 1.
 		t = (t * maxFadeAmount) / 255f;
 		
      	thisColor = new Color(thisColor.r, thisColor.g, thisColor.b,  t ); 
