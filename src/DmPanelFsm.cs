@@ -1037,7 +1037,7 @@ public class DmPanelFsm : LgFsm
 
 			public override void EnterState ()
 			{
-				elapsedTime = -1;
+				elapsedTime = ( initialDelay == -1 ) ? -1 : 0;
 				if( initialDelay == -1 )
 				{
 					SetUpAnimation();
