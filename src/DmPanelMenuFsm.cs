@@ -223,7 +223,7 @@ public class DmPanelMenuFsm : LgFsm
 
             if (caller.name.Contains("HomeButton")) {
                 handled = true;
-                DmStaticArgs.LoadLevel("TitleScreen", "", false, false, false);
+                DmStaticArgs.LoadLevel(mainFsm.titleSceneName, "", false, false, false);
             }
 
             return handled;
