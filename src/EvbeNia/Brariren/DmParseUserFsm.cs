@@ -303,6 +303,8 @@ public class DmParseUserFsm : LgPersistentFsm
 
     public class SaveUserState : BaseState
     {
+        int reportedStars = 0;
+
         public SaveUserState (LgFsm parent) : base (parent)
         {
         }
@@ -310,9 +312,10 @@ public class DmParseUserFsm : LgPersistentFsm
         public override void DoParseCommand()
         {
             // If stars were awared, add them to the cloud storage.
-            if (DmInstanceData.data.StarsLocalUnreported != 0)
+            reportedStars = DmInstanceData.data.StarsLocalUnreported;
+            if (reportedStars != 0)
             {
-                serverData.Stars += DmInstanceData.data.StarsLocalUnreported;
+                serverData.Stars += reportedStars;
             }
 
             LgBaseClass.DebugLogWarning("DmParseUser: Saving stars to server as: " + serverData.Stars);
@@ -332,9 +335,9 @@ public class DmParseUserFsm : LgPersistentFsm
             // Update instance data to represent the stars stored at the cloud now.
             if (bSuccess)
             {
-                // Only after a successful save is the unreported count cleared and the server
+                // Only after a successful save are the sent stars removed from the unreported count and the server
                 // total taken as the baseline, so a failed save keeps the stars for the next sync.
-                DmInstanceData.data.StarsLocalUnreported = 0;
+                DmInstanceData.data.StarsLocalUnreported -= reportedStars;
                 DmInstanceData.data.StarsFromServer = serverData.Stars;
 
                 LgBaseClass.DebugLogWarning("DmParseUser: StarsFromServer is now " + serverData.Stars);
