@@ -118,6 +118,7 @@ namespace EvbeNia.DataManagement
         private JSONObject DFS_GetObjectAtPath(string strPath, JSONObject startNode)
         {
             string[] strings = strPath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            dfsPath.Clear();
             // Segments are pushed in reverse so the first path segment is popped first.
             for (int i = (strings.Length - 1); i >= 0; i--)
             {
@@ -133,6 +134,7 @@ namespace EvbeNia.DataManagement
                 return obj;
             }
 
+            string[] savedPath = dfsPath.ToArray();
             string searchStr = dfsPath.Pop();
             JSONObject res = null;
             switch (obj.type)
@@ -152,7 +154,7 @@ namespace EvbeNia.DataManagement
                     // left over.
                     return obj;
                 case JSONObject.Type.NULL:
-                    return null;
+                    break;
                 case JSONObject.Type.NUMBER:
                     return obj;
                 case JSONObject.Type.OBJECT:
@@ -201,11 +203,25 @@ namespace EvbeNia.DataManagement
                 case JSONObject.Type.STRING:
                     return obj;
             }
+            if (res == null)
+            {
+                DFS_RestorePath(savedPath);
+            }
             return res;
         }//  Gets the full object path with the access path seperated by '/'
 
+        private void DFS_RestorePath(string[] savedPath)
+        {
+            dfsPath.Clear();
+            for (int i = savedPath.Length - 1; i >= 0; i--)
+            {
+                dfsPath.Push(savedPath[i]);
+            }
+        }
+
         private JSONObject DFS_GetObject(JSONObject obj, string name)
         {
+            string[] savedPath = dfsPath.ToArray();
             JSONObject res = null;
             switch (obj.type)
             {
@@ -252,6 +268,10 @@ namespace EvbeNia.DataManagement
                     break;
                 case JSONObject.Type.STRING:
                     return obj;
+            }
+            if (res == null)
+            {
+                DFS_RestorePath(savedPath);
             }
             return res;
         }
