@@ -301,9 +301,8 @@ namespace EvbeNia.DataManagement
             JSONObject group = GetBranchNode(branchName);
             DebugAssert(group != null, "Could not find group - " + branchName + " - inside of TryGetFieldByIndex! Please make sure the group exists!");
 
-            // The setter finds the instance by any key or string value, while the ByName getter
-            // requires the Name field, so the two can resolve to different instances.
-            JSONObject instance = OnlyInstance.BFS_FindObjectWithName(instanceName, group);
+            // The setter finds the instance by its Name field, the same way the ByName getter does.
+            JSONObject instance = OnlyInstance.BFS_FindObjectWithNameField(instanceName, group);
             DebugAssert(instance != null, "Could not find - " + instanceName + " - inside the group - " + branchName + " - !");
 
             OnlyInstance.SetFieldInNode<T>(instance, fieldName, value);
@@ -368,7 +367,7 @@ namespace EvbeNia.DataManagement
                 // text; a value that already starts with a quote is passed through as it is.
                 if (stringToAdd.StartsWith("\"") == false)
                 {
-                    stringToAdd = "\"" + stringToAdd + "\"";
+                    stringToAdd = "\"" + stringToAdd.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
                 }
 
                 instanceNode.SetField(fieldName, new JSONObject(stringToAdd));
