@@ -77,7 +77,7 @@ namespace EvbeNia.FileIO
     {
       // Entries are buffered, not written, so End can drop the trailing comma. For example,
       // Rect(0,0,10,20) gives "new Rect(0f,0f,10f,20f),".
-      RectArrayEntries += "\t\tnew Rect(" + r.xMin + "f," + r.yMin + "f," + r.width + "f," + r.height + "f),\n";
+      RectArrayEntries += "\t\tnew Rect(" + r.xMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "f," + r.yMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "f," + r.width.ToString(System.Globalization.CultureInfo.InvariantCulture) + "f," + r.height.ToString(System.Globalization.CultureInfo.InvariantCulture) + "f),\n";
     }
 
     public void WriteStaticRectArrayEnd()
