@@ -50,8 +50,14 @@ namespace EvbeNia.InternalizedFsms {
 					mainFsm.fadeMat.SetColor("_Color", col);
 				}
 				else{
-					// The step that ends the fade does not set a final colour; the last colour set
-					// is the one from the previous step.
+					// The step that ends the fade sets the final colour; a finished fade-in also
+					// hides the plane.
+					Color col = Color.black;
+					col.a = fadeIn ? 0.0f : 1.0f;
+					curAlpha = col.a;
+					mainFsm.fadeMat.SetColor("_Color", col);
+					if(fadeIn)
+						mainFsm.planeObject.active = false;
 					mainFsm.SwapState(null);//done
 				}
 			}
