@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Reflection;
+using System.Globalization;
 
 
 namespace EvbeNia.LGJSONNODES
@@ -125,7 +126,7 @@ namespace EvbeNia.LGJSONNODES
                 //Need to do some of the more common conversions on our own because ToType is pretty limited
                 if (typeof(T) == typeof(string))
                 {
-                    oVal = oVal.ToString();
+                    oVal = Convert.ToString(oVal, CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(float) && oVal is int)
                 {
@@ -163,11 +164,11 @@ namespace EvbeNia.LGJSONNODES
                 }
                 else if (typeof(T) == typeof(float) && oVal is string)
                 {
-                    oVal = Convert.ToSingle(((string)oVal).Trim());
+                    oVal = Convert.ToSingle(((string)oVal).Trim(), CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(double) && oVal is string)
                 {
-                    oVal = Convert.ToDouble(((string)oVal).Trim());
+                    oVal = Convert.ToDouble(((string)oVal).Trim(), CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(bool) && oVal is string)
                 {
@@ -349,7 +350,7 @@ namespace EvbeNia.LGJSONNODES
         {
             // Decoded JSON numbers are ints or floats; each element is converted to T, as the
             // hash getters convert their values.
-            return Array.ConvertAll(this.array.ToArray(), item => (T)Convert.ChangeType(item, typeof(T))); 
+            return Array.ConvertAll(this.array.ToArray(), item => (T)Convert.ChangeType(item, typeof(T), CultureInfo.InvariantCulture)); 
         }
 
         public T this[int index] 
@@ -357,7 +358,7 @@ namespace EvbeNia.LGJSONNODES
             get 
             {
                 // Converted as ToArray converts; an element that cannot be converted throws.
-                T node = (T)Convert.ChangeType(GetOrAssert(index), typeof(T));
+                T node = (T)Convert.ChangeType(GetOrAssert(index), typeof(T), CultureInfo.InvariantCulture);
                 DebugAssert(node != null, "Not expected type: " + typeof(T));
                 return node;
             }
@@ -413,9 +414,8 @@ namespace EvbeNia.LGJSONNODES
         {
             Type type = typeof(T);
             object ob = null;
-            // IsSubclassOf is false when T is HashNode itself, so a NodeArrayNode<HashNode>
-            // appends an ArrayList.
-            if(type.IsSubclassOf(typeof(HashNode)))
+            // HashNode itself and its subclasses both get a Hashtable.
+            if(type == typeof(HashNode) || type.IsSubclassOf(typeof(HashNode)))
             {
                 ob = new Hashtable();
             }
