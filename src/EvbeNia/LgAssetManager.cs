@@ -155,7 +155,7 @@ namespace EvbeNia
 			{
 				if (Materials.ContainsKey(mat.name)) 
 				{
-					if (mat = Materials[mat.name]) 
+					if (mat == Materials[mat.name]) 
 					{
 						// Already in dictionary
 					} 
@@ -183,7 +183,7 @@ namespace EvbeNia
 			{
 				if (Textures.ContainsKey(tex.name)) 
 				{
-					if (tex = Textures[tex.name]) 
+					if (tex == Textures[tex.name]) 
 					{
 					} 
 					else 
