@@ -187,7 +187,7 @@ namespace EvbeNia.UI
             float fTolerance = Screen.dpi * tolerance * Screen.dpi * tolerance;
             DebugLog("iGUITolerance : " + fTolerance);
             onlyInstance.rootElement._buttonClickableAreaTolerance = fTolerance;
-            iGUIButton.maxPositionDiffSqr = tolerance;
+            iGUIButton.maxPositionDiffSqr = fTolerance;
             
             onlyInstance.rootElement.refreshRect();
         }
