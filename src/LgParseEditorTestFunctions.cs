@@ -56,8 +56,8 @@ public class ParseClass
     // isDone stays false until the reply callback has set code, json and error.
     instance.isDone = false;
 
-    // Each name=value pair is encoded separately and joined by "&".
-    string query = URL.Encode("username=" + username) + "&" + URL.Encode("password=" + password);
+    // Each value is encoded separately and the name=value pairs are joined by "&".
+    string query = "username=" + URL.Encode(username) + "&" + "password=" + URL.Encode(password);
 
     ParseRequest req = UniParse.Instance.Request("GET", "/login?" + query);
 
@@ -283,11 +283,11 @@ public class ParseClass
     ParseInstanceCollection instance = new ParseInstanceCollection(this);
     instance.isDone = false;
 
-    // The whole query is encoded as one string and appended after "?".
+    // Each name and value in the query is encoded, and the query is appended after "?".
     ParseRequest req = UniParse.Instance.Request("GET", (query == null) ?
 
       string.Format("{0}", root) :
-      string.Format("{0}?{1}", root, URL.Encode(query))
+      string.Format("{0}?{1}", root, EncodeQuery(query))
 
     );
 
@@ -360,6 +360,18 @@ public class ParseClass
     });
 
     return instance;
+  }
+
+  private static string EncodeQuery(string query)
+  {
+    string[] pairs = query.Split('&');
+    for (int i = 0; i < pairs.Length; i++)
+    {
+      int eq = pairs[i].IndexOf('=');
+      pairs[i] = (eq < 0) ? URL.Encode(pairs[i]) :
+        URL.Encode(pairs[i].Substring(0, eq)) + "=" + URL.Encode(pairs[i].Substring(eq + 1));
+    }
+    return string.Join("&", pairs);
   }
 }
 
