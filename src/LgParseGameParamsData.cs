@@ -49,9 +49,8 @@ public class LgParseGameParamsData :  LgParseData
 	{
 		string indexedString = GetStringValue(key);
 		string[] splitString = indexedString.Split(	new Char[] {'-'} );
-		// float.Parse uses the current culture, so the decimal separator depends on the device
-		// locale.
-		return float.Parse(splitString[index]);
+		// float.Parse uses the invariant culture, so the decimal separator is always a dot.
+		return float.Parse(splitString[index], System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public static string GetStringValue(string key)
