@@ -239,6 +239,11 @@ public class SwNecroBoltFsm : SwTouchable {
 
 
       mainFsm.spellOrb.transform.position = new Vector3(orbLocation.x, orbLocation.y, ORB_Z);
+
+      // Once within one frame's pull of home, hand over to Idle, which snaps the orb home.
+      if ((orbHome - orbLocation).magnitude < acceleration * GetDeltaTime()) {
+        mainFsm.SwapState(mainFsm.idleState);
+      }
     }
 
 
