@@ -123,6 +123,9 @@ public class SwNecroFsm : LgFsm {
     if (sprite != null) {
       sprite.HideSprite(true);
     }
+    if (maelnikSprite != null) {
+      maelnikSprite.HideSprite(true);
+    }
     base.Stop();
   }
 
