@@ -196,7 +196,11 @@ public class SwParticlePoolFsm : LgFsm
 						{
 							if (mainFsm.activeTickets[i].attachedParticle.isActive)
 							{
-								mainFsm.activeTickets[i].attachedParticle.Stop();
+								mainFsm.activeTickets[i].attachedParticle.isActive = false;
+								foreach (ParticleSystem particle in mainFsm.activeTickets[i].attachedParticle.GetParticles())
+								{
+									particle.Stop();
+								}
 							}
 						}
 						else
@@ -224,7 +228,7 @@ public class SwParticlePoolFsm : LgFsm
 				{
 					for (int i = mainFsm.activeParticles.Count - 1; i >= 0 ; --i)
 					{
-						if (!mainFsm.activeParticles[i].StillEmitting())
+						if (!mainFsm.activeParticles[i].StillEmitting() && mainFsm.FindAttachedTicket(mainFsm.activeParticles[i]) == null)
 						{
 							mainFsm.ReturnParticleToAvailablePool(mainFsm.activeParticles[i]);
 						}
@@ -238,6 +242,7 @@ public class SwParticlePoolFsm : LgFsm
 			// and gets one here, either a freed particle or one taken from another ticket.
 			if (mainFsm.particleNeeded)
 			{
+				mainFsm.particleNeeded = false;
 				List<SwParticlePoolFsm.SwParticleTicket> tempList = new List<SwParticlePoolFsm.SwParticleTicket>();
 				foreach(SwParticlePoolFsm.SwParticleTicket ticket in mainFsm.activeTickets)
 				{
@@ -256,6 +261,10 @@ public class SwParticlePoolFsm : LgFsm
 					else
 					{
 						mainFsm.GiveTicketInUseParticle(tempList[i], mainFsm.share);
+						if (tempList[i].attachedParticle == null)
+						{
+							mainFsm.particleNeeded = true;
+						}
 					}
 				}
 			}
@@ -386,6 +395,13 @@ public class SwParticlePoolFsm : LgFsm
 		{
 			SwParticleInstance instance = activeParticles[0];
 			activeParticles.RemoveAt(0);
+			SwParticleTicket attachedTicket = FindAttachedTicket(instance);
+			if (attachedTicket != null)
+			{
+				attachedTicket.TakeParticle();
+				particleNeeded = true;
+				instance.SetParentAndPosition(parentGameObject.transform, Vector3.zero);
+			}
 			instance.Stop();
 			instance.SetWorldPosition(worldPosition);
 			instance.Play();
@@ -442,7 +458,6 @@ public class SwParticlePoolFsm : LgFsm
 	private void GiveTicketAvailableParticle(SwParticleTicket ticket)
 	{
 		SwParticleInstance instance = PopFromAvailable();
-		particleNeeded = false;
 		ticket.GiveParticle(instance);
 		activeParticles.Add(instance);
 		instance.Play();
@@ -458,10 +473,13 @@ public class SwParticlePoolFsm : LgFsm
 		
 		// attachedTicket is null if index 0 came from PlayParticleAtPosition, and IsVisible always
 		// returns true, so only takeFromVisible decides.
-		if (takeFromVisible || !attachedTicket.IsVisible())
+		if (takeFromVisible || (attachedTicket != null && !attachedTicket.IsVisible()))
 		{
-			attachedTicket.TakeParticle();
-			particleNeeded = true;
+			if (attachedTicket != null)
+			{
+				attachedTicket.TakeParticle();
+				particleNeeded = true;
+			}
 			ticket.GiveParticle(instance);
 		}
 		activeParticles.Add(instance);
