@@ -61,8 +61,8 @@ public class SwZombieManagerFsm : LgFsm
         // triggers do nothing.
         if (SwGameUtils.LevelEventsInfo.currentZombies > 0)
         {
-            // One shared health pool; when it reaches 0 a zombie is counted as killed, but the
-            // pool is not refilled here.
+            // One shared health pool; when it reaches 0 a zombie is counted as killed and the
+            // pool is filled again.
             currentZombieHealth = 110f;
             zombieAttack = GetAtkFromNumZombies();
             flamingArrows = SwGameInstance.settings.BoneyardFlamingArrowsUnlocked;
@@ -169,6 +169,7 @@ public class SwZombieManagerFsm : LgFsm
             if(onlyInstance.currentZombieHealth <= 0f)
             {
                 RemoveDeadZombie();
+                onlyInstance.currentZombieHealth = 110f;
             }
         }
     }
