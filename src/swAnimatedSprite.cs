@@ -190,10 +190,16 @@ public class SwAnimatedSprite {
 		if(fadeTime == 0.0f) {
 			hidden = isHidden;
 			sheets[currentSheet].renderer.enabled = !hidden;
+			if(!hidden) {
+				SetColor(new Color(spriteColor.r, spriteColor.g, spriteColor.b, 1.0f));
+			}
 			fadeLength = 0.0f;
 			this.fadeTime = 0.0f;
 		} else {
 			hidden = isHidden;
+			if(!hidden) {
+				sheets[currentSheet].renderer.enabled = true;
+			}
 			fadeLength = fadeTime;
 			this.fadeTime = fadeTime;
 		}
@@ -297,12 +303,13 @@ public class SwAnimatedSprite {
 		
 		// Pulls each edge in by one pixel so neighbouring frames don't bleed into this one.
 		int margin = 1;
+		int marginX = flippedHorizontally ? -margin : margin;
 		
 		Vector2[] uvCoords = new Vector2[]{
-			new Vector2((frameRect.xMin + margin) * sheetSize[currentSheet].x,          1.0f - ((frameRect.yMax - margin) * sheetSize[currentSheet].y)),           //One
-            new Vector2((frameRect.xMax - margin) * sheetSize[currentSheet].x,         1.0f - ((frameRect.yMax - margin) * sheetSize[currentSheet].y)),       //Two
-            new Vector2((frameRect.xMin + margin) * sheetSize[currentSheet].x,          1.0f - ((frameRect.yMin + margin) * sheetSize[currentSheet].y)),   //Three
-            new Vector2((frameRect.xMax - margin) * sheetSize[currentSheet].x,         1.0f - ((frameRect.yMin + margin) * sheetSize[currentSheet].y))  //Four
+			new Vector2((frameRect.xMin + marginX) * sheetSize[currentSheet].x,          1.0f - ((frameRect.yMax - margin) * sheetSize[currentSheet].y)),           //One
+            new Vector2((frameRect.xMax - marginX) * sheetSize[currentSheet].x,         1.0f - ((frameRect.yMax - margin) * sheetSize[currentSheet].y)),       //Two
+            new Vector2((frameRect.xMin + marginX) * sheetSize[currentSheet].x,          1.0f - ((frameRect.yMin + margin) * sheetSize[currentSheet].y)),   //Three
+            new Vector2((frameRect.xMax - marginX) * sheetSize[currentSheet].x,         1.0f - ((frameRect.yMin + margin) * sheetSize[currentSheet].y))  //Four
 		};
 
 		spriteMesh.uv = uvCoords;
