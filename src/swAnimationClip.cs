@@ -38,7 +38,7 @@ public class SwAnimationClip {
 		frames = new SwAnimFrame[endFrame - startFrame];
 		for(int i = 0; i < endFrame - startFrame; i++) {
 			if(sheetNum == -1) {
-				frames[i].sheetIndex = i / (columns * rows);
+				frames[i].sheetIndex = (startFrame + i) / (columns * rows);
 			} else {
 				frames[i].sheetIndex = sheetNum;
 			}
