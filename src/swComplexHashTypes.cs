@@ -11,8 +11,8 @@ public class SwComplexHashTypes
 		// Splits on commas, spaces and braces, so "{12, 34}" reads as 12 and 34.
 		string[] nums = sourceString.Split(", {}".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 		
-		// float.Parse follows the current culture's decimal separator.
-		return new Vector2(float.Parse(nums[0]), float.Parse(nums[1]));
+		// float.Parse uses the invariant culture's decimal separator.
+		return new Vector2(float.Parse(nums[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(nums[1], System.Globalization.CultureInfo.InvariantCulture));
 	}
 	
 	public static Vector2[] GetVector2Array(string[] strArray)
