@@ -85,6 +85,16 @@ public class SwTouchHandler : LgBaseClass
 		}
 	}
 		
+	private int FindTouchIndex (int fingerId)
+	{
+		for (int i = 0; i < Input.touchCount; i++) {
+			if(Input.GetTouch(i).fingerId == fingerId) {
+				return i;
+			}
+		}
+		return -1;
+	}
+	
 	#if UNITY_EDITOR || UNITY_STANDALONE
 	#elif UNITY_ANDROID || UNITY_IPHONE || UNITY_BLACKBERRY
 	
@@ -96,18 +106,19 @@ public class SwTouchHandler : LgBaseClass
 		if(forceUpdate) {
 			foreach (SwTouch tempTouch in Touches) {
 				
-				if(tempTouch.fingerId >= Input.touchCount) {continue;}
+				int touchIndex = FindTouchIndex(tempTouch.fingerId);
+				if(tempTouch.fingerId != -1 && touchIndex < 0) {continue;}
 				
 				//Update any active touches
 				if(tempTouch.isActive) {
 					tempTouch.lastTouchPos = tempTouch.touchPos;
-					tempTouch.touchPos = Input.GetTouch(tempTouch.fingerId).position;
+					tempTouch.touchPos = Input.GetTouch(touchIndex).position;
 					tempTouch.touchPos = SwGameUtils.ToDroidScreenCoords(tempTouch.touchPos);
 					tempTouch.touchPosDelta = tempTouch.touchPos - tempTouch.lastTouchPos;
 					
 					if(tempTouch.touchable == null) {
 						RaycastHit hitData;
-		               	Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(tempTouch.fingerId).position);
+		               	Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(touchIndex).position);
 						if (Physics.Raycast(ray, out hitData)) {
 							for(int i = 0; i < enemyPool.Count; i++) {
 								if(hitData.transform == enemyPool[i].sprite.animatedObject.transform.GetChild(0).transform) {
@@ -164,7 +175,8 @@ public class SwTouchHandler : LgBaseClass
 							Touches[i].touchPosDelta = new Vector3(0, 0, 0);
 							break;
 						} else {
-							if(Touches[i].fingerId < Input.touchCount && (Input.GetTouch(Touches[i].fingerId).phase == TouchPhase.Canceled || Input.GetTouch(Touches[i].fingerId).phase == TouchPhase.Ended)) {
+							int touchIndex = FindTouchIndex(Touches[i].fingerId);
+							if(touchIndex >= 0 && (Input.GetTouch(touchIndex).phase == TouchPhase.Canceled || Input.GetTouch(touchIndex).phase == TouchPhase.Ended)) {
 								Touches[i].fingerId = -1;
 								Touches[i].isActive = false;
 								Touches[i].isAvailable = false;
