@@ -73,7 +73,7 @@ namespace EvbeNia.DataManagement
 				string str = (string)((object)defaultValue);
 				
 				if(!str.StartsWith("\"")){
-					str = "\"" + str + "\"";
+					str = "\"" + str.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 				}
 				defaultValue = (T)((object)str);
 			}
@@ -149,7 +149,7 @@ namespace EvbeNia.DataManagement
 				string str = (string)((object)value);
 				
 				if(!str.StartsWith("\"")){
-					str = "\"" + str + "\"";
+					str = "\"" + str.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 				}
 				value = (T)((object)str);
 			}
