@@ -287,9 +287,9 @@ namespace EvbeNia.DataManagement
             // stored.
             DebugAssert(PlayerPrefs.GetString(PREFNAME).Length == runtimeStringLength, "Runtime didnt save correctly!");
 
-            // With no backup timestamp yet, "0.0" makes lastSaveTime 0, so the first save always
-            // writes a backup.
-            string backupSaveTime = PlayerPrefs.GetString(PREFNAME_BACKUP_TIMESTAMP, "0.0");
+            // With no backup timestamp yet, "0" makes lastSaveTime 0 in any culture, so the first
+            // save always writes a backup.
+            string backupSaveTime = PlayerPrefs.GetString(PREFNAME_BACKUP_TIMESTAMP, "0");
             double lastSaveTime = System.Convert.ToDouble(backupSaveTime);
             //  if it's been 5 mins since the last backup..
             if (lastSaveTime < nowInSeconds - 300)
