@@ -315,7 +315,7 @@ public class LgParseNativeFsm : LgParseApiHandlerFsm
 		// The expiry arrives as a string of seconds since the Unix epoch, possibly fractional; the
 		// fraction is cut off before conversion, so "1400000000.7" becomes 1400000000 seconds
 		// after 1970-01-01 UTC.
-		long unixDate = (long)double.Parse(timeFromUnix);
+		long unixDate = (long)double.Parse(timeFromUnix, System.Globalization.CultureInfo.InvariantCulture);
 		DateTime start = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		fbExpirationUtc = start.AddSeconds(unixDate);
 		EvbeNia.LgBaseClass.DebugLog("CurrentState : " + CurrentState.ToString());
