@@ -265,7 +265,7 @@ public class DmStoreFsm : LgFsm, ILgParseListener, ILgPurchaseListener {
 			
 			iGUIElement newOfferGui = GetAvailableGui();
 			int iOrder = offer.StoreOrder;
-			iOrder = Convert.ToInt32(iOrder.ToString() + (Mathf.CeilToInt((float)Convert.ToDouble(offer.Cost)) + 100).ToString());
+			iOrder = Convert.ToInt32(iOrder.ToString() + (Mathf.CeilToInt((float)Convert.ToDouble(offer.Cost, System.Globalization.CultureInfo.InvariantCulture)) + 100).ToString());
 			newOfferGui.gameObject.name = iOrder + "StoreOffer";
 			
 			iGUIImage upgradeImage = LgiGUIManager.GetElement<iGUIImage>("UpgradeImage", newOfferGui);
