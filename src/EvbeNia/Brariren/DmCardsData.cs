@@ -176,7 +176,7 @@ namespace EvbeNia.Brariren
 			get
 			{
 				string[] size = TryGetValue<string>("SizeXY", "0#0").Split(new char[] { '#' });
-				return new Vector2(Convert.ToSingle(size[0]), Convert.ToSingle(size[1]));
+				return new Vector2(Convert.ToSingle(size[0], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(size[1], System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 
