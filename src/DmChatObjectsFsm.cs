@@ -198,7 +198,7 @@ public class DmChatObjectsFsm : LgFsm
 			string[] _nameParts = chatImage.image.name.Split('#');
 			
 			// save off the current chat position
-			currentTextPosition = new Vector2((float)Convert.ToDouble(_nameParts[2]), (float)Convert.ToDouble(_nameParts[3]));
+			currentTextPosition = new Vector2((float)Convert.ToDouble(_nameParts[2], System.Globalization.CultureInfo.InvariantCulture), (float)Convert.ToDouble(_nameParts[3], System.Globalization.CultureInfo.InvariantCulture));
 			
 			// taper some positions for ipads
 			if( LgCore.GetiGeneration() == LgCore.iGeneration.iPad_iPad2 ||
@@ -220,7 +220,7 @@ public class DmChatObjectsFsm : LgFsm
 			}
 			
 			// splat dmensions
-			Vector2 _splatDimensions = new Vector2((float)Convert.ToDouble(_nameParts[4]), (float)Convert.ToDouble(_nameParts[5]));
+			Vector2 _splatDimensions = new Vector2((float)Convert.ToDouble(_nameParts[4], System.Globalization.CultureInfo.InvariantCulture), (float)Convert.ToDouble(_nameParts[5], System.Globalization.CultureInfo.InvariantCulture));
 			
 			// if the sizes are between 0 - 1.0 then they are percentages
 			// turn into real values based on screen width
