@@ -337,12 +337,23 @@ public class BattleTests : IDisposable
 	public void TheBoltOrbDraggedOntoAnEnemyStrikesItAndCostsItsMana()
 	{
 		StartWithNecromancer(SwGlobals.Spellbook.BookOfTheDead);
+		Vector2 orb = new Vector2(SwNecroBoltFsm.ORB_HOME_X + 240, SwNecroBoltFsm.ORB_HOME_Y + 160);
+
+		// Let go above the cast line, the orb flies back and waits by the tower again.
+		game.RunUntil(() => StateOf(SwNecroBoltFsm.onlyInstance).EndsWith("IdleState"));
+		Input.SetTouches(new Touch { position = orb, phase = TouchPhase.Began });
+		game.Frames(1);
+		Input.SetTouches(new Touch { position = orb - new Vector2(0, 50), phase = TouchPhase.Moved });
+		game.Frames(2);
+		Input.SetTouches();
+		game.Frames(1);
+		Assert.EndsWith("ReturningState", StateOf(SwNecroBoltFsm.onlyInstance));
+
 		game.RunUntil(() => StateOf(SwNecroBoltFsm.onlyInstance).EndsWith("IdleState") && Enemies.Any(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200));
 		SwEnemyFsm target = Enemies.First(e => e.type != SwEnemyType.Flamer && e.GetPosition().x < 200);
 		float mana = Element<iGUIProgressBar>("pgb_NecroManaFill").value;
 
-		// The orb waits by the tower; the finger takes it down past the cast line onto the enemy.
-		Vector2 orb = new Vector2(SwNecroBoltFsm.ORB_HOME_X + 240, SwNecroBoltFsm.ORB_HOME_Y + 160);
+		// The finger takes the orb down past the cast line onto the enemy.
 		Input.SetTouches(new Touch { position = orb, phase = TouchPhase.Began });
 		game.Frames(1);
 		Input.SetTouches(new Touch { position = new Vector2(target.GetPosition().x + 240, 160 + SwNecroBoltFsm.ORB_Y_CAST - 5), phase = TouchPhase.Moved });
@@ -523,6 +534,15 @@ public class BattleTests : IDisposable
 		game.RunUntil(() => InFlight("ArrowPool"));
 		game.RunUntil(() => InFlight("RockPool"));
 		game.RunUntil(() => SwGameUtils.LevelEventsInfo.numKills > 0);
+	}
+
+	[Fact]
+	public void TheArchersShareOnePoolOfHealthThatIsFullAgainAfterEachDeath()
+	{
+		StartLevel(1, p => p.Archers = 5);
+		for (int punch = 0; punch < 3; punch++) SwZombieManagerFsm.ReduceArcherHPWithValue(100); // a wall punch's damage
+		Assert.Equal(4, SwGameUtils.LevelEventsInfo.currentZombies);
+		Assert.Equal(1, SwGameUtils.LevelEventsInfo.zombiesKilled);
 	}
 
 	[Fact]

@@ -636,10 +636,13 @@ public class DmTests : IDisposable
 
 		// The launch's sync fetches the user again and saves the local stars onto the server's.
 		JavaSendsUser("{\"objectId\":\"user1\",\"Stars\":150,\"FlagDmSecretPanel\":true}");
+		Until(() => LgParseManager.GetApi() is LgParseNativeFsm.SaveUserJsonState);
+		DmPersistentFsm.EarnedCurrency(20, false); // stars earned while the save is on its way stay unreported
 		JavaSaves(true);
 		Until(DmParseUserFsm.IsReady);
 		Assert.Equal(180, DmInstanceData.data.StarsFromServer);
-		Assert.Equal(0, DmInstanceData.data.StarsLocalUnreported);
+		Assert.Equal(20, DmInstanceData.data.StarsLocalUnreported);
+		Assert.Equal(200, DmInstanceData.data.Stars);
 		Assert.Contains("\"StarsFromServer\":180", PlayerPrefs.GetString("DmInstanceData"));
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -121,6 +122,25 @@ public class EngineTests : IDisposable
 		Assert.True(LgCoreRuntimeData.ExampleArray[3]);
 		Assert.False(LgCoreRuntimeData.ExampleArray[2]);
 		LgCoreRuntimeData.Stop();
+	}
+
+	[Fact]
+	public void RuntimeVariablesAreBackedUpOnADeviceThatWritesADecimalComma()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try
+		{
+			game.BootToIdle();
+			LgCoreRuntimeData.Start("slot");
+			LgCoreRuntimeData.Example = 42;
+			LgCoreRuntimeData.Stop();
+			LgCore.LoadLevel("MainMenuScene");
+			game.Frames(2);
+			Assert.Contains("42", PlayerPrefs.GetString(LgCore.EngineParams.runtimeVarsName));
+			Assert.Contains("LgCoreRuntimeData", PlayerPrefs.GetString(LgCore.EngineParams.runtimeVarsName + "_backup"));
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
