@@ -21,9 +21,9 @@ public abstract class LgAdColonyApiHandlerFsm : LgPersistentFsm {
 
 public abstract class LgAdColonyApiHandlerState : LgFsmState, ILgAdColonyApi {
 	
-	protected LgAdColonyApiHandlerFsm ai;
+	protected LgAdColonyApiHandlerFsm parentFsm;
 	public LgAdColonyApiHandlerState(LgAdColonyApiHandlerFsm parent):base(parent) {
-		ai = parent;
+		parentFsm = parent;
 	}
 
 	
@@ -31,36 +31,36 @@ public abstract class LgAdColonyApiHandlerState : LgFsmState, ILgAdColonyApi {
 	}
 	
 	public virtual bool IsBusy(){
-		LgBaseClass.DebugLogWarning("IsBusy : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsBusy : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 		return false;
 	}
 
 	public virtual bool IsAvailable(){
-		LgBaseClass.DebugLogWarning("IsAvailable : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsAvailable : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 		return false;
 	}
 	
 	public virtual bool IsAdAvailable(string zoneId){
-		LgBaseClass.DebugLogWarning("IsAdAvailable : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsAdAvailable : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 		return false;
 	}
 
 	public virtual bool IsV4VCAvailable(string zoneId) {
-		LgBaseClass.DebugLogWarning("IsV4VCAvailable : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("IsV4VCAvailable : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 		return false;
 	}
 	public virtual void OfferV4VC(string zoneId){
-		LgBaseClass.DebugLogWarning("OfferV4VC : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("OfferV4VC : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 	}
 	public virtual void PlayAd(string zoneId) {
-		LgBaseClass.DebugLogWarning("PlayAd : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("PlayAd : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 	}
 	public virtual void PlayV4VC(string zoneId) {
-		LgBaseClass.DebugLogWarning("PlayV4VC : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("PlayV4VC : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 	}
 	
 	public virtual string GetV4VCAmount(string zoneId){
-		LgBaseClass.DebugLogWarning("GetV4VCAmount : Subclass must implement this in state: "+al.GetCurrentStateName());
+		LgBaseClass.DebugLogWarning("GetV4VCAmount : Subclass must implement this in state: "+ownerFsm.GetCurrentStateName());
 		return string.Empty;
 	}
 

@@ -9,10 +9,10 @@ public abstract class LgGameCircleApiHandlerState : LgFsmState, ILgGameCircleApi
     /// <summary>
     /// Typed reference to the parent, so states reach the shared data without casting.
     /// </summary>
-    protected LgGameCircleApiHandlerFsm at;
+    protected LgGameCircleApiHandlerFsm parentFsm;
 
     public LgGameCircleApiHandlerState( LgGameCircleApiHandlerFsm parent ) : base( parent )
-    { at = parent; }
+    { parentFsm = parent; }
 
     //   *******************************************************  ILgGameCircleApi
 
@@ -20,13 +20,13 @@ public abstract class LgGameCircleApiHandlerState : LgFsmState, ILgGameCircleApi
     {
         // The default warns and reports not busy, so a state that skips overriding never blocks
         // callers.
-        LgBaseClass.DebugLogWarning( "IsBusy : Subclass must implement this in state: " + at.GetCurrentStateName() );
+        LgBaseClass.DebugLogWarning( "IsBusy : Subclass must implement this in state: " + parentFsm.GetCurrentStateName() );
         return false;
     }
 
     public bool IsAvailable()
     {
-        return at.isAvailable;
+        return parentFsm.isAvailable;
     }
 
     /// <summary>

@@ -14,14 +14,14 @@ public abstract class LgParseApiHandlerState : LgFsmState, ILgParseApi
     /// <summary>
     /// Typed reference to the parent, so states reach the shared data without casting.
     /// </summary>
-    protected LgParseApiHandlerFsm at;
+    protected LgParseApiHandlerFsm parentFsm;
 
     public LgParseApiHandlerState(LgParseApiHandlerFsm parent) : base(parent)
-    { at = parent; }
+    { parentFsm = parent; }
 
     private string NotHandled(string call)
     {
-        string error = call + " is not available in state: " + at.GetCurrentStateName();
+        string error = call + " is not available in state: " + parentFsm.GetCurrentStateName();
         LgBaseClass.DebugLogWarning(error);
         return error;
     }
@@ -50,32 +50,32 @@ public abstract class LgParseApiHandlerState : LgFsmState, ILgParseApi
 
     public bool IsAvailable()
     {
-        return at.isAvailable;
+        return parentFsm.isAvailable;
     }
 
     public bool IsFacebookLoggedIn()
     {
-        return at.isFacebookLoggedIn;
+        return parentFsm.isFacebookLoggedIn;
     }
 
     public bool IsParseLoggedIn()
     {
-        return at.isParseLoggedIn;
+        return parentFsm.isParseLoggedIn;
     }
 
     public string GetUserId()
     {
-        return at.parseUserId;
+        return parentFsm.parseUserId;
     }
 
     public string GetUserFacebookId()
     {
-        return at.fbId;
+        return parentFsm.fbId;
     }
 
     public string GetFacebookUsername()
     {
-        return at.Username;
+        return parentFsm.Username;
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ using EvbeNia.FsmManagement;
 /// return to after buying or closing.
 /// </summary>
 public abstract class SwPurchasePopupState : SwPopupState {
-	protected LgFsm      ax;
+	protected LgFsm      parentFsm;
 	protected LgFsmState returnState;
 	protected LgFsmState insuficiantCurrencyState;
 	
@@ -19,7 +19,7 @@ public abstract class SwPurchasePopupState : SwPopupState {
 	protected bool isAvailable;
 	
 	public SwPurchasePopupState(LgFsm parent, LgFsmState returnState, LgFsmState inCurrencyState) : base(parent) {
-		ax = parent;
+		parentFsm = parent;
 		this.returnState        = returnState;
 		insuficiantCurrencyState = inCurrencyState;
 		// Purchases stay unavailable until SetAvailability(true) is called for this popup.
@@ -64,6 +64,6 @@ public abstract class SwPurchasePopupState : SwPopupState {
 	}
 	
 	virtual protected void HandleCloseClick() {
-		ax.SwapState(returnState);
+		parentFsm.SwapState(returnState);
 	}
 }

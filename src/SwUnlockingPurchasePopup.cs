@@ -34,11 +34,11 @@ public abstract class SwUnlockingPurchasePopup : SwPurchasePopupState
             SwGameInstance.UpdateCurrency(upgradeCurrency, -(upgradeCost), false);
             UnlockUpgrade();
             SwGameInstance.SaveSettings();
-            ax.SwapState(returnState);
+            parentFsm.SwapState(returnState);
         }
         else
         {
-            ax.SwapState(insuficiantCurrencyState);
+            parentFsm.SwapState(insuficiantCurrencyState);
         }
     }
 

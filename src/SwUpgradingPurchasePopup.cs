@@ -142,10 +142,10 @@ public abstract class SwUpgradingPurchasePopup : SwPurchasePopupState {
 			
 			LgAudioManager.PlaySfx(purchaseSFX);
 			
-			ax.SwapState(returnState);
+			parentFsm.SwapState(returnState);
 		}
 		else {
-			ax.SwapState(insuficiantCurrencyState);
+			parentFsm.SwapState(insuficiantCurrencyState);
 			LgAudioManager.PlaySfx(buttonPressSFX);
 		}
 	}

@@ -36,7 +36,7 @@ public class EngineTests : IDisposable
 
 		public RecordingState(RecordingFsm fsm, string id) : base(fsm) { this.id = id; }
 
-		List<string> Calls { get { return ((RecordingFsm)al).Calls; } }
+		List<string> Calls { get { return ((RecordingFsm)ownerFsm).Calls; } }
 
 		public override void EnterState() { Calls.Add("enter " + id); }
 		public override void ExitState() { Calls.Add("exit " + id); }

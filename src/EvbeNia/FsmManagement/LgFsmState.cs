@@ -10,7 +10,7 @@ public abstract class LgFsmState : LgObject, iGUIListener, ILgInputListener
   /// <summary>
   /// The owning FSM. Timing and swaps are delegated to it.
   /// </summary>
-  protected LgFsm al;
+  protected LgFsm ownerFsm;
   
   public LgFsmState( LgFsm fsm ) : base("tempstate")
   {
@@ -21,17 +21,17 @@ public abstract class LgFsmState : LgObject, iGUIListener, ILgInputListener
     {
       MakePersistent();
     }
-    al = fsm;
+    ownerFsm = fsm;
   }
   
   public float GetDeltaTime()
 	{
-		return al.GetDeltaTime();
+		return ownerFsm.GetDeltaTime();
 	}
 
 	public float GetDeltaTimeSinceLastState()
 	{
-		return al.GetDeltaTimeSinceLastState();
+		return ownerFsm.GetDeltaTimeSinceLastState();
 	}
 
   /// <summary>
@@ -39,12 +39,12 @@ public abstract class LgFsmState : LgObject, iGUIListener, ILgInputListener
   /// </summary>
   protected void SwapState( LgFsmState state )
   {
-    al.SwapState( state );
+    ownerFsm.SwapState( state );
   }
 
   protected void SwapState( LgFsmState state, bool overrideState )
   {
-    al.SwapState( state, overrideState );
+    ownerFsm.SwapState( state, overrideState );
   }
 
 	public virtual void DoUpdate()
