@@ -188,16 +188,14 @@ public class SwHelpMenuSceneFsm : LgFsm
         /// </summary>
         public override void EnterState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.AddListener(this);
+            LgiGUIManager.onlyInstance.AddListener(this);
             mainFsm.basicTab.ShowTab();
             base.EnterState();
         }
 
         public override void ExitState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.RemoveListener(this);
+            LgiGUIManager.onlyInstance.RemoveListener(this);
             mainFsm.basicTab.HideTab();
             base.ExitState();
         }
@@ -239,8 +237,7 @@ public class SwHelpMenuSceneFsm : LgFsm
         /// </summary>
         public override void EnterState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.AddListener(this);
+            LgiGUIManager.onlyInstance.AddListener(this);
             mainFsm.buildingsTab.ShowTab();
             mainFsm.frame.enabled = true;
             base.EnterState();
@@ -248,8 +245,7 @@ public class SwHelpMenuSceneFsm : LgFsm
 
         public override void ExitState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.RemoveListener(this);
+            LgiGUIManager.onlyInstance.RemoveListener(this);
             mainFsm.buildingsTab.HideTab();
             mainFsm.frame.enabled = false;
             base.ExitState();
@@ -288,8 +284,7 @@ public class SwHelpMenuSceneFsm : LgFsm
 
         public override void EnterState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.AddListener(this);
+            LgiGUIManager.onlyInstance.AddListener(this);
             mainFsm.spellsTab.ShowTab();
             mainFsm.frame.enabled = true;
             base.EnterState();
@@ -297,8 +292,7 @@ public class SwHelpMenuSceneFsm : LgFsm
 
         public override void ExitState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.RemoveListener(this);
+            LgiGUIManager.onlyInstance.RemoveListener(this);
             mainFsm.spellsTab.HideTab();
             mainFsm.frame.enabled = false;
             base.ExitState();
@@ -341,16 +335,14 @@ public class SwHelpMenuSceneFsm : LgFsm
         /// </summary>
         public override void EnterState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.AddListener(this);
+            LgiGUIManager.onlyInstance.AddListener(this);
             mainFsm.creditsTab.ShowTab();
             base.EnterState();
         }
 
         public override void ExitState()
         {
-            LgiGUIManager tg = LgiGUIManager.onlyInstance;
-            tg.RemoveListener(this);
+            LgiGUIManager.onlyInstance.RemoveListener(this);
             mainFsm.creditsTab.HideTab();
             base.ExitState();
         }

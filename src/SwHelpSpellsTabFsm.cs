@@ -100,8 +100,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 		/// </summary>
 		public override void EnterState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.AddListener(this);
+			LgiGUIManager.onlyInstance.AddListener(this);
 
 			// Lookups are scoped: the sub-tab button lives under subTabContainer, the info panel
 			// under ctn_InfoArea in tabPanel. The label names repeat in every book, so the
@@ -133,8 +132,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 		/// </summary>
 		public override void ExitState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.RemoveListener(this);
+			LgiGUIManager.onlyInstance.RemoveListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_BoDeadSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
@@ -181,8 +179,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 
 		public override void EnterState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.AddListener(this);
+			LgiGUIManager.onlyInstance.AddListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_BoIceSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
@@ -206,8 +203,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 
 		public override void ExitState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.RemoveListener(this);
+			LgiGUIManager.onlyInstance.RemoveListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_BoIceSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
@@ -249,8 +245,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 
 		public override void EnterState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.AddListener(this);
+			LgiGUIManager.onlyInstance.AddListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_BoThunderSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
@@ -274,8 +269,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 
 		public override void ExitState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.RemoveListener(this);
+			LgiGUIManager.onlyInstance.RemoveListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_BoThunderSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
@@ -316,8 +310,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 
 		public override void EnterState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.AddListener(this);
+			LgiGUIManager.onlyInstance.AddListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement <iGUIContainer>("ctn_BoWindSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
@@ -341,8 +334,7 @@ public class SwHelpSpellsTabFsm : SwTabFsm
 
 		public override void ExitState()
 		{
-			LgiGUIManager tg = LgiGUIManager.onlyInstance;
-			tg.RemoveListener(this);
+			LgiGUIManager.onlyInstance.RemoveListener(this);
 
 			iGUIContainer tabContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_BoWindSubTab", mainFsm.subTabContainer);
 			iGUIContainer infoContainer = LgiGUIManager.GetElement<iGUIContainer>("ctn_InfoArea", mainFsm.tabPanel);
