@@ -163,11 +163,11 @@ public class SwLightningManagerFsm : LgFsm
 		private const int STRIKE_COUNT = 12;
 		private const float MIN_STRIKE_X = -100f;
 		private const float MAX_STRIKE_X = 240f;
-		private const float MIN_STRIKE_Y = 40f;
+		private const float STRIKE_TOP_Y = 40f;
 		/// <summary>
-		/// MIN is larger than MAX here, so the strike Y range runs from 40 down to -125.
+		/// The strike Y range runs from the top, 40, down to -125.
 		/// </summary>
-		private const float MAX_STRIKE_Y = -125f;
+		private const float STRIKE_BOTTOM_Y = -125f;
 		private const float MIN_ORIGIN_X = -100f;
 		private const float MAX_ORIGIN_X = 120f;
 		private const float ORIGIN_Y = 200f;
@@ -208,7 +208,7 @@ public class SwLightningManagerFsm : LgFsm
 					strikeTime += STRIKE_INTERVAL;
 
 					Vector2 endStrikePos = new Vector2(LgBaseClass.RandomFloat(MIN_STRIKE_X, MAX_STRIKE_X), 
-						                                 LgBaseClass.RandomFloat(MIN_STRIKE_Y, MAX_STRIKE_Y));
+						                                 LgBaseClass.RandomFloat(STRIKE_TOP_Y, STRIKE_BOTTOM_Y));
 
 					SwLightningManagerFsm.CreateBolt(new Vector2(LgBaseClass.RandomFloat(MIN_STRIKE_X, MAX_ORIGIN_X), ORIGIN_Y), endStrikePos, boltColor, 0f);
 
