@@ -443,9 +443,9 @@ public class SwPersistentFsm : LgPersistentFsm
             // The boundary is rounded down to a multiple of 5 × 10^(digits−2). For example, 1234
             // gives a step of 500 and becomes 1000, 37 gives a step of 5 and becomes 35, and 7
             // gives a step of 0.5 and stays 7.
-            int mathHelper1 = Mathf.FloorToInt(Mathf.Log10(valueToGreatest5));
-            float mathHelper2 = 5 * Mathf.Pow(10, mathHelper1 - 1);
-            valueToGreatest5 = (int)(Mathf.FloorToInt(valueToGreatest5 / mathHelper2) * mathHelper2);
+            int magnitude = Mathf.FloorToInt(Mathf.Log10(valueToGreatest5));
+            float roundingStep = 5 * Mathf.Pow(10, magnitude - 1);
+            valueToGreatest5 = (int)(Mathf.FloorToInt(valueToGreatest5 / roundingStep) * roundingStep);
 
             // After rounding, two steps can produce the same boundary. Only a strictly larger
             // value is added, so tiers stays increasing, and tierCounter still advances so the
