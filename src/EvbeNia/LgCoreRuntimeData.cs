@@ -30,12 +30,12 @@ namespace EvbeNia
         /// Every property below goes through these two wrappers, so the string key is the stored
         /// name and must stay unique per value.
         /// </summary>
-        private static void Set<T1>( string p, T1 value ) { Accessor.Set ( p, value ); }
+        private static void Set<T1>( string key, T1 value ) { Accessor.Set ( key, value ); }
         /// <summary>
         /// The second argument is the default returned when the key has no stored value yet.
         /// </summary>
-        private static T1 Get<T1>( string p, T1 p_2 ) { return Accessor.Get ( p, p_2 ); }
-        private static LgRuntimeArray<T1> GetArray<T1>( string p, T1 p_2, int p_3 ) { return Accessor.GetArray ( p, p_2, p_3 ); }
+        private static T1 Get<T1>( string key, T1 defaultValue ) { return Accessor.Get ( key, defaultValue ); }
+        private static LgRuntimeArray<T1> GetArray<T1>( string key, T1 defaultValue, int initialCapacity ) { return Accessor.GetArray ( key, defaultValue, initialCapacity ); }
 
 		private static LgRuntimeAccessor Accessor;
 		

@@ -244,8 +244,8 @@ namespace EvbeNia.DataManagement
                 case JSONObject.Type.OBJECT:
                         for (int i = 0; i < obj.keys.Count; i++)
                         {
-                            string namestr = obj.keys[i].ToString();
-                            if (name.ToLower() == namestr.ToLower())
+                            string key = obj.keys[i].ToString();
+                            if (name.ToLower() == key.ToLower())
                             {
                                 // When a key matches, the search goes on with the next path
                                 // segment from that child.
@@ -254,16 +254,16 @@ namespace EvbeNia.DataManagement
                             }
                             if(obj.list[i] != null)
                             {
-                                JSONObject names_als = ((JSONObject)obj.list[i]);
-                                if (names_als.type == JSONObject.Type.STRING
-                                    && names_als.str.ToLower() == name.ToLower())
+                                JSONObject child = ((JSONObject)obj.list[i]);
+                                if (child.type == JSONObject.Type.STRING
+                                    && child.str.ToLower() == name.ToLower())
                                 {
                                     // When a value matches, the containing object continues with
                                     // the next segment.
                                     res = DFS_GetObject(obj);
                                     break;
                                 }
-                            }//  if NAMES_ALS is NOT null... 
+                            }//  if the child is NOT null... 
                         }
                     break;
                 case JSONObject.Type.STRING:
@@ -276,21 +276,21 @@ namespace EvbeNia.DataManagement
             return res;
         }
 
-        internal void TestAddStringValueToNode(string p, string p_2)
+        internal void TestAddStringValueToNode(string nodeName, string value)
         {
-            JSONObject S = BFS_FindObjectWithName(p, Root);
-            DebugAssert(S != null, "Could not find node p in TestAddStringValueToNode. p: " + p);
-            S.str = p_2;
+            JSONObject node = BFS_FindObjectWithName(nodeName, Root);
+            DebugAssert(node != null, "Could not find node p in TestAddStringValueToNode. p: " + nodeName);
+            node.str = value;
         }
 
         /// <summary>
         /// Not for production - find the string value of the node found by BFS
         /// </summary>
-        internal string TestGetStringValueOfNode(string p)
+        internal string TestGetStringValueOfNode(string nodeName)
         {
-            JSONObject S = BFS_FindObjectWithName(p, Root);
-            DebugAssert(S != null, "Could not find node p in TestGetStringValueOfNode. p: " + p);
-            return S.str;
+            JSONObject node = BFS_FindObjectWithName(nodeName, Root);
+            DebugAssert(node != null, "Could not find node p in TestGetStringValueOfNode. p: " + nodeName);
+            return node.str;
         }
 
         internal int TestNodeCount()
@@ -318,25 +318,25 @@ namespace EvbeNia.DataManagement
         }
 
 
-        internal void TestRemoveBranch(string p)
+        internal void TestRemoveBranch(string nodeName)
         {
-            JSONObject branch = BFS_FindObjectWithName(p, Root);
-            DebugAssert(branch != null, "Could not find node p in TestRemoveBranch. p: " + p);
-            JSONObject tr = branch.parent;
-            DebugAssert(tr != null, "Could not find the parent of node p in TestRemoveBranch. p: " + p);
+            JSONObject branch = BFS_FindObjectWithName(nodeName, Root);
+            DebugAssert(branch != null, "Could not find node p in TestRemoveBranch. p: " + nodeName);
+            JSONObject branchParent = branch.parent;
+            DebugAssert(branchParent != null, "Could not find the parent of node p in TestRemoveBranch. p: " + nodeName);
 
             int index = -1;
-            for(int i = 0; i < tr.keys.Count; i++)
+            for(int i = 0; i < branchParent.keys.Count; i++)
             {
-                if(tr.keys[i].ToString() == p)
+                if(branchParent.keys[i].ToString() == nodeName)
                 {
                     index = i;
                 }
             }
 
-            DebugAssert(index != -1, "Did not find the corresponding index for node p: "+p);
-            tr.keys.RemoveAt(index);
-            tr.list.RemoveAt(index);
+            DebugAssert(index != -1, "Did not find the corresponding index for node p: "+nodeName);
+            branchParent.keys.RemoveAt(index);
+            branchParent.list.RemoveAt(index);
         }
     }
 }

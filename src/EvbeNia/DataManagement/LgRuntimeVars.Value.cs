@@ -5,32 +5,31 @@ namespace EvbeNia.DataManagement
 
     public partial class LgRuntimeVars
     {
-        internal void TestAddObjectToBranch(string p, JSONObject jSONObject)
+        internal void TestAddObjectToBranch(string branchName, JSONObject objectToAdd)
         {
-            JSONObject branch = BFS_FindObjectWithName(p, Root);
-            DebugAssert(branch != null, "Could not find branch p: " + p);
+            JSONObject branch = BFS_FindObjectWithName(branchName, Root);
+            DebugAssert(branch != null, "Could not find branch p: " + branchName);
             // Appends straight to the list without the NULL placeholder removal that
             // AddObjectToNode does.
-            branch.list.Add(jSONObject);
+            branch.list.Add(objectToAdd);
         }
 
-        internal void TestSetFieldInObjectOfBranch<T1>(string p_2, string p, string p_3, T1 p_4)
+        internal void TestSetFieldInObjectOfBranch<T1>(string branchName, string instanceName, string fieldName, T1 value)
         {
-           // The arguments are reordered: p_2 is the branch, p_3 the field and p the instance
-           // name.
-           Branch_SetFieldValueByName<T1>(p_2, p_3, p, p_4);
+           // The arguments are reordered into the setter's order: branch, field, instance.
+           Branch_SetFieldValueByName<T1>(branchName, fieldName, instanceName, value);
         }
 
-        internal T1 TestGetFieldValueInObjectOfBranch<T1>(JSONObject Player, string p, string p_3)
+        internal T1 TestGetFieldValueInObjectOfBranch<T1>(JSONObject container, string instanceName, string fieldName)
         {
             T1 valueToGet;
             valueToGet = default(T1);
 
-            JSONObject objectToFind = BFS_FindObjectWithName(p, Player);
-            DebugAssert(objectToFind != null, "Could not find " + p + " (p) inside of the object we were looking at");
+            JSONObject objectToFind = BFS_FindObjectWithName(instanceName, container);
+            DebugAssert(objectToFind != null, "Could not find " + instanceName + " (p) inside of the object we were looking at");
 
-            DebugAssert(TryGetFieldValueByNameInObject<T1>(p_3, objectToFind, ref valueToGet),
-                "Could not get the value " + p_3 + " out of " + p);
+            DebugAssert(TryGetFieldValueByNameInObject<T1>(fieldName, objectToFind, ref valueToGet),
+                "Could not get the value " + fieldName + " out of " + instanceName);
 
             return valueToGet;
         }
