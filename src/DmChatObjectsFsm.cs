@@ -70,19 +70,19 @@ public class DmChatObjectsFsm : LgFsm
 		
 		currentChatObjextIndex = 0;
 		
-		LgiGUIManager.UserData _userDataFromXml = new LgiGUIManager.UserData();
-		_userDataFromXml.bAcceptDrag = true;
-		_userDataFromXml.bTriggerClick = false;
+		LgiGUIManager.UserData dragOnlyUserData = new LgiGUIManager.UserData();
+		dragOnlyUserData.bAcceptDrag = true;
+		dragOnlyUserData.bTriggerClick = false;
 		
 		chatImage = LgiGUIManager.GetElement<iGUIImage>("Text0");
-		chatImage.userData = _userDataFromXml;
+		chatImage.userData = dragOnlyUserData;
 		
 		splatImage = LgiGUIManager.GetElement<iGUIImage>("SplatImage");
-		splatImage.userData = _userDataFromXml;
+		splatImage.userData = dragOnlyUserData;
 		animatedImage = splatImage.getTextureAnimation("animation1");
 		
 		thisContainer = LgiGUIManager.GetElement<iGUIContainer>("TextParent");
-		thisContainer.userData = _userDataFromXml;
+		thisContainer.userData = dragOnlyUserData;
 
 		// find the "Splat Animation Parent" object
 		splatAnimationParent = GameObject.Find("SplatAnimationParent");

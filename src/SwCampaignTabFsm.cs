@@ -510,17 +510,17 @@ public class SwCampaignTabFsm : SwTabFsm
 			// 5 villages 0 to 4 are crushed and the castle sits on village 4.
 			for (int i = 0; i < SwGlobals.mapPositions.Length; i++)
 			{
-				UnityEngine.GameObject progressSigh;
+				UnityEngine.GameObject village;
 				if (i < SwGameInstance.player.CurrentLevel)
 				{
-					progressSigh = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(crushedVillage);
+					village = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(crushedVillage);
 				}
 				else
 				{
-					progressSigh = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(normalVillage);
+					village = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(normalVillage);
 				}
-				progressSigh.transform.parent = villageParent.transform;
-				progressSigh.transform.position = SwGameUtils.ToDroidScreenCoords(SwGlobals.mapPositions[i].x, SwGlobals.mapPositions[i].y, zPos);
+				village.transform.parent = villageParent.transform;
+				village.transform.position = SwGameUtils.ToDroidScreenCoords(SwGlobals.mapPositions[i].x, SwGlobals.mapPositions[i].y, zPos);
 			}
 			// The template villages stay in the scene hidden. Only the copies are shown.
 			normalVillage.GetComponent<UnityEngine.MeshRenderer>().enabled = false;

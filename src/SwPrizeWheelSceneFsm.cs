@@ -153,8 +153,8 @@ SwTouchable
 	public override void Start()
 	{
 		this.touchManager.Start();
-		SwTouchLinkerMB testLinker = this.prizeLeverGameObject.AddComponent<SwTouchLinkerMB>();
-		testLinker.myTouchableObject = this;
+		SwTouchLinkerMB leverTouchLinker = this.prizeLeverGameObject.AddComponent<SwTouchLinkerMB>();
+		leverTouchLinker.myTouchableObject = this;
 
 		this.animationManager = new SwAnimationManager();		
 		this.InitializeAnimationData();
@@ -202,8 +202,8 @@ SwTouchable
 	/// </summary>
 	private void LoadUpgradeData(){
 		LgTxtFileReader file = new LgTxtFileReader();
-		string getFile = file.ReadFile("ConfigFiles/MaelnikUpgrades");
-		upgradeHash = SimpleNode.CreateFromJsonString<SwUpgradesConfigHash.UpgradesConfigHash>(getFile);
+		string upgradesJson = file.ReadFile("ConfigFiles/MaelnikUpgrades");
+		upgradeHash = SimpleNode.CreateFromJsonString<SwUpgradesConfigHash.UpgradesConfigHash>(upgradesJson);
 	}
 	
 	/// <summary>
