@@ -241,16 +241,16 @@ public class DmStoreFsm : LgFsm, ILgParseListener, ILgPurchaseListener {
 			
 			if(!string.IsNullOrEmpty(offerhours) && offerhours.Length > 0) {
 				
-				string offerbegintime = offer.SpecialOfferId;
+				string specialOfferId = offer.SpecialOfferId;
 				
 				double h = Convert.ToDouble(offerhours);
 				if(h == -1) {
 					continue;
 				} else if(h > 0) {
-					double specialRefdate = Convert.ToDouble(PlayerPrefs.GetString("" + offerbegintime + ":" + offer.DisplayName, "0"));
+					double specialRefdate = Convert.ToDouble(PlayerPrefs.GetString("" + specialOfferId + ":" + offer.DisplayName, "0"));
 					if(specialRefdate == 0) {
 						specialRefdate = LgBaseClass.GetMillisecondsFromEpoch() + (h * 3600000);
-						PlayerPrefs.SetString("" + offerbegintime + ":" + offer.DisplayName, specialRefdate.ToString());
+						PlayerPrefs.SetString("" + specialOfferId + ":" + offer.DisplayName, specialRefdate.ToString());
 					}
 					
 					if(specialRefdate < LgBaseClass.GetMillisecondsFromEpoch()) {
