@@ -230,7 +230,7 @@ public class LgEtceteraAndroidFsm : LgEtceteraApiHandlerFsm
 				mainFsm.initParams.ReviewPrompt_RatingPromptTitle,
 				mainFsm.initParams.ReviewPrompt_RatingPromptText,
 				mainFsm.initParams.ReviewPrompt_Package,
-				(int)LgCore.EngineParams.DistributionPortal == 0 ? true : false);
+				LgCore.EngineParams.DistributionPortal == EvbeNiaParams.DistributionPortals.Amazon);
 		}
 		public override void ShowToastMessage(string message)
 		{
@@ -374,7 +374,7 @@ public class LgEtceteraAndroidFsm : LgEtceteraApiHandlerFsm
 				title,
 				message,
 				storeLink,
-				(int)LgCore.EngineParams.DistributionPortal == 0 ? true : false);
+				LgCore.EngineParams.DistributionPortal == EvbeNiaParams.DistributionPortals.Amazon);
 		}
 		public override void ExitState()
 		{

@@ -16,7 +16,7 @@ public class SoulShard : SwTouchable
     {
         sprite = mySprite;
         collider = sprite.animatedObject.transform.GetChild(0).gameObject.AddComponent<BoxCollider>();
-        collider.size = new Vector3((float)65, (float)65, (float)1);
+        collider.size = new Vector3(65f, 65f, 1f);
         SwTouchLinkerMB myTouchable = sprite.animatedObject.AddComponent<SwTouchLinkerMB>();
         myTouchable.myTouchableObject = this;
     }
@@ -196,10 +196,10 @@ public class SwSoulHarvestFsm : LgFsm
     class ActiveState : LgFsmState
     {
         const float SOULSTORM_DURATION = 5;
-        const float DAMAGE_PER_TICK = (float)100;
-        const float TICK_INTERVAL = (float)1;
+        const float DAMAGE_PER_TICK = 100f;
+        const float TICK_INTERVAL = 1f;
 
-        const float SOULHARVEST_DURATION = (float)30;
+        const float SOULHARVEST_DURATION = 30f;
 
 
         SwSoulHarvestFsm mainFsm;
@@ -245,9 +245,8 @@ public class SwSoulHarvestFsm : LgFsm
                 if (soulStormDamageTicker >= TICK_INTERVAL)
                 {
                     // Subtract one interval rather than resetting, so time over the interval
-                    // carries into the next tick. This only matches TICK_INTERVAL while that stays
-                    // 1.
-                    soulStormDamageTicker--;
+                    // carries into the next tick.
+                    soulStormDamageTicker -= TICK_INTERVAL;
                     // Damages every unit in a 480 by 320 area starting at (-240, 160), once per
                     // tick.
                     SwEnemySpawnerFsm.ApplyAOEDamageToUnitsInArea(new kRect(-240, 160, 480, 320), DAMAGE_PER_TICK, DamageSource.Spell, false);

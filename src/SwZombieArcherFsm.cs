@@ -305,8 +305,8 @@ public class SwZombieArcherFsm : LgFsm
                 if (damageTimer <= 0f)
                 {
                     tickCount++;
-                    // Adds 1, i.e. TICK_INTERVAL, so any overshoot carries into the next tick.
-                    damageTimer++; //to preserve accuratr timing if GetDeltaTime() > TICK_INTERVAL
+                    // Adds TICK_INTERVAL, so any overshoot carries into the next tick.
+                    damageTimer += TICK_INTERVAL; //to preserve accuratr timing if GetDeltaTime() > TICK_INTERVAL
                     // A fixed area in front of the wall, the same for every archer, so each archer
                     // triggered applies its own 25 per tick.
                     SwEnemySpawnerFsm.ApplyAOEDamageToUnitsInArea(new kRect(-70f, 80f, 80f, 240f), DAMAGE_PER_TICK, DamageSource.Spell, false);
