@@ -758,7 +758,7 @@ public class DmTests : IDisposable
 	}
 
 	// ------------------------------------------------------------------
-	// Faults mended in the Dm layer
+	// Launch counting, panel resume, the like offer and the rewarded video
 	// ------------------------------------------------------------------
 
 	[Fact]

@@ -72,14 +72,14 @@ public class Harness : IDisposable
 		try { Directory.Delete(DataFolder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 	}
 
-	/// <summary>What a new process would start with: every static of the game at its initial value (no core,
-	/// no singletons, no crash), and the plugin stand-ins with nothing open.</summary>
 	static unsafe void RunInitializer(ConstructorInfo initializer)
 	{
 		RuntimeHelpers.PrepareMethod(initializer.MethodHandle);
 		((delegate*<void>)initializer.MethodHandle.GetFunctionPointer())();
 	}
 
+	/// <summary>What a new process would start with: every static of the game at its initial value (no core,
+	/// no singletons, no crash), and the plugin stand-ins with nothing open.</summary>
 	static void ResetToNewProcess()
 	{
 		Type[] types = typeof(LgCore).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
