@@ -77,7 +77,7 @@ public class DmDataArray : MonoBehaviour
 			try {
 				// The as cast yields null rather than throwing, so a wrong type falls through to
 				// the scan below.
-				returnTexture = (Texture)(objectsDictionary[name] as Texture);	
+				returnTexture = objectsDictionary[name] as Texture;	
 			} catch {
 				Debug.LogWarning("Could not cast : " + name + " as a Texture in DmDataArray");
 			}
@@ -104,7 +104,7 @@ public class DmDataArray : MonoBehaviour
 
 		if (objectsDictionary.ContainsKey(name)) {
 			try {
-				returnTexture = (Texture2D)(objectsDictionary[name] as Texture2D);	
+				returnTexture = objectsDictionary[name] as Texture2D;	
 			} catch {
 				Debug.LogWarning("Could not cast : " + name + " as a Texture2D in DmDataArray");
 			}
@@ -131,7 +131,7 @@ public class DmDataArray : MonoBehaviour
 
 		if (objectsDictionary.ContainsKey(name)) {
 			try {
-				returnMaterial = (Material)(objectsDictionary[name] as Material);	
+				returnMaterial = objectsDictionary[name] as Material;	
 			} catch {
 				Debug.LogWarning("Could not cast : " + name + " as a Material in DmDataArray");
 			}

@@ -30,13 +30,13 @@ public class DmObjectPulse
 		// cannot be set and the GetColor call below throws after the error is logged.
 		if (objectToPulse.GetComponent<MeshRenderer>() != null)
 		{
-			thisRenderer = (MeshRenderer)objectToPulse.GetComponent<MeshRenderer>();
+			thisRenderer = objectToPulse.GetComponent<MeshRenderer>();
 			thisMat = thisRenderer.material;
 
 		}
 		else
 		{
-			thisSkinnedRenderer = (SkinnedMeshRenderer)objectToPulse.GetComponent<SkinnedMeshRenderer>();
+			thisSkinnedRenderer = objectToPulse.GetComponent<SkinnedMeshRenderer>();
 			thisMat = thisSkinnedRenderer.material;
 		}
 		

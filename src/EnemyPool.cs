@@ -59,7 +59,7 @@ public class EnemyPool<enemyFsm> where enemyFsm : SwEnemyFsm, new()
 	/// </summary>
 	public SwEnemyFsm Spawn()
 	{
-		SwEnemyFsm spawnedItem = (SwEnemyFsm)this.Pop();
+		SwEnemyFsm spawnedItem = this.Pop();
 		if (spawnedItem == null) return null;
 		spawnedItem.Spawn();
 		return spawnedItem;

@@ -160,7 +160,7 @@ public class LgEtceteraAndroidFsm : LgEtceteraApiHandlerFsm
 		if (CurrentState == reviewWaitForResponseState)
 		{
 			// according to doc, there is nothing guarantees
-			(LgEtceteraWrapper.onlyInstance as LgEtceteraWrapper).FireRatingComplete();
+			LgEtceteraWrapper.onlyInstance.FireRatingComplete();
 
 			SwapState(readyState);
 		}
@@ -408,7 +408,7 @@ public class LgEtceteraAndroidFsm : LgEtceteraApiHandlerFsm
 		public override void EnterState()
 		{
 			EtceteraAndroidBinding.showSMSComposer(message);
-			(LgEtceteraWrapper.onlyInstance as LgEtceteraWrapper).FireSMSComposerComplete();
+			LgEtceteraWrapper.onlyInstance.FireSMSComposerComplete();
 
 			SwapState(mainFsm.readyState);
 		}
@@ -443,7 +443,7 @@ public class LgEtceteraAndroidFsm : LgEtceteraApiHandlerFsm
 		public override void EnterState()
 		{
 			EtceteraAndroidBinding.showEmailComposer(toAddress, subject, body, isHTML);
-			(LgEtceteraWrapper.onlyInstance as LgEtceteraWrapper).FireMailComposerComplete();
+			LgEtceteraWrapper.onlyInstance.FireMailComposerComplete();
 
 			SwapState(mainFsm.readyState);
 		}
@@ -475,7 +475,7 @@ public class LgEtceteraAndroidFsm : LgEtceteraApiHandlerFsm
 		public override void EnterState()
 		{
 			EtceteraAndroidBinding.showWebView(URL);
-			(LgEtceteraWrapper.onlyInstance as LgEtceteraWrapper).FireReturnedFromWeb();
+			LgEtceteraWrapper.onlyInstance.FireReturnedFromWeb();
 
 			SwapState(mainFsm.readyState);
 		}

@@ -79,7 +79,7 @@ public class ParseClass
         {
           // Store SessionId, sent automatically as a header
 
-          UniParse.Instance.sessionToken = (string)instance.Get<string>("sessionToken");
+          UniParse.Instance.sessionToken = instance.Get<string>("sessionToken");
         }
       }
       catch (Exception ex)
@@ -146,7 +146,7 @@ public class ParseClass
         {
           // Store SessionId, sent automatically as a header
 
-          UniParse.Instance.sessionToken = (string)instance.Get<string>("sessionToken");
+          UniParse.Instance.sessionToken = instance.Get<string>("sessionToken");
         }
       }
       catch (Exception ex)

@@ -379,7 +379,7 @@ public class SwCampaignMenuSceneFsm : LgFsm
     {
         // Any element whose name contains "chk" is treated as a tab checkbox group and cast
         // without a type check, so non-tab elements must not carry "chk" in their name.
-        if (((UnityEngine.Object)caller).name.Contains("chk"))
+        if (caller.name.Contains("chk"))
         {
             iGUI.iGUICheckboxGroup tab = (iGUI.iGUICheckboxGroup)caller;
 
@@ -463,7 +463,7 @@ public class SwCampaignMenuSceneFsm : LgFsm
     {
         // The main menu button is ignored while tabs are locked, which keeps the user from leaving
         // the scene behind an open overlay.
-        if (((UnityEngine.Object)caller).name.Contains("SWMainMenuButton") && !tabsLocked)
+        if (caller.name.Contains("SWMainMenuButton") && !tabsLocked)
         {
             LgAudioManager.PlaySfx("ButtonPress");
             // The loading indicator is turned on before the level load and turned off again in

@@ -176,7 +176,7 @@ SwTouchable
 		// Get SoulCounter element
 		this.soulInfo = LgiGUIManager.GetElement<iGUILabel>("lbl_soulCount");
 
-		iGUIElement soulCounter = (iGUIElement)this.soulInfo;
+		iGUIElement soulCounter = this.soulInfo;
 		soulCounter.label.text = "x" + SwGameUtils.LevelEventsInfo.currentSouls;
 
        // One pooled particle effect; a ticket is requested for each completed pull.
@@ -475,7 +475,7 @@ SwTouchable
 	
 	private void UpdateLocalSoulCounter()
 	{
-		iGUIElement soulCounter = (iGUIElement)this.soulInfo;
+		iGUIElement soulCounter = this.soulInfo;
 		soulCounter.label.text = "x" + SwGameUtils.LevelEventsInfo.currentSouls;
 	}
 	#endregion Touch Event Handlers

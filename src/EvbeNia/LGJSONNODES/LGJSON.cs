@@ -59,7 +59,7 @@ namespace EvbeNia.LGJSONNODES
                         }
                         else
                         {
-                            desc += sn.name + " : " + (sn as SimpleNode);
+                            desc += sn.name + " : " + sn;
                         }
                     }//if
                     else
