@@ -301,9 +301,9 @@ public class DmAnimateTextureSpriteFsm : LgFsm
                     new Vector2((mainFsm.currColumn * mainFsm.xOffset), 1 - (mainFsm.currRow * mainFsm.yOffset)),
                     new Vector2((mainFsm.currColumn * mainFsm.xOffset) + mainFsm.xOffset, 1 - (mainFsm.currRow * mainFsm.yOffset))
                 };
-                // UVs are written through the MeshFilter, so the object must have one even when it
-                // uses a skinned renderer.
-                Mesh thisMesh = mainFsm.thisAnimatedObj.GetComponent<MeshFilter>().mesh;
+                // UVs are written to the same mesh the constructor set up: the MeshFilter's, or the
+                // skinned renderer's shared mesh.
+                Mesh thisMesh = mainFsm.thisRenderer != null ? mainFsm.thisAnimatedObj.GetComponent<MeshFilter>().mesh : mainFsm.thisSkinnedRenderer.sharedMesh;
                 thisMesh.uv = currFrameUvs;
             }
         }

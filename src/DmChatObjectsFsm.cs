@@ -602,9 +602,10 @@ public class DmChatObjectsFsm : LgFsm
 				currentPos.y = 0.0f;
 			}
 			
-			// Each axis can add at most one to this count, so reaching 2 requires the bubble to be
-			// past half its size on both x and y at once. When not flinging, the clamps hold the
-			// position on the limit, so the strict comparisons below fail on later ticks.
+			// Each axis can add at most one to this count. A flung bubble is off screen once it is
+			// past half its size on either axis; otherwise it takes both x and y at once. When not
+			// flinging, the clamps hold the position on the limit, so the strict comparisons below
+			// fail on later ticks.
 			int coverOppositeScreenCount = 0;
 			// check if left of the current position is off screen, prevent from going off
 			if (currentPos.x < -(mainFsm.thisContainer.positionAndSize.width / 2.0f))
@@ -647,7 +648,7 @@ public class DmChatObjectsFsm : LgFsm
 			}
 			
 			// we're off screen, swap to the next state
-			if (coverOppositeScreenCount >= 2)
+			if (coverOppositeScreenCount >= 2 || (flinging && coverOppositeScreenCount > 0))
 			{
 				SwapState(mainFsm.fadeOutState);
 			}

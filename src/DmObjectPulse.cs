@@ -74,9 +74,9 @@ public class DmObjectPulse
 			deltaTime = 0;
 		}
 		
-		// The result is scaled as if maxFadeAmount were on a 0-255 scale; for example t 1 with max
-		// 255 gives alpha 1.
-		t = (t * maxFadeAmount) / 255f;
+		// The alpha moves from minFadeAmount to maxFadeAmount on a 0-255 scale; for example t 1
+		// with max 255 gives alpha 1, and t 0 with min 51 gives 0.2.
+		t = (minFadeAmount - t * range) / 255f;
 		
      	thisColor = new Color(thisColor.r, thisColor.g, thisColor.b,  t ); 
 

@@ -102,8 +102,8 @@ public class DmTitleScreenFsm : LgFsm
         // from its first frame.
         LgFsmManager.onlyInstance.AddListener (this);
         // The fade, incentive, credits and store FSMs are created only when the init state
-        // finishes, about 2.5 s after loading ends. Button handlers that use fadeFsm depend on
-        // that having happened.
+        // finishes, about 2.5 s after loading ends. Button handlers that use fadeFsm ignore taps
+        // until then.
         SwapState (titleInitState);
     }
 
@@ -131,7 +131,8 @@ public class DmTitleScreenFsm : LgFsm
     {
         LgiGUIManager.PlayButtonClickSound ();
         // Without downloaded data, Resume only shows the caution popup and the screen stays idle.
-        if (HasAssets ())
+        // Before the init state has made the fade, a tap is ignored.
+        if (fadeFsm != null && HasAssets ())
         {
             // Swapping first makes the inactive state start the 0.5 s fade out. The handler added
             // next runs when that fade completes.
@@ -182,6 +183,11 @@ public class DmTitleScreenFsm : LgFsm
     public void EarnPointsButtonClickEvent (iGUIElement caller)
     {
         LgiGUIManager.PlayButtonClickSound ();
+        // The fade is made when the init state ends; a tap before that is ignored.
+        if (fadeFsm == null)
+        {
+            return;
+        }
         // Every portal button follows the same order: fade out, then the matching handler runs on
         // FadeComplete.
         SwapState (titleInactiveState);
@@ -192,6 +198,10 @@ public class DmTitleScreenFsm : LgFsm
     public void StoreButtonClickEvent (iGUIElement caller)
     {
         LgiGUIManager.PlayButtonClickSound ();
+        if (fadeFsm == null)
+        {
+            return;
+        }
         SwapState (titleInactiveState);
         fadeFsm.FadeComplete += titleInactiveState.FadeForStoreComplete;
     }
@@ -200,6 +210,10 @@ public class DmTitleScreenFsm : LgFsm
     public void CollectionsButtonClickEvent (iGUIElement caller)
     {
         LgiGUIManager.PlayButtonClickSound ();
+        if (fadeFsm == null)
+        {
+            return;
+        }
         SwapState (titleInactiveState);
         fadeFsm.FadeComplete += titleInactiveState.FadeForCollectionsPortalComplete;
     }
@@ -208,6 +222,10 @@ public class DmTitleScreenFsm : LgFsm
     public void CreditsButtonClickEvent (iGUIElement caller)
     {
         LgiGUIManager.PlayButtonClickSound ();
+        if (fadeFsm == null)
+        {
+            return;
+        }
         SwapState (titleInactiveState);
         fadeFsm.FadeComplete += titleInactiveState.FadeForCreditsComplete;
     }

@@ -105,10 +105,10 @@ public static class LgDynamicMusicHelper
         // one that is fading out.
         if (channel == null || channel.IsStopping())
         {
-            LgAudioManager.PlayMusic(name); // plays the music interrupts the stopping music!!!! killing its stop volume fade!!!!
-            // Looked up again by name; the channel returned may still be the stopping one, since
-            // the search takes the first match.
-            channel = LgAudioManager.GetChannelForSound(name);
+            int instanceId = LgAudioManager.PlayMusic(name); // the stopping music keeps its fade out
+            // Looked up by the new instance's id, since a lookup by name may find the stopping
+            // channel first.
+            channel = LgAudioManager.GetChannelForSound(instanceId);
             if (channel != null)
             {
                 LgBaseClass.DebugLog("Creating music: " + channel.instance.name, "LgDynamicMusicHelper");

@@ -254,13 +254,13 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
       classname = "classes/" + classname;
       if (!string.IsNullOrEmpty(where))
       {
-        // The where clause and the limit pair are encoded separately and joined by "&". For where
-        // W and limit 10 this gives "classes/Name?" + Encode(W) + "&" + Encode("limit=10").
-        classname = classname + "?" + URL.Encode(where) + "&" + URL.Encode("limit=" + limit);
+        // The where clause is encoded as the value of "where" and joined to the limit by "&". For
+        // where W and limit 10 this gives "classes/Name?where=" + Encode(W) + "&limit=10".
+        classname = classname + "?where=" + URL.Encode(where) + "&limit=" + limit;
       }
       else
       {
-        classname = classname + "?" + URL.Encode("limit=" + limit);
+        classname = classname + "?limit=" + limit;
       }
       restApiCall = new DoRestApiCallState(mainFsm.restApiFsm, "GET", classname, null, callback);
     }
@@ -547,6 +547,8 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
         {
           ResultCallback(false, "Error: Timed out waiting reply", null);
         }
+        // A reply that arrives after this no longer matches req and is ignored.
+        req = null;
         SwapState(null);
       }
     }
@@ -574,6 +576,10 @@ public class LgParseEditorFsm : LgParseApiHandlerFsm
 
     private void responseHandler(Request request)
     {
+      if (request != req)
+      {
+        return;
+      }
       string errorStr = string.Empty;
       string url = request.uri.ToString();
       if (request.response != null && request.response.GetHeader("Location").Length > 0)

@@ -496,10 +496,9 @@ public abstract class SwEnemyFsm : SwTouchable, IProjectileTarget
         this.numThrowsToKill = unitHash.numberOfThrows;
         SetHealthWithScaleFactor(unitHash.unitHealth);
 		SetDamageWithScaleFactor (unitHash.wallDamage);
-        // attackRate is treated as an interval in seconds by the attack timers, so it equals
-        // swingAttackDelay only when that delay is 1. A zero delay yields infinity, and the unit
-        // never attacks.
-        attackRate          = 1.0f / unitHash.swingAttackDelay;
+        // attackRate is treated as an interval in seconds by the attack timers, so it is the
+        // swing delay itself.
+        attackRate          = unitHash.swingAttackDelay;
     }
 
 

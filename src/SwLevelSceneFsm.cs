@@ -622,7 +622,7 @@ public class SwLevelSceneFsm : LgFsm, IProjectileTarget
         if (onlyInstance.blockerList.Count == 0)
         {
             blockerIsPresent = false;
-            blockerXPosition = 0.0f;
+            blockerXPosition = BLOCKERX_NULL_START;
         }
         else
         {

@@ -89,12 +89,11 @@ namespace HTTP
 	public static class URL
 	{
 		/// <summary>
-		/// Escapes text for a query string. Callers encode whole "name=value" pairs and join them
-		/// with "&", so '=' is kept as it is.
+		/// Escapes text for a query string value.
 		/// </summary>
 		public static string Encode(string text)
 		{
-			return Uri.EscapeDataString(text).Replace("%3D", "=");
+			return Uri.EscapeDataString(text);
 		}
 	}
 }

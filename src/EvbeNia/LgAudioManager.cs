@@ -303,11 +303,11 @@ namespace EvbeNia
             {
                 SoundInstance matchingSound = null;
 
-                // look through music first
+                // look through music first; a channel fading out does not count as playing
                 for (int i = onlyInstance.MusicChannelsPool.GetUsedCount() - 1; i >= 0; i--)
                 {
                     LgAudioChannelFsm channel = onlyInstance.MusicChannelsPool.GetUsedObject(i);
-                    if (channel.IsPlaying() && channel.instance.name.ToLower() == musicName.ToLower())
+                    if (channel.IsPlaying() && !channel.IsStopping() && channel.instance.name.ToLower() == musicName.ToLower())
                     {
                         matchingSound = channel.instance;
                         break;

@@ -110,13 +110,12 @@ namespace EvbeNia
 
     /// <summary>
     /// Pairs are taken in array order, not time order, so the pair that crosses the write position
-    /// is included. The sum of the neighbor differences equals last minus first, so the total is
-    /// twice (last - first) divided by Length. For example, with samples 0,1,2,3 on x, the result
-    /// is 6/4 = 1.5.
+    /// is included. The sum of the neighbor differences equals last minus first, divided by
+    /// Length. For example, with samples 0,1,2,3 on x, the result is 3/4 = 0.75.
     /// </summary>
     public Vector2 GetAverageSampleDelta()
     {
-      Vector2 v2Diff = samples[samples.Length - 1] - samples[0];
+      Vector2 v2Diff = Vector2.zero;
       for (int i = 1; i < samples.Length; ++i)
       {
         v2Diff += (samples[i] - samples[i-1]);

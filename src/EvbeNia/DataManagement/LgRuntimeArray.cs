@@ -16,9 +16,9 @@ namespace EvbeNia.DataManagement
 		public LgRuntimeArray(JSONObject arrayObj, T defaultValue)
 		{
 			OurArray = arrayObj;
+			this.defaultValue = defaultValue;
 			SetType();
 
-			this.defaultValue = defaultValue;
 			// Capacity follows the loaded list size, not any initial capacity the caller passed.
 			this.capacity = arrayObj.list.Count;
 		}
@@ -29,9 +29,9 @@ namespace EvbeNia.DataManagement
 			OurArray.parent = LgRuntimeVars.Branch_GetJsonNodeByName(BranchName, InstanceName);
 			this.capacity = initialCapacity;
 
+			this.defaultValue = defaultValues;
 			SetType();
 
-			this.defaultValue = defaultValues;
 			InitArrayWithDefaults();
 		}
 

@@ -195,10 +195,10 @@ namespace EvbeNia.DataManagement
         public static void LoadRuntimeTree(string serializedTree)
         {
             DebugAssert(OnlyInstance != null, "LgRuntimeVars must be instantiated before attempting its static functions!");
-            // The same ordering applies: the previous save is gone before the new string has been
-            // parsed.
-            DeleteCurrentPrefs();
+            // The previous save is deleted only once the new string has loaded, so a string that
+            // fails to load leaves it in place.
             OnlyInstance.LoadTree(serializedTree);
+            DeleteCurrentPrefs();
             SaveRuntimeTree();
         }//  Load Runtime Tree
 
