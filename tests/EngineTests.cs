@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using EvbeNia;
+using EvbeNia.DataManagement;
 using EvbeNia.FsmManagement;
 using EvbeNia.LGJSON;
 using EvbeNia.Networking;
@@ -122,6 +123,51 @@ public class EngineTests : IDisposable
 		Assert.True(LgCoreRuntimeData.ExampleArray[3]);
 		Assert.False(LgCoreRuntimeData.ExampleArray[2]);
 		LgCoreRuntimeData.Stop();
+
+		// A string array is filled with its default as text.
+		LgRuntimeArray<string> names = new LgRuntimeArray<string>(new JSONObject(JSONObject.Type.ARRAY), "7");
+		names.ResetArrayToNewCapacity(2);
+		Assert.Equal("7", names[1]);
+
+		// A tree that cannot be read fails to load, and the save stays as it was.
+		string saved = PlayerPrefs.GetString(LgCore.EngineParams.runtimeVarsName);
+		Assert.ThrowsAny<Exception>(() => LgRuntimeVars.LoadRuntimeTree("{\"RuntimeVars\":"));
+		Assert.Equal(saved, PlayerPrefs.GetString(LgCore.EngineParams.runtimeVarsName));
+	}
+
+	[Fact]
+	public void ASampleSetAveragesTheStepsBetweenItsSamples()
+	{
+		LgSampleSet samples = new LgSampleSet(4);
+		for (int i = 0; i < 4; i++) samples.AddToDataSets(new Vector2(i, 2 * i));
+		Assert.Equal(new Vector2(0.75f, 1.5f), samples.GetAverageSampleDelta());
+	}
+
+	[Fact]
+	public void MusicTurnedBackOnWhileItFadesOutPlaysAgain()
+	{
+		game.BootToIdle(h => PlayerLoop.SceneContents["MainMenuScene"] = () =>
+		{
+			LgAudioManagerMusic music = new GameObject("BattlefieldBGM1").AddComponent<LgAudioManagerMusic>();
+			music.thisClip = new AudioClip();
+			music.Loop = true;
+			music.Volume = 0.5f;
+		});
+		LgCore.LoadLevel("MainMenuScene");
+		game.Frames(2);
+		LgDynamicMusicHelper.ApplySettings("BattlefieldBGM1");
+		game.Frames(30);
+
+		// Stopped, then wanted again before its fade out ends: it plays on at the setting's volume.
+		LgDynamicMusicHelper.ApplySettings("StopAll");
+		game.Frames(2);
+		Assert.True(LgAudioManager.GetChannelForSound("BattlefieldBGM1").IsStopping());
+		LgDynamicMusicHelper.ApplySettings("BattlefieldBGM1");
+		game.Frames(30);
+		LgAudioChannelFsm channel = LgAudioManager.GetChannelForSound("BattlefieldBGM1");
+		Assert.NotNull(channel);
+		Assert.False(channel.IsStopping());
+		Assert.Equal(1f, channel.instance.finalVolume);
 	}
 
 	[Fact]
