@@ -507,7 +507,15 @@ public class DmTests : IDisposable
 	public void TheTitleScreenButtonsOpenTheStoreTheIncentivePortalTheCreditsAndTheCollections()
 	{
 		BootDm();
-		TitleScene();
+		// A portal tapped while the title screen is still starting up is not opened.
+		TitleScene(() =>
+		{
+			LgCore.LoadLevel("TitleScreen");
+			int count;
+			Until(() => LgFsmManager.ListActiveFsms(out count).Contains("TitleInitState"));
+			Tap("StoreButton");
+		});
+		Assert.False(Shown("CurrencyContainer"));
 		Assert.Equal("0", LgiGUIManager.GetElement<iGUILabel>("TokenCount").label.text);
 		Assert.False(Shown("ResumeButton"));
 		Assert.Equal(new[] { "You got the first card!", "Welcome!" }, EtceteraAndroidBinding.TestToasts.ToArray());
@@ -793,6 +801,24 @@ public class DmTests : IDisposable
 		Assert.True(Shown("ResumeButton"));
 		Tap("ResumeButton");
 		Until(() => Application.loadedLevelName == "Panel2b");
+	}
+
+	[Fact]
+	public void APanelsSpriteSheetStepsOnASkinnedMeshAndAPulseStartsFromItsFaintest()
+	{
+		BootDm();
+		// A sheet of 2 by 2 cells on a skinned renderer moves on from its first cell.
+		GameObject splat = new GameObject("Splat");
+		Mesh mesh = splat.AddComponent<SkinnedMeshRenderer>().sharedMesh;
+		new DmAnimateTextureSpriteFsm(splat, 10, 4, 2, 2, false, false, false).Start();
+		Until(() => mesh.uv[0] != new Vector2(0, 1));
+		Assert.Equal(new Vector2(0, 0), mesh.uv[0]);
+
+		// A glow pulsing between 51 and 255 starts at its faintest, a fifth.
+		GameObject glow = new GameObject("Glow");
+		Material material = glow.AddComponent<MeshRenderer>().material;
+		new DmObjectPulse(glow, 51, 255, 0, 1).Update();
+		Assert.InRange(material.GetColor("_Color").a, 0.2f, 0.22f);
 	}
 
 	[Fact]
