@@ -870,4 +870,38 @@ public class DmTests : IDisposable
 		Until(() => Shown("IncentivesContainer") && !Shown("FadeContainer"));
 		Assert.Equal(new[] { "WATCH", "VIEW" }, OfferRows().ToArray());
 	}
+
+	[Fact]
+	public void AFlungChatBubbleFadesOutOnceItLeavesTheScreenSideways()
+	{
+		BootDm();
+		// A panel's chat: the bubble (a splat behind the text) in the middle of the screen, two chat lines and the
+		// splat's frames.
+		Transform bubble = El<iGUIContainer>(Root(), "TextParent").transform;
+		iGUIImage splat = El<iGUIImage>(bubble, "SplatImage");
+		splat.textureAnimations.Add(El<iGUITextureAnimation>(splat.transform, "animation1"));
+		iGUIImage text = El<iGUIImage>(bubble, "Text0");
+		Textures("ChatParent", "Hello#1#0.5#0.5#0.25#0.125", "Bye#1#0.5#0.5#0.25#0.125");
+		Textures("chatSplat1", "Splat1", "Splat2").transform.parent = new GameObject("SplatAnimationParent").transform;
+		LgiGUIManager.Init(false);
+		DmChatObjectsFsm chat = new DmChatObjectsFsm();
+		chat.SetCurrentLimitForChatObjs(2);
+		chat.Start();
+		Until(() => chat.GetCurrentStateName() == "DmChatObjectsFsm+IdleState"); // the first line has splatted and faded in
+
+		// The player flings the bubble to the right with a finger (the mouse), level with its middle.
+		Input.mousePosition = new Vector3(400, 240, 0);
+		Input.SetMouseButton(0, true);
+		game.Frames(1);
+		for (int i = 0; i < 6; i++)
+		{
+			Input.mousePosition += new Vector3(40, 0, 0);
+			game.Frames(1);
+		}
+		Input.SetMouseButton(0, false);
+
+		// It flies off the right edge and fades out, and the next line splats in where the first one was.
+		Until(() => text.image.name.StartsWith("Bye"));
+		Assert.Equal("DmChatObjectsFsm+SplatAnimateState", chat.GetCurrentStateName());
+	}
 }
