@@ -334,6 +334,23 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
+	public void TheWallOfBoneCastAgainHoldsItsLine()
+	{
+		// The wall of bone rises where the scene keeps it; here that is left of centre, its right edge, where it
+		// stops the enemies, at x -30.
+		StartWithNecromancer(SwGlobals.Spellbook.BookOfTheDead);
+		GameObject.Find("WallofBone").transform.position = new Vector3(-70, -60, 0);
+		CastSpell(SwGlobals.Spellbook.BookOfTheDead, "Pushback");
+		Assert.Equal(-30f, SwLevelSceneFsm.blockerXPosition);
+
+		// It crumbles after three seconds; cast again, it holds the same line.
+		game.RunUntil(() => !SwLevelSceneFsm.blockerIsPresent);
+		CastSpell(SwGlobals.Spellbook.BookOfTheDead, "Pushback");
+		Assert.True(Shows("WallofBone") && SwLevelSceneFsm.blockerIsPresent);
+		Assert.Equal(-30f, SwLevelSceneFsm.blockerXPosition);
+	}
+
+	[Fact]
 	public void TheBoltOrbDraggedOntoAnEnemyStrikesItAndCostsItsMana()
 	{
 		StartWithNecromancer(SwGlobals.Spellbook.BookOfTheDead);
@@ -653,6 +670,26 @@ public class BattleTests : IDisposable
 		game.RunUntil(() => SwGameUtils.LevelEventsInfo.health < 1000f);
 		float lost = 1000f - SwGameUtils.LevelEventsInfo.health;
 		Assert.True(Math.Abs(lost - blow) < 0.01f || Math.Abs(lost - 2 * blow) < 0.01f, "lost " + lost);
+	}
+
+	[Fact]
+	public void AHammerSwingsAtTheWallOnceEveryTwoSeconds()
+	{
+		// Level 17 opens with two hammers among weaponless units and spearmen; the archers thin out the quick
+		// ones while the hammers plod up. A hammer's blow is over 100, far above the others', and it waits its
+		// swing delay of two seconds before each one.
+		StartLevel(17, p => { p.Archers = 5; p.WallHealthLevel = 5; });
+		game.RunUntil(() => Enemies.Any(e => e.type == SwEnemyType.Hammer && StateOf(e).EndsWith("AttackingState")));
+		float arrived = Time.time, health = SwGameUtils.LevelEventsInfo.health;
+		List<float> blows = new List<float>();
+		game.RunUntil(() =>
+		{
+			if (health - SwGameUtils.LevelEventsInfo.health > 100f) blows.Add(Time.time - arrived);
+			health = SwGameUtils.LevelEventsInfo.health;
+			return blows.Count == 2;
+		}, 300);
+		Assert.InRange(blows[0], 1.98f, 2.04f);
+		Assert.InRange(blows[1], 3.98f, 4.04f);
 	}
 
 	/// <summary>Takes an enemy up by a finger and lets it go, without a swing, above the world point.</summary>
