@@ -25,6 +25,8 @@ public class DmAnimateTextureSpriteFsm : LgFsm
     Material thisMat;
     MeshRenderer thisRenderer;
     SkinnedMeshRenderer thisSkinnedRenderer;
+    // The mesh whose UVs are animated: the MeshFilter's, or the skinned renderer's shared mesh.
+    Mesh thisMesh;
     int topLeftIndex;
 
     bool playOnce;
@@ -61,7 +63,6 @@ public class DmAnimateTextureSpriteFsm : LgFsm
         animateBackwards = animBackwards;
         bPaused = false;
 
-        Mesh thisMesh = null;
         if (thisAnimatedObj.GetComponent<MeshRenderer>() != null)
         {
             thisRenderer = thisAnimatedObj.GetComponent<MeshRenderer>();
@@ -301,10 +302,7 @@ public class DmAnimateTextureSpriteFsm : LgFsm
                     new Vector2((mainFsm.currColumn * mainFsm.xOffset), 1 - (mainFsm.currRow * mainFsm.yOffset)),
                     new Vector2((mainFsm.currColumn * mainFsm.xOffset) + mainFsm.xOffset, 1 - (mainFsm.currRow * mainFsm.yOffset))
                 };
-                // UVs are written to the same mesh the constructor set up: the MeshFilter's, or the
-                // skinned renderer's shared mesh.
-                Mesh thisMesh = mainFsm.thisRenderer != null ? mainFsm.thisAnimatedObj.GetComponent<MeshFilter>().mesh : mainFsm.thisSkinnedRenderer.sharedMesh;
-                thisMesh.uv = currFrameUvs;
+                mainFsm.thisMesh.uv = currFrameUvs;
             }
         }
     }
